@@ -1,0 +1,95 @@
+using System;
+using System.Collections;
+
+namespace MelriLix
+{
+    /// <summary>
+    /// Holds the surface thickness records read under the *THICKNESS command, keyed by surface id.
+    /// </summary>
+    public class DataSurfaceList : MsData<int, MsSurface>
+    {
+        public DataSurfaceList()
+        {
+            _commandName = "*THICKNESS";
+        }
+
+        /// <summary>
+        /// Walks the original records but adds nothing yet, so the returned list is always empty.
+        /// </summary>
+        public ArrayList DiffOfOrigAndRevisedThicknessMS()
+        {
+            ArrayList idAndDiffPairs = new ArrayList();
+
+            var datasectionOrig = _original;
+
+            if (datasectionOrig.Count != 0)
+            {
+                foreach (var baseData in datasectionOrig)
+                {
+
+                }
+            }
+            return idAndDiffPairs;
+        }
+
+
+        /// <summary>
+        /// Linear search of the revised records by id; returns null when no record matches or the
+        /// lookup throws.
+        /// </summary>
+        public MsSurface RevisedMSListFromIPROP(int sectionId)
+        {
+            try
+            {
+                foreach (MsSurface t in _revised.Values)
+                {
+                    if (t.Id == sectionId)
+                    {
+                        return t;
+                    }
+                }
+                return default(MsSurface);
+            }
+
+            catch (Exception ex)
+            {
+                string x = ex.Message;
+                return default(MsSurface);
+            }
+        }
+
+        /// <summary>
+        /// Expects "id,type,YES|other,thicknessIn,thicknessOut[,material,spanDirection]"; a row
+        /// with fewer than five fields or an unparsable number yields id -1 with an empty surface.
+        /// </summary>
+        protected override Tuple<int, MsSurface> GetItem(string row)
+        {
+            try
+            {
+                string[] array = row.Split(',');
+
+                MsSurface section = new MsSurface();
+                section.Id = int.Parse(array[0]);
+                section.Type = array[1].ToString().Trim();
+                // Only the exact text "YES" after trimming counts as true; "yes" or "Y" read as
+                // false.
+                section.SameInOutPlane = array[2].ToString().Trim() == "YES";
+                section.ThicknessIn = Double.Parse(array[3]);
+                section.ThicknessOut = Double.Parse(array[4]);
+                // Material and span direction are read only when both trailing fields are present;
+                // a row with six fields drops the material too.
+                bool bnRFOption = array.Length >= 7;
+                section.MaterialName = bnRFOption ? array[5].Trim() : "";
+                section.SpanDirection = bnRFOption ? Double.Parse(array[6]) : 0.0;
+
+                return Tuple.Create(section.Id, section);
+            }
+
+            catch (Exception ex)
+            {
+                var x = ex.Message;
+                return Tuple.Create(-1, new MsSurface());
+            }
+        }
+    }
+}
