@@ -1,0 +1,2 @@
+// Forms created in parallel crash the test host.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
