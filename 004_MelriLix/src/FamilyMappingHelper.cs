@@ -200,7 +200,7 @@ namespace MelriLix
             
             return new Record()
             {
-                UsersDatabase = connectionString.Contains("User"),
+                UsersDatabase = new SqlConnectionStringBuilder(connectionString).InitialCatalog.Contains("User"),
                 Frame = TryGetStringValue(ords.Frame, rs),
                 Type = TryGetStringValue(ords.Type, rs),
                 Name = TryGetStringValue(ords.Name, rs),

@@ -113,7 +113,7 @@ namespace MelriLix
             return string.Join("\\", path.Split('\\').Distinct());
         }
 
-        private string GetRenleDorPath()
+        internal string GetRenleDorPath()
         {
             string framing = _isFraming ? "Structural Framing" : "Structural Columns";
             return string.Format(@"C:\ProgramData\RenleDor\RevitAddin\{0}\{1}\Steel", ApplicationData.RevitYear, framing);
