@@ -4,7 +4,7 @@
 set -eo pipefail
 cd "$(dirname "$0")"
 need=""
-for p in mono-devel libgdiplus xvfb xauth; do dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"; done
+for p in mono-devel libgdiplus xvfb xauth xdotool; do dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"; done
 if [ -n "$need" ]; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq --no-install-recommends $need >/dev/null
 fi

@@ -1,0 +1,92 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Tests.G1
+{
+    /// <summary>
+    /// G1: the installer run as a user runs it (mono GalraTix.exe, setup folder MelriLixFiles/ beside it), against
+    /// a private Mono registry (MONO_REGISTRY_PATH) holding a Revit 2022 uninstall entry.
+    /// </summary>
+    public class InstallerTests : IDisposable
+    {
+        const string Revit2022 = "{7346B4A0-2200-0510-0409-705C0D862004}";
+        const string Title = "RenleDor Revit Add-in";
+        readonly string root = Path.Combine(Path.GetTempPath(), "g1-" + Guid.NewGuid().ToString("N"));
+        readonly string addinsDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "AutoDesk/Revit/Addins/2022");
+
+        public void Dispose()
+        {
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void InstallsIntoTheRevit2022FoundInTheRegistry()
+        {
+            string install = Path.Combine(root, "Revit 2022");
+            Directory.CreateDirectory(install);
+            Directory.CreateDirectory(addinsDir);
+            string addin = Path.Combine(addinsDir, "RenleDorRevitLinkRibbon2022.addin");
+            File.Delete(addin);
+            AddKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\" + Revit2022, "InstallLocation", install, "DisplayName", "Revit 2022");
+            AddKey(@"SOFTWARE\Microsoft\Microsoft SQL Server Local DB\Installed Versions\11.0", "ParentInstance", "MSSQL");
+
+            Assert.True(RunUntilMessage());
+
+            string target = Path.Combine(install, "RenleDorAddin2022");
+            foreach (string f in new[] { "MelriLix.dll", "BelveVo.dll", "TalvaTo.dll", "NCalc.dll", "RevitAddPanel2022.dll", "MS_32x32.png" })
+                Assert.True(File.Exists(Path.Combine(target, f)), f);
+            Assert.Contains("<Assembly>" + install + @"\RenleDorAddin2022\RevitAddPanel2022.dll</Assembly>", File.ReadAllText(addin));
+            File.Delete(addin);
+        }
+
+        [Fact]
+        public void NoRevitInstallsNothing()
+        {
+            AddKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\Other", "InstallLocation", root);
+            AddKey(@"SOFTWARE\Microsoft\Microsoft SQL Server Local DB\Installed Versions\11.0", "ParentInstance", "MSSQL");
+
+            Assert.True(RunUntilMessage());
+            Assert.False(Directory.Exists(Path.Combine(root, "RenleDorAddin2022")));
+        }
+
+        void AddKey(string key, params string[] nameValues)
+        {
+            string dir = Path.Combine(root, "registry", "LocalMachine", key.Replace('\\', '/').ToLowerInvariant());
+            Directory.CreateDirectory(dir);
+            string xml = "<values>\n";
+            for (int i = 0; i < nameValues.Length; i += 2)
+                xml += "<value name=\"" + nameValues[i] + "\"\ntype=\"string\">" + nameValues[i + 1] + "</value>\n";
+            File.WriteAllText(Path.Combine(dir, "values.xml"), xml + "</values>\n");
+        }
+
+        /// <summary>Lays out the setup folder, runs the installer and waits for its closing message box.</summary>
+        bool RunUntilMessage()
+        {
+            string bin = Path.Combine(root, "bin");
+            string setup = Path.Combine(bin, "MelriLixFiles", "2022");
+            Directory.CreateDirectory(Path.Combine(setup, "x64"));
+            foreach (string f in new[] { "MelriLix.dll", "BelveVo.dll", "TalvaTo.dll", "RevitAddPanel2022.dll" })
+                File.WriteAllText(Path.Combine(setup, "x64", f), f);
+            File.WriteAllText(Path.Combine(setup, "NCalc.dll"), "NCalc");
+            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_GalraTix/MelriLixFiles");
+            File.Copy(Path.Combine(shipped, "2022", "RenleDorRevitLinkRibbon2022.addin"), Path.Combine(setup, "RenleDorRevitLinkRibbon2022.addin"));
+            File.Copy(Path.Combine(shipped, "MS_32x32.png"), Path.Combine(bin, "MelriLixFiles", "MS_32x32.png"));
+            foreach (string d in new[] { "Structural Columns", "Structural Framing" })
+                Directory.CreateDirectory(Path.Combine(bin, "MelriLixFiles", "Revit libraries", d));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GalraTix.exe"), Path.Combine(bin, "GalraTix.exe"));
+
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "GalraTix.exe") + "\"") { UseShellExecute = false };
+            start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "registry");
+            using (Process installer = Process.Start(start))
+            using (Process search = Process.Start(new ProcessStartInfo("xdotool", "search --sync --onlyvisible --name \"" + Title + "\"") { UseShellExecute = false }))
+            {
+                bool shown = search.WaitForExit(60000) && search.ExitCode == 0;
+                if (!search.HasExited) search.Kill();
+                installer.Kill();
+                return shown;
+            }
+        }
+    }
+}
