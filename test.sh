@@ -10,6 +10,9 @@ if [ -n "$need" ]; then
 fi
 export MONO_IOMAP=all
 dotnet build RenleDorLink.slnx -v:q -nologo
+rm -rf out/sqldata-test
+SQL_DATA="$PWD/out/sqldata-test" stubs/SqlServer/sqlserver.sh start
+trap 'stubs/SqlServer/sqlserver.sh stop' EXIT
 log=$(mktemp)
 set +e
 xvfb-run -a dotnet test tests/Tests.csproj --no-build -nologo 2>&1 | tee "$log"

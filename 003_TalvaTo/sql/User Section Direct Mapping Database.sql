@@ -1,0 +1,1 @@
+-- User Section Direct Mapping Database: its table joins with the section lookups (SharedFunctionClass.GetUserSection).
