@@ -179,6 +179,11 @@ namespace SqlServerStandIn
             {
                 throw ToSqlError(e);
             }
+            catch (InvalidOperationException e)
+            {
+                // Microsoft.Data.Sqlite: "Must add values for the following parameters: @x"
+                throw new SqlError(137, e.Message);
+            }
         }
 
         // Reads every row first, so the column types can come from the values where the schema
