@@ -4,12 +4,15 @@
 set -eo pipefail
 cd "$(dirname "$0")"
 need=""
-for p in mono-devel libgdiplus xvfb xauth; do dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"; done
+for p in mono-devel libgdiplus xvfb xauth xdotool; do dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"; done
 if [ -n "$need" ]; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq --no-install-recommends $need >/dev/null
 fi
 export MONO_IOMAP=all
 dotnet build RenleDorLink.slnx -v:q -nologo
+rm -rf out/sqldata-test
+SQL_DATA="$PWD/out/sqldata-test" stubs/SqlServer/sqlserver.sh start
+trap 'stubs/SqlServer/sqlserver.sh stop' EXIT
 log=$(mktemp)
 set +e
 xvfb-run -a dotnet test tests/Tests.csproj --no-build -nologo 2>&1 | tee "$log"
