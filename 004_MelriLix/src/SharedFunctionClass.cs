@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
@@ -56,26 +57,32 @@ namespace MelriLix
         /// </summary>
         public void SetUpTableColNameMap()
         {
-            _tableColumnMap = new Dictionary<string, Dictionary<string, string>>();
-            foreach (SqlSectionInfo info in SqlSectionInfo.GetSections(true))
-            {
-                string table = "[" + info.Table.Name + "]";
-                if (_tableColumnMap.ContainsKey(table) || !TableColumns.TryGetValue(info.Table.Name, out string[] columns))
-                {
-                    continue;
-                }
-                var map = new Dictionary<string, string>();
-                foreach (string column in columns)
-                {
-                    map.Add(column, column);
-                }
-                _tableColumnMap.Add(table, map);
-            }
+            _tableColumnMap = TableColumns.ToDictionary(x => "[" + x.Key + "]", x => x.Value.ToDictionary(column => column));
         }
 
+        // The dimension columns of each table (003_TalvaTo/sql), after its filter columns; a
+        // column's name is the name the mapping code reads it under.
         private static readonly Dictionary<string, string[]> TableColumns = new Dictionary<string, string[]>()
         {
-            // TODO fill from schema
+            { "CHNL_Sections", new[] { "Single/Double", "D", "B", "tw", "T", "r1", "Spacing" } },
+            { "CHS_Section", new[] { "D", "t" } },
+            { "Conc_Circular_Sections", new[] { "D" } },
+            { "Conc_L_Sections", new[] { "D", "B", "tf", "tw" } },
+            { "Conc_Rect_Sections", new[] { "D", "B" } },
+            { "Conc_T_Sections", new[] { "D", "B", "tf", "tw" } },
+            { "EQL_Angle_Sections", new[] { "Single/Double", "A", "t", "r1", "r2", "Spacing" } },
+            { "I-Sections", new[] { "D", "B", "tw", "T", "r1" } },
+            { "SHS_RHS_Sections", new[] { "D", "B", "t" } },
+            { "Timber_Circular_Sections", new[] { "D" } },
+            { "Timber_Rect_Sections", new[] { "D", "B" } },
+            { "UNEQL_Angle_Sections", new[] { "Single/Double", "Long/Short Leg", "A", "B", "t", "r1", "r2", "Spacing" } },
+            { "ASB_Sections", new[] { "D", "Bt", "Bb", "tw", "T", "r1", "tp" } },
+            { "Flat_Sections", new[] { "D", "B" } },
+            { "Round_Bar_Sections", new[] { "D" } },
+            { "Square_Bar_Sections", new[] { "D" } },
+            { "Cellular_Sections", new[] { "End Hole Start", "D", "B", "tw", "T", "r1", "Db", "Bb", "twb", "Tb", "Do", "S", "S1", "S end" } },
+            { "Plated_I_Sections", new[] { "D", "B", "tw", "T", "tp", "Bp" } },
+            { "T_Sections", new[] { "D", "B", "tw", "T", "r1" } },
         };
 
         /// <summary>
