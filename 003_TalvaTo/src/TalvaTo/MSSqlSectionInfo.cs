@@ -1,6 +1,7 @@
 namespace TalvaTo
 {
     using Autodesk.Revit.DB.Structure;
+    using DranemexRevitSectionMapping;
     using System;
     using System.Linq;
     using System.Collections.Generic;
