@@ -51,11 +51,11 @@ public class MSRvtLinkManager : Form
         public enum Actions
         {
             Cancel,
-            SubmitChanges,
-            GetChanges,
-            ExportStandAloneFile,
-            ImportFiletoNewModel,
-            ChooseIDs
+            ExportToLink,
+            ImportFromLink,
+            ExportToMSR,
+            ImportFromMSR,
+            ChangeSelection
         }
 
         public Actions action;
@@ -468,21 +468,21 @@ public class MSRvtLinkManager : Form
         private void ChooseSel_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;
-            action = Actions.ChooseIDs;
+            action = Actions.ChangeSelection;
             Close();
         }
 
         private void SubmitChanges_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;
-            action = Actions.SubmitChanges;
+            action = Actions.ExportToLink;
             Close();
         }
 
         private void UpdateModel_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;
-            action = Actions.GetChanges;
+            action = Actions.ImportFromLink;
             Close();
         }
 
@@ -495,7 +495,7 @@ public class MSRvtLinkManager : Form
         private void Button1_Click_1(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;
-            action = Actions.ExportStandAloneFile;
+            action = Actions.ExportToMSR;
             Close();
         }
 
@@ -520,7 +520,7 @@ public class MSRvtLinkManager : Form
             {
                 StandaloneExchFile = OpenFileDialog1.FileName;
                 DialogResult = DialogResult.OK;
-                action = Actions.ImportFiletoNewModel;
+                action = Actions.ImportFromMSR;
                 Close();
             }
         }
@@ -842,7 +842,7 @@ public class MSRvtLinkManager : Form
             // 
             // ImageList1
             // 
-            ImageList1.ImageStream = (ImageListStreamer)resources.GetObject("ImageList1.ImageStream");
+            ImageList1.Images.AddStrip(new Bitmap(64, 16)); // blank placeholders for the four images
             ImageList1.TransparentColor = Color.Transparent;
             ImageList1.Images.SetKeyName(0, "Advanced.png");
             ImageList1.Images.SetKeyName(1, "ApplyTo.png");
