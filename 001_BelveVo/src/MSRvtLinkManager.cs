@@ -267,6 +267,7 @@ public class MSRvtLinkManager : Form
                     }
 
                     TxtBidirectionalLink.Text = value.Trim() + " is not a valid link file or is missing";
+                    mLinkFileName = "";
                 }
 
                 // Selection mode can only be changed for a valid link in an existing model, never
@@ -407,11 +408,11 @@ public class MSRvtLinkManager : Form
             // Saved before LinkFileName is cleared, because SaveSoapData writes to the current
             // mLinkFileName.
             SaveSoapData(mLink);
-            if (SaveLinkInModelFile != null)
-                SaveLinkInModelFile(mLinkFileName);
             // An empty name takes the setter's invalid branch, which re-enables New and Connect
             // and disables Remove and exchange.
             LinkFileName = "";
+            if (SaveLinkInModelFile != null)
+                SaveLinkInModelFile(mLinkFileName);
             UpdateLinkStatLbl();
 
         }

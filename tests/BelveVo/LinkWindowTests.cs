@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using BelveVo;
+using BelveVo.My;
+using TalvaTo;
+using Xunit;
+
+namespace Tests.BelveVo
+{
+    public class LinkWindowTests : IDisposable
+    {
+        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        private static MSRvtLinkManager Open(string model, string linkFile = "")
+        {
+            var window = new MSRvtLinkManager { FromRevit = true, RevitFileName = model };
+            window.LinkFileName = linkFile;
+            window.Show();
+            Application.DoEvents();
+            return window;
+        }
+
+        private static void Handler(MSRvtLinkManager window, string name)
+        {
+            typeof(MSRvtLinkManager).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { null, EventArgs.Empty });
+        }
+
+        private static Control Find(Form window, string name)
+        {
+            return window.Controls.Find(name, true)[0];
+        }
+
+        [Fact]
+        public void NewLinkIsWrittenReadBackConnectedAndRemoved()
+        {
+            string link = Path.Combine(dir, "job.MRLnk"), model = Path.Combine(dir, "model.rvt"), other = Path.Combine(dir, "other.rvt");
+            var recorded = new List<string>();
+
+            MSRvtLinkManager first = Open(model);
+            first.SaveLinkInModelFile = recorded.Add;
+            Modal.Answer(Modal.FileDialog(link));
+            Handler(first, "Button1_Click");
+            Assert.True(File.Exists(link));
+            ((RadioButton)Find(first, "RadioButton2")).Checked = true;
+            first.Link.SelectedIds = new[] { 11, 12 };
+            first.Link.RvtRevNoExported = 2;
+            Handler(first, "SaveLink_Click");
+            first.Close();
+
+            MSRvtLinkManager reopened = Open(model, link);
+            Assert.True(reopened.Link.SelectedElems);
+            Assert.Equal(new[] { 11, 12 }, reopened.Link.SelectedIds);
+            Assert.Contains("Revit Rev. No. 2 not yet imported", Find(reopened, "TxtBidirectionalLink").Text);
+            Assert.True(((RadioButton)Find(reopened, "RadioButton2")).Checked);
+            reopened.Close();
+
+            // Another model asks before it takes the link over.
+            MSRvtLinkManager second = Open(other);
+            second.SaveLinkInModelFile = recorded.Add;
+            Modal.Answer(Modal.FileDialog(link), Modal.MessageBox("Yes"));
+            Handler(second, "ConnectExisting_Click");
+            Assert.Equal(link, second.LinkFileName);
+            Assert.Equal(other, second.LoadSoapData(link).CurRevitFile);
+            Assert.Equal(2, second.Link.RvtRevNoExported);
+
+            Handler(second, "Button2_Click");
+            Assert.Equal("", second.LoadSoapData(link).CurRevitFile);
+            Assert.True(Find(second, "NewLink").Enabled);
+            Assert.False(Find(second, "RemoveLink").Enabled);
+            Assert.Equal("No valid link file found", Find(second, "TxtBidirectionalLink").Text);
+            Assert.Equal(new[] { link, link, link, "" }, recorded);
+            second.Close();
+        }
+
+        [Fact]
+        public void LinkFromAnOlderVersionIsRefused()
+        {
+            string link = Path.Combine(dir, "old.MRLnk");
+            var old = new LinkSettings();
+            old.Initialise();
+            old.LinkVerNo = 150101;
+            using (var writer = new StreamWriter(link))
+                new XmlSerializer(typeof(LinkSettings)).Serialize(writer, old);
+
+            MSRvtLinkManager window = Open(Path.Combine(dir, "model.rvt"), link);
+            Assert.Contains("older version", Find(window, "TxtBidirectionalLink").Text);
+            Assert.False(Find(window, "GroupBox2").Enabled);
+            Assert.True(Find(window, "NewLink").Enabled);
+            window.Close();
+        }
+
+        [Fact]
+        public void EachButtonReachesItsActionOrWindow()
+        {
+            var buttons = new Dictionary<string, MSRvtLinkManager.Actions>
+            {
+                { "SubmitChanges_Click", MSRvtLinkManager.Actions.ExportToLink },
+                { "UpdateModel_Click", MSRvtLinkManager.Actions.ImportFromLink },
+                { "Button1_Click_1", MSRvtLinkManager.Actions.ExportToMSR },
+                { "ChooseSel_Click", MSRvtLinkManager.Actions.ChangeSelection },
+            };
+            foreach (var button in buttons)
+            {
+                MSRvtLinkManager window = Open(Path.Combine(dir, "model.rvt"));
+                Handler(window, button.Key);
+                Assert.Equal(button.Value, window.action);
+                Assert.False(window.Visible);
+            }
+
+            string msr = Path.Combine(dir, "model.MSR");
+            File.WriteAllText(msr, "");
+            MSRvtLinkManager import = Open(Path.Combine(dir, "model.rvt"));
+            Modal.Answer(Modal.FileDialog(msr));
+            Handler(import, "Button2_Click_1");
+            Assert.Equal(MSRvtLinkManager.Actions.ImportFromMSR, import.action);
+            Assert.Equal(msr, import.StandaloneExchFile);
+
+            var opened = new List<Form>();
+            MSRvtLinkManager database = Open(Path.Combine(dir, "model.rvt"));
+            Modal.Answer(Modal.Close<MS_RSM_Form>(opened));
+            Handler(database, "Button1_Click_2");
+            Modal.Answer(Modal.Close<DefaultConnection>(opened));
+            Handler(database, "Button2_Click_2");
+            Assert.Equal(2, opened.Count);
+            database.Close();
+        }
+
+        [Fact]
+        public void IncludeUserSectionsIsKeptBetweenRuns()
+        {
+            bool before = MySettingsProperty.Settings.IncludeUserSections;
+            MSRvtLinkManager window = Open(Path.Combine(dir, "model.rvt"));
+            ((CheckBox)Find(window, "ChkIncludeUserSections")).Checked = !before;
+            window.Close();
+            MySettingsProperty.Settings.Reload();
+            Assert.Equal(!before, MySettingsProperty.Settings.IncludeUserSections);
+            Assert.Equal(!before, ((CheckBox)Find(new MSRvtLinkManager(), "ChkIncludeUserSections")).Checked);
+            MySettingsProperty.Settings.IncludeUserSections = before;
+            MySettingsProperty.Settings.Save();
+        }
+    }
+}
