@@ -3,22 +3,22 @@ namespace MelriLix
     class BoolProperty : Property
     {
         public BoolProperty(string name, bool value)
-            : base()
+            : base(name, value)
         {
             this.Name = name;
-            this.BoolValue = value;
+            this.BooleanValue = value;
         }
 
         /// <summary>
         /// Revit stores yes/no parameters as integers. Any non-zero value reads as true. Parameters
-        /// of other storage types leave BoolValue unchanged.
+        /// of other storage types leave BooleanValue unchanged.
         /// </summary>
         public void ApplyValue(Autodesk.Revit.DB.Parameter parameter)
         {
             // knowing the type of parameter via StorageType enumeration
             if (parameter.StorageType == Autodesk.Revit.DB.StorageType.Integer) // Note that the boolean has the integer parameter as well.
             {
-                this.BoolValue = System.Convert.ToBoolean(parameter.AsInteger());
+                this.BooleanValue = System.Convert.ToBoolean(parameter.AsInteger());
             }
         }
 

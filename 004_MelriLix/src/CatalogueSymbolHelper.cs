@@ -89,7 +89,7 @@ namespace MelriLix
 
         public FamilySymbol TryLoadSymbolFromCatalogueFile(string familyPath, MSFamilyMappingInfo info, FamilySymbol symbol)
         {
-            if (info.Shape == SectionShape.Undefined)
+            if (info.Shape == SectionShape.None)
             {
                 return symbol;
             }

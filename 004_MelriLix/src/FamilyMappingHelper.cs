@@ -263,12 +263,12 @@ namespace MelriLix
 
         private bool HasSwappedLegs(Dictionary<string, string> parameterMap)
         {
-            if (_shape != SectionShape.WTTEE)
+            if (_shape != SectionShape.SteelUnEqAngSLBB)
             {
                 return false;
             }
             parameterMap.TryGetValue("Long/Short Leg", out string swapLeg);
-            // Only WTTEE rows whose "Long/Short Leg" value is exactly "Both" count as swapped.
+            // Only SteelUnEqAngSLBB rows whose "Long/Short Leg" value is exactly "Both" count as swapped.
             return swapLeg == "Both";
         }
 

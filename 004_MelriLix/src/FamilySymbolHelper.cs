@@ -315,7 +315,7 @@ namespace MelriLix
                             // For channels mapped with swapped legs, D1 and D2 of the shared
                             // section are exchanged; this change persists in _section for every
                             // later step and call.
-                            if (info.Shape == SectionShape.Chnl && info.HasSwappedLegs)
+                            if (info.Shape == SectionShape.SteelUnEqAngSLBB && info.HasSwappedLegs)
                             {
                                 SwapSectionLegs(ref _section);
                             }

@@ -402,7 +402,7 @@ namespace MelriLix
                     options.Visible = true;
                     definition = sharedGroup.Definitions.Create(options);
                 }
-                Binding binding = app.Application.Create.NewInstanceBinding(cats);
+                Autodesk.Revit.DB.Binding binding = app.Application.Create.NewInstanceBinding(cats);
 
                 // The binding goes into whichever document is active in the application.
                 BindingMap bindingMap = new UIApplication(app.Application).ActiveUIDocument.Document.ParameterBindings;

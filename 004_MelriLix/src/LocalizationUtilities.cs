@@ -120,7 +120,7 @@ namespace MelriLix
                 MSFamilyMappingInfo sm = new MSFamilyMappingInfo();
                 sm.FamilyName = ss.Value;
                 sm.FamilyPath = "";
-                sm.Shape = SectionShape.doublesecFillingBetweenFlange;
+                sm.Shape = SectionShape.SteelIDouble;
 
                 sm.SectionType = AllSectionTypesStandard[ss.Index];
                 sm.ParameterMap = new Dictionary<string, string>();
@@ -151,7 +151,7 @@ namespace MelriLix
                 MSFamilyMappingInfo sm = new MSFamilyMappingInfo();
                 sm.FamilyName = ss.Value;
                 sm.FamilyPath = "";
-                sm.Shape = SectionShape.doublesecBackToBackLFofCAndC;
+                sm.Shape = SectionShape.SteelChanBBDouble;
                 sm.SectionType = AllSectionTypesStandard1[ss.Index];
                 sm.ParameterMap = new Dictionary<string, string>();
                 sm.ParameterMap.Add("D", "d");
@@ -176,7 +176,7 @@ namespace MelriLix
                 MSFamilyMappingInfo sm = new MSFamilyMappingInfo();
                 sm.FamilyName = ss.Value;
                 sm.FamilyPath = "";
-                sm.Shape = SectionShape.doublesecBackToBackFofCAndC;
+                sm.Shape = SectionShape.SteelChanTTDouble;
                 sm.SectionType = AllSectionTypesStandard1[ss.Index];
                 sm.ParameterMap = new Dictionary<string, string>();
                 sm.ParameterMap.Add("D", "d");
@@ -201,7 +201,7 @@ namespace MelriLix
                 MSFamilyMappingInfo sm = new MSFamilyMappingInfo();
                 sm.FamilyName = ss.Value;
                 sm.FamilyPath = "";
-                sm.Shape = SectionShape.doublesecHollowSection;
+                sm.Shape = SectionShape.SteelSHSDouble;
                 sm.SectionType = AllSectionTypesStandard3[ss.Index];
                 sm.ParameterMap = new Dictionary<string, string>();
                 // Hollow sections map depth to Ht and use a single wall thickness t in place of
@@ -223,7 +223,7 @@ namespace MelriLix
                 MSFamilyMappingInfo sm = new MSFamilyMappingInfo();
                 sm.FamilyName = ss.Value;
                 sm.FamilyPath = "";
-                sm.Shape = SectionShape.doublesecFlangesToFlanges;
+                sm.Shape = SectionShape.SteelTeeDouble;
 
                 sm.SectionType = AllSectionTypesStandard4[ss.Index];
                 sm.ParameterMap = new Dictionary<string, string>();

@@ -142,12 +142,12 @@ namespace MelriLix
                 // Shapes not listed here keep the match set to true and are left unchanged.
                 switch(Shape)
                 {
-                    case SectionShape.singleAngleBackToBack:
-                    case SectionShape.doublesecEqualAngleBackToBack: EqualAngleSection(fs, ref bSectionMatch); break;
-                    case SectionShape.singlesecLongLegAngle: UnequalAngleSection(fs, ref bSectionMatch); break;
-                    case SectionShape.singlesecRightAngleSquareTube: SquareSteelSection(fs, ref bSectionMatch); break;
-                    case SectionShape.singlesecChannel: SteelChannelSection(fs, ref bSectionMatch); break;
-                    case SectionShape.singlesecCellular: SteelCellularSection(fs, ref bSectionMatch); break;
+                    case SectionShape.SteelEqAng:
+                    case SectionShape.SteelEqAngLL: EqualAngleSection(fs, ref bSectionMatch); break;
+                    case SectionShape.SteelUnEqAng: UnequalAngleSection(fs, ref bSectionMatch); break;
+                    case SectionShape.SteelSHS: SquareSteelSection(fs, ref bSectionMatch); break;
+                    case SectionShape.SteelChnl: SteelChannelSection(fs, ref bSectionMatch); break;
+                    case SectionShape.SteelCellular: SteelCellularSection(fs, ref bSectionMatch); break;
                         
                 }
             }
@@ -196,10 +196,10 @@ namespace MelriLix
                 // Only after the legs check passes is the shape set to single or double and the
                 // "Single/Double" key removed.
                 if (!String.IsNullOrEmpty(sSingleOrDouble) && sSingleOrDouble.ToLower() == "double")
-                    Shape = SectionShape.doublesecEqualAngleBackToBack;
+                    Shape = SectionShape.SteelEqAngLL;
                 else
                 {
-                    Shape = SectionShape.singleAngleBackToBack;
+                    Shape = SectionShape.SteelEqAng;
                     ParameterMap.Remove("Spacing");
                 }
                 ParameterMap.Remove("Single/Double");
@@ -255,7 +255,7 @@ namespace MelriLix
             String sSingleOrDouble = null;
             ParameterMap.TryGetValue("Single/Double", out sSingleOrDouble);
             if (!String.IsNullOrEmpty(sSingleOrDouble) && sSingleOrDouble.ToLower() == "double")
-                Shape = SectionShape.doublesecBackToBackLFofCAndC; // This will be the initial one. Actual Shape must be identified when sections are loaded
+                Shape = SectionShape.SteelChanBBDouble; // This will be the initial one. Actual Shape must be identified when sections are loaded
             else ParameterMap.Remove("Spacing");
             ParameterMap.Remove("Single/Double");
         }
@@ -267,7 +267,7 @@ namespace MelriLix
             // sEquiState is always null at this point, so the lookup always runs.
             if (sEquiState == null) ParameterMap.TryGetValue("End Hole Start", out sEquiState);
             if (!String.IsNullOrEmpty(sEquiState) && sEquiState.ToLower().Contains("non-equidistant"))
-                Shape = SectionShape.CellularHIntermediateNonEquidistantEndOpening;
+                Shape = SectionShape.SteelCellularStartDist;
             else ParameterMap.Remove("S end");
             ParameterMap.Remove("End Hole Start");
         }
@@ -301,10 +301,10 @@ namespace MelriLix
                             // as swapped.
                             Shape = ((dLegA < dLegB) ? SetSLBB() : SetLLBB()); break;
                         case "Long Leg":
-                            Shape = SectionShape.doublesecLLBB;
+                            Shape = SectionShape.SteelUnEqAngLLBB;
                             break;
                         case "Short Leg":
-                            Shape = SectionShape.doublesecSLBB;
+                            Shape = SectionShape.SteelUnEqAngSLBB;
                             break;
                     }
                 }
@@ -345,13 +345,13 @@ namespace MelriLix
         private SectionShape SetSLBB()
         {
             HasSwappedLegs = true;
-            return SectionShape.doublesecSLBB;
+            return SectionShape.SteelUnEqAngSLBB;
         }
 
         private SectionShape SetLLBB()
         {
             HasSwappedLegs = false;
-            return SectionShape.doublesecLLBB;
+            return SectionShape.SteelUnEqAngLLBB;
         }
         #endregion Revit Section
 

@@ -119,7 +119,7 @@ namespace MelriLix {
 			// consistent order.
 			if (type != tmp.type)
 				return 1;
-			if (type == MaterialType.eStlMat)
+			if (type == MaterialType.STEEL)
 			{
 				// Only steel materials are ordered by fy, e.g. 250 before 355; all others compare
 				// equal.

@@ -5,7 +5,7 @@ namespace MelriLix
     /// <summary>
     /// A material record. CompareTo looks only at the type and, for steel, at the yield strength.
     /// </summary>
-    public struct Material:System.IComparable
+    public struct MaterialRecord:System.IComparable
     {
         private const double PRECISION = 0.0000000001;
 
@@ -34,7 +34,7 @@ namespace MelriLix
         public double fc;
         public MemberStatus m_flag;
 
-        public Material(int iMAT, MaterialType type, string mName, double spHeat, double heatCo, bool bMass, string DB, string name)
+        public MaterialRecord(int iMAT, MaterialType type, string mName, double spHeat, double heatCo, bool bMass, string DB, string name)
         {
             this.iMAT = iMAT;
             this.type = type;
@@ -59,7 +59,7 @@ namespace MelriLix
             fc = 0.0;
             m_flag = MemberStatus.Original;
         }
-        public Material(int iMAT, MaterialType type, string mName, bool bMass, double elast, double poisn, double thermal, double den, double fu, double fy, double fc)
+        public MaterialRecord(int iMAT, MaterialType type, string mName, bool bMass, double elast, double poisn, double thermal, double den, double fu, double fy, double fc)
         {
             this.iMAT = iMAT;
             this.type = type;
@@ -89,7 +89,7 @@ namespace MelriLix
         /// Copy constructor. Plast, tUnit and dataOption are reset rather than copied, and the flag
         /// goes back to Original, so a copy of a type-2 material reports dataOption 1.
         /// </summary>
-        public Material(Material mat)
+        public MaterialRecord(MaterialRecord mat)
         {
             iMAT = mat.iMAT;
             type = mat.type;
@@ -117,7 +117,7 @@ namespace MelriLix
 
         public int CompareTo(object obj)
         {
-            Material temp = (Material)obj;
+            MaterialRecord temp = (MaterialRecord)obj;
 
             // Different types always give 1, in both directions, so this is an equality test
             // rather than an ordering.
@@ -127,7 +127,7 @@ namespace MelriLix
             }
             // Only steel compares yield strength, within 1e-10. Other materials of the same type
             // are always equal.
-            if (this.type == MaterialType.steel)
+            if (this.type == MaterialType.STEEL)
             {
                 if ((this.fy - temp.fy) > PRECISION)
                 {

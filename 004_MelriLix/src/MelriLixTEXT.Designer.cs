@@ -10,52 +10,10 @@ namespace MelriLix
     // with the /str option, or rebuild your VS project.
     [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Design", "CA1004:GenericMethodsShouldProvideTypeParameter")]
     [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Globalization", "CA1303")]
-    public class MelriLixText
+    internal partial class MelriLixText
     {
 
-        private static global::System.Resources.ResourceManager resourceMan;
-
-        private static global::System.Globalization.CultureInfo resourceCulture;
-
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal MelriLixText()
-        {
-        }
-        /// <summary>
-        ///   Returns the cached ResourceManager instance used by this class.
-        /// </summary>
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal static global::System.Resources.ResourceManager ResourceManager
-        {
-            get
-            {
-                if ((MelriLix.MelriLixText.resourceMan == null))
-                {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("MelriLix.MelriLixText", typeof(MelriLixText).Assembly);
-                    MelriLix.MelriLixText.resourceMan = temp;
-                }
-                return MelriLix.MelriLixText.resourceMan;
-            }
-        }
-        /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal static global::System.Globalization.CultureInfo Culture
-        {
-            get
-            {
-                return MelriLix.MelriLixText.resourceCulture;
-            }
-            set
-            {
-                MelriLix.MelriLixText.resourceCulture = value;
-            }
-        }
         /// <summary>
         ///   Looks up a localized string similar to RenleDor Application for Revit Walkthrough.
         /// </summary>
@@ -65,17 +23,6 @@ namespace MelriLix
             get
             {
                 return ResourceManager.GetString("AppText", resourceCulture);
-            }
-        }
-        ///<summary>
-        /// Looks up a localized string similar to "Please enter a name for the RenleDor and a name for the log file."
-        /// </summary>
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal static string EnterNecessaryFileName
-        {
-            get
-            {
-                return ResourceManager.GetString("EnterNecessaryFileName", resourceCulture);
             }
         }
         /// <summary>

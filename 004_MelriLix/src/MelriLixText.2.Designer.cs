@@ -9,7 +9,7 @@ namespace MelriLix {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class MelriLixText {
+    internal partial class MelriLixText {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

@@ -23,7 +23,7 @@ namespace MelriLix
 
         /// <summary>
         /// The checks run in order and each one may reassign Shape, so a later check can run on the
-        /// new value. For example, Double_Angle can become Angle and then go through the Angle
+        /// new value. For example, SteelEqAngLL can become SteelEqAng and then go through the SteelEqAng
         /// check too, which finds "Single/Double" already removed. Shapes not listed here return
         /// true.
         /// </summary>
@@ -31,32 +31,32 @@ namespace MelriLix
         {
             bool success = true;
 
-            if (Shape == SectionShape.Unequal)
+            if (Shape == SectionShape.SteelUnEqAng)
             {
                 success = IsUnequalAngleSection(section);
             }
 
-            if (Shape == SectionShape.Double_Angle)
+            if (Shape == SectionShape.SteelEqAngLL)
             {
                 success = IsEqualAngleSection(section);
             }
 
-            if (Shape == SectionShape.Angle)
+            if (Shape == SectionShape.SteelEqAng)
             {
                 success = IsEqualAngleSection(section);
             }
 
-            if (Shape == SectionShape.Rectangular)
+            if (Shape == SectionShape.SteelSHS)
             {
                 success = IsSquareSection(section);
             }
 
-            if (Shape == SectionShape.Cellular)
+            if (Shape == SectionShape.SteelCellular)
             {
                 success = IsSteelCellularSection();
             }
 
-            if (Shape == SectionShape.Channel)
+            if (Shape == SectionShape.SteelChnl)
             {
                 success = IsChannelSection();
             }
@@ -128,10 +128,10 @@ namespace MelriLix
                 return;
 
             if (sec.EqualsIgnoreCase("double"))
-                Shape = SectionShape.Double_Angle;
+                Shape = SectionShape.SteelEqAngLL;
             else
             {
-                Shape = SectionShape.Angle;
+                Shape = SectionShape.SteelEqAng;
                 Parameters.Remove("Spacing");
             }
 
@@ -194,16 +194,16 @@ namespace MelriLix
             {
                 HasSwappedLegs = longLeg < shortLeg;
 
-                Shape = HasSwappedLegs ? SectionShape.Double_Unequal_Angle_Short_Leg : SectionShape.Double_Unequal_Angle;
+                Shape = HasSwappedLegs ? SectionShape.SteelUnEqAngSLBB : SectionShape.SteelUnEqAngLLBB;
 
             }
 
             if (longShortLegOption == "Long Leg")
-                Shape = SectionShape.Double_Unequal_Angle;
+                Shape = SectionShape.SteelUnEqAngLLBB;
 
 
             if (longShortLegOption == "Short Leg")
-                Shape = SectionShape.Double_Unequal_Angle_Short_Leg;
+                Shape = SectionShape.SteelUnEqAngSLBB;
 
             return true;
         }
@@ -217,7 +217,7 @@ namespace MelriLix
                 return true;
 
             if (holeType.EqualsIgnoreCase("non-equidistant"))
-                Shape = SectionShape.Cellular_Non_Equidistant;
+                Shape = SectionShape.SteelCellularStartDist;
 
             // "S end" is kept only for non-equidistant holes.
             if (holeType.EqualsIgnoreCase("equidistant"))
@@ -237,7 +237,7 @@ namespace MelriLix
                 return true;
 
             if (channelType.EqualsIgnoreCase("double"))
-                Shape = SectionShape.Double_Channel;
+                Shape = SectionShape.SteelChanBBDouble;
 
             if (channelType.EqualsIgnoreCase("single"))
                 Parameters.Remove("Spacing");

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.IO;
 using System.Collections;
+using MelriLix;
 namespace Revit
 {
     namespace MS

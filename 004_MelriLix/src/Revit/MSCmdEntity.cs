@@ -1,5 +1,7 @@
 using System;
 using Autodesk.Revit.DB;
+using MelriLix;
+using ElementType = MelriLix.ElementType;
 
 namespace Revit
 {
