@@ -1,3 +1,4 @@
+global using Revit.MS;
 using System;
 using Autodesk.Revit.DB;
 using MelriLix;
