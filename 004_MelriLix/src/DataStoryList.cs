@@ -35,7 +35,7 @@ namespace MelriLix
 
             for (int i = 0; i < _revised.Count; i++)
             {                
-                Story lvl = _revised[i];                               
+                Story lvl = _revised.ElementAt(i).Value;                               
 
                 // controls if is being add/modified from the UI, then ID is always 0.
                 if (lvl.revitID != 0)
