@@ -15,7 +15,7 @@ namespace MelriLix
     /// mapping databases searched through FamilyMappingHelper. The User databases are searched
     /// only when the link window's "Include User Sections" setting is on.
     /// </summary>
-    internal class SharedFunctionClass
+    public class SharedFunctionClass
     {
         public class UserSection
         {
