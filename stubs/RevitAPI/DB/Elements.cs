@@ -34,9 +34,6 @@ namespace Autodesk.Revit.DB
         WALL_HEIGHT_TYPE,
         WALL_BASE_OFFSET,
         WALL_TOP_OFFSET,
-        WALL_USER_HEIGHT_PARAM,
-        LEVEL_PARAM,
-        FLOOR_HEIGHTABOVELEVEL_PARAM,
     }
 
     public partial interface IFamilyLoadOptions
@@ -230,7 +227,7 @@ namespace Autodesk.Revit.DB
 
     public partial class Grid : Element
     {
-        public Curve Curve { get; private set; }
+        internal Curve Curve;
 
         /// <summary>A grid along the line, named with the first number not in use.</summary>
         public static Grid Create(Document document, Line line)
@@ -245,9 +242,9 @@ namespace Autodesk.Revit.DB
 
     public partial class CompoundStructureLayer
     {
-        public double Width { get; }
-        public MaterialFunctionAssignment Function { get; }
-        public ElementId MaterialId { get; }
+        internal double Width;
+        internal MaterialFunctionAssignment Function;
+        internal ElementId MaterialId;
         public CompoundStructureLayer(double width, MaterialFunctionAssignment function, ElementId materialId) { Width = width; Function = function; MaterialId = materialId; }
     }
 
@@ -256,7 +253,6 @@ namespace Autodesk.Revit.DB
         private List<CompoundStructureLayer> layers = new List<CompoundStructureLayer>();
         public int StructuralMaterialIndex { get; set; }
         public void SetLayers(IList<CompoundStructureLayer> layers) { this.layers = layers.ToList(); }
-        public IList<CompoundStructureLayer> GetLayers() => layers.ToList();
         internal CompoundStructure Clone() => new CompoundStructure { layers = layers.ToList(), StructuralMaterialIndex = StructuralMaterialIndex };
     }
 
@@ -293,7 +289,6 @@ namespace Autodesk.Revit.DB
             wall.parameters.Add(new Parameter(BuiltInParameter.WALL_HEIGHT_TYPE, StorageType.ElementId, ElementId.InvalidElementId));
             wall.parameters.Add(new Parameter(BuiltInParameter.WALL_BASE_OFFSET, StorageType.Double, bottom - level.Elevation));
             wall.parameters.Add(new Parameter(BuiltInParameter.WALL_TOP_OFFSET, StorageType.Double, 0.0));
-            wall.parameters.Add(new Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM, StorageType.Double, points.Max(p => p.Z) - bottom));
             return wall.AddTo<Wall>(document, "");
         }
     }
@@ -301,21 +296,17 @@ namespace Autodesk.Revit.DB
     public partial class Floor : Element
     {
         internal IList<CurveLoop> Profile;
+        internal ElementId LevelId;
         internal Line SlopeArrow;
         internal double Slope;
         public FloorType FloorType { get; set; }
-
-        /// <summary>The curves of the outer loop of the floor's profile.</summary>
-        public IList<Curve> GetBoundary() => Profile[0].ToList();
 
         public static Floor Create(Document document, IList<CurveLoop> profile, ElementId floorTypeId, ElementId levelId) =>
             Create(document, profile, floorTypeId, levelId, true, null, 0);
 
         public static Floor Create(Document document, IList<CurveLoop> profile, ElementId floorTypeId, ElementId levelId, bool isStructural, Line slopeArrow, double slope)
         {
-            var floor = new Floor { Profile = profile.ToList(), FloorType = (FloorType)document.GetElement(floorTypeId), SlopeArrow = slopeArrow, Slope = slope, category = BuiltInCategory.OST_Floors };
-            floor.parameters.Add(new Parameter(BuiltInParameter.LEVEL_PARAM, StorageType.ElementId, levelId));
-            floor.parameters.Add(new Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, StorageType.Double, 0.0));
+            var floor = new Floor { Profile = profile.ToList(), FloorType = (FloorType)document.GetElement(floorTypeId), LevelId = levelId, SlopeArrow = slopeArrow, Slope = slope, category = BuiltInCategory.OST_Floors };
             return floor.AddTo<Floor>(document, "");
         }
     }

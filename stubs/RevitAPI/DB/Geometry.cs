@@ -35,9 +35,6 @@ namespace Autodesk.Revit.DB
         protected XYZ[] points;
         public XYZ GetEndPoint(int index) => points[index];
         internal abstract Curve Rotated(XYZ centre, double angle);
-
-        /// <summary>The point at the parameter: 0..1 from end 0 to end 1 when normalized, else a length from end 0.</summary>
-        public abstract XYZ Evaluate(double parameter, bool normalized);
     }
 
     public partial class Line : Curve
@@ -50,12 +47,6 @@ namespace Autodesk.Revit.DB
             return new Line { points = new[] { endpoint1, endpoint2 } };
         }
         internal override Curve Rotated(XYZ centre, double angle) => new Line { points = Array.ConvertAll(points, p => p.RotateAbout(centre, angle)) };
-
-        public override XYZ Evaluate(double parameter, bool normalized)
-        {
-            double length = points[0].DistanceTo(points[1]);
-            return points[0] + (points[1] - points[0]) * (normalized ? parameter : parameter / length);
-        }
     }
 
     public partial class Arc : Curve
@@ -70,31 +61,6 @@ namespace Autodesk.Revit.DB
             return new Arc { points = new[] { end0, end1, pointOnArc } };
         }
         internal override Curve Rotated(XYZ centre, double angle) => new Arc { points = Array.ConvertAll(points, p => p.RotateAbout(centre, angle)) };
-
-        public override XYZ Evaluate(double parameter, bool normalized)
-        {
-            // the circle through the three points, in the plane of unit axes u and v from its centre
-            XYZ a = points[0], b = points[1], m = points[2];
-            XYZ ab = b - a, am = m - a;
-            XYZ n = Cross(ab, am);
-            double n2 = Dot(n, n);
-            XYZ centre = a + (Cross(n, ab) * Dot(am, am) + Cross(am, n) * Dot(ab, ab)) / (2 * n2);
-            double radius = a.DistanceTo(centre);
-            XYZ u = (a - centre) / radius, v = Cross(n, u) / Math.Sqrt(n2);
-            double end = Angle(b - centre, u, v), mid = Angle(m - centre, u, v);
-            if (mid > end) end -= 2 * Math.PI; // the arc runs the other way round
-            double t = normalized ? parameter : parameter / (radius * Math.Abs(end));
-            double angle = end * t;
-            return centre + u * (radius * Math.Cos(angle)) + v * (radius * Math.Sin(angle));
-        }
-
-        private static XYZ Cross(XYZ p, XYZ q) => new XYZ(p.Y * q.Z - p.Z * q.Y, p.Z * q.X - p.X * q.Z, p.X * q.Y - p.Y * q.X);
-        private static double Dot(XYZ p, XYZ q) => p.X * q.X + p.Y * q.Y + p.Z * q.Z;
-        private static double Angle(XYZ p, XYZ u, XYZ v)
-        {
-            double angle = Math.Atan2(Dot(p, v), Dot(p, u));
-            return angle < 0 ? angle + 2 * Math.PI : angle;
-        }
     }
 
     public partial class CurveArray : IEnumerable<Curve>

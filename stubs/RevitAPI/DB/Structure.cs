@@ -16,7 +16,7 @@ namespace Autodesk.Revit.DB.Structure
 
 namespace Autodesk.Revit.DB.Structure
 {
-    public enum StructuralType { NonStructural, Beam, Brace, Column, Footing }
+    public enum StructuralType { NonStructural, Beam, Brace, Column }
 
     /// <summary>Passes family instances placed with the given structural type.</summary>
     public partial class ElementStructuralTypeFilter : ElementFilter
