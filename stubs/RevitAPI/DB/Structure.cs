@@ -1,4 +1,4 @@
-// Stand-in for the Revit API (Autodesk.Revit.DB.Structure): Revit can't run here; only the members this project calls.
+// Stand-in for the Revit API (Autodesk.Revit.DB.Structure, and the structural asset types of Autodesk.Revit.DB): Revit can't run here; only the members this project calls.
 namespace Autodesk.Revit.DB.Structure
 {
     public enum StructuralMaterialType
