@@ -1,5 +1,8 @@
+global using Revit.MS;
 using System;
 using Autodesk.Revit.DB;
+using MelriLix;
+using ElementType = MelriLix.ElementType;
 
 namespace Revit
 {
