@@ -227,7 +227,7 @@ namespace Autodesk.Revit.DB
 
     public partial class Grid : Element
     {
-        internal Curve Curve;
+        public Curve Curve { get; internal set; }
 
         /// <summary>A grid along the line, named with the first number not in use.</summary>
         public static Grid Create(Document document, Line line)
