@@ -8,7 +8,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
-using Revit.MS;
 
 namespace MelriLix
 {
