@@ -1,0 +1,2 @@
+// The section shapes shared with TalvaTo are used throughout MelriLix.
+global using DranemexRevitSectionMapping;
