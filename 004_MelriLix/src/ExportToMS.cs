@@ -57,7 +57,7 @@ namespace MelriLix
         private List<int> m_columnNodes = new List<int>();
         private SharedFunctionClass m_functions;
 
-        private int m_levels, m_grids, m_frames, m_columns, m_walls, m_floors, m_footings;
+        private int m_levels, m_grids, m_frames, m_columns, m_walls, m_floors;
         private int m_supports, m_releases, m_rigidLinks, m_pointLoads, m_lineLoads, m_areaLoads, m_skipped;
 
         public ExportToMS(UIDocument uiDoc, string file, string version, string revitFileName, string force, string length,
@@ -96,7 +96,6 @@ namespace MelriLix
                 GetFrames();
                 GetWalls();
                 GetFloors();
-                GetFootings();
                 GetBoundaryConditions();
                 GetLoadCases();
                 GetLoads();
@@ -138,7 +137,7 @@ namespace MelriLix
         {
             foreach (Grid grid in Collect<Grid>())
             {
-                Line line = grid.Curve as Line;
+                Line line = grid.GetCurve() as Line;
                 if (line == null)
                 {
                     Trace.WriteLine(string.Format(MelriLixText.GridLineIsCurved, grid.Name));
@@ -202,8 +201,8 @@ namespace MelriLix
                 {
                     e = new MsElement(m_elements.Count + 1, type, iMat, iSec, n1, n2, angle, new[] { p1.X, p1.Y, p1.Z, p2.X, p2.Y, p2.Z });
                 }
-                double zJust;
-                if (fi.Parameters.TryGetValue("z Justification", out zJust)) e.ZJust = (int)zJust;
+                Parameter zJust = fi.LookupParameter("z Justification");
+                if (zJust != null) e.ZJust = zJust.AsInteger();
                 AddElement(e, fi);
                 if (isColumn)
                 {
@@ -256,9 +255,8 @@ namespace MelriLix
             foreach (Wall wall in Collect<Wall>())
             {
                 if (!Take(wall)) continue;
-                LocationCurve lc = wall.Location as LocationCurve;
-                Line line = lc == null ? null : lc.Curve as Line;
-                if (line == null)
+                IList<Curve> profile = wall.GetProfile();
+                if (!(wall.Location is LocationCurve) || !(((LocationCurve)wall.Location).Curve is Line) || profile.Any(c => !(c is Line)))
                 {
                     Trace.WriteLine(string.Format("{0} {1}", wall.Id.IntegerValue, MelriLixText.NotRegularWall));
                     continue;
@@ -276,13 +274,7 @@ namespace MelriLix
                     Trace.WriteLine(string.Format(MelriLixText.NotExportingNonSteelConcrete, wall.Id.IntegerValue));
                     continue;
                 }
-                double zBtm = LevelElevation(wall.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT), 0) + ParameterDouble(wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET));
-                Parameter topLevel = wall.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE);
-                double zTop = topLevel != null && m_doc.GetElement(topLevel.AsElementId()) is Level
-                    ? LevelElevation(topLevel, 0) + ParameterDouble(wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET))
-                    : zBtm + ParameterDouble(wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM));
-                XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
-                List<XYZ> outline = new List<XYZ> { new XYZ(a.X, a.Y, zBtm), new XYZ(b.X, b.Y, zBtm), new XYZ(b.X, b.Y, zTop), new XYZ(a.X, a.Y, zTop) };
+                List<XYZ> outline = profile.Select(c => c.GetEndPoint(0)).ToList();
                 AddSurface(wall, ElementType.WALL, outline, GetMaterialNumber(type, material.Name), GetThicknessNumber(width, material.Name));
                 m_walls++;
             }
@@ -306,13 +298,7 @@ namespace MelriLix
                     Trace.WriteLine(string.Format("{0} {1}", floor.Id.IntegerValue, MelriLixText.NotSteelOrConcreteMaterial));
                     continue;
                 }
-                double z = LevelElevation(floor.get_Parameter(BuiltInParameter.LEVEL_PARAM), 0) + ParameterDouble(floor.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM));
-                List<XYZ> outline = new List<XYZ>();
-                foreach (Curve c in floor.GetBoundary())
-                {
-                    XYZ p = c.GetEndPoint(0);
-                    outline.Add(new XYZ(p.X, p.Y, z));
-                }
+                List<XYZ> outline = floor.GetBoundary().Select(c => c.GetEndPoint(0)).ToList();
                 if (outline.Count < 3) continue;
                 AddSurface(floor, ElementType.FLOOR, outline, GetMaterialNumber(type, material.Name), GetThicknessNumber(width, material.Name));
                 m_floors++;
@@ -336,12 +322,12 @@ namespace MelriLix
             material = null;
             width = 0;
             if (structure == null) return false;
-            foreach (CompoundStructureLayer layer in structure.GetLayers())
+            for (int i = 0; i < structure.LayerCount; i++)
             {
-                width += layer.Width;
-                if (material == null || layer.Function == MaterialFunctionAssignment.Structure)
+                width += structure.GetLayerWidth(i);
+                if (material == null || structure.GetLayerFunction(i) == MaterialFunctionAssignment.Structure)
                 {
-                    material = m_doc.GetElement(layer.MaterialId) as Autodesk.Revit.DB.Material ?? material;
+                    material = m_doc.GetElement(structure.GetMaterialId(i)) as Autodesk.Revit.DB.Material ?? material;
                 }
             }
             return material != null;
@@ -466,19 +452,6 @@ namespace MelriLix
         #endregion
 
         #region Supports, releases and rigid links
-        /// <summary>Isolated footings hold the node at their point fixed.</summary>
-        private void GetFootings()
-        {
-            foreach (FamilyInstance fi in Collect<FamilyInstance>())
-            {
-                if (fi.StructuralType != StructuralType.Footing || !(fi.Location is LocationPoint) || !Take(fi)) continue;
-                XYZ p = ((LocationPoint)fi.Location).Point;
-                m_constraint.addConstraint(GetNode(p), p.X, p.Y, p.Z, 1, 1, 1, 1, 1, 1, "");
-                m_footings++;
-                m_supports++;
-            }
-        }
-
         private static readonly string[] DofNames = { "X Translation", "Y Translation", "Z Translation", "X Rotation", "Y Rotation", "Z Rotation" };
 
         /// <summary>
@@ -490,23 +463,22 @@ namespace MelriLix
         {
             foreach (BoundaryConditions bc in Collect<BoundaryConditions>())
             {
-                if (m_selectedOnly && (bc.HostElementId == null || !m_elementOfRevitId.ContainsKey(bc.HostElementId.IntegerValue))) continue;
+                if (m_selectedOnly && !m_elementOfRevitId.ContainsKey(bc.HostElementId.IntegerValue)) continue;
                 IList<XYZ> points = bc.GetPoints();
-                double value;
-                BCType kind = bc.Parameters.TryGetValue("Boundary Condition", out value) ? (BCType)(int)value : BCType.Point;
+                BCType kind = (BCType)IntParameter(bc, "Boundary Condition");
                 if (kind != BCType.Point && points.Count < 2)
                 {
                     Trace.WriteLine(MelriLixText.LineAreaBCsInfo);
                     continue;
                 }
-                BCState state = bc.Parameters.TryGetValue("State", out value) ? (BCState)(int)value : BCState.Fixed;
+                BCState state = (BCState)IntParameter(bc, "State");
                 BCTranslationRotation[] dof = new BCTranslationRotation[6];
                 double[] spring = new double[6];
                 for (int i = 0; i < 6; i++)
                 {
                     bool fixedDof = state == BCState.Fixed || (state == BCState.Pinned && i < 3) || (state == BCState.Roller && i == 2);
                     dof[i] = fixedDof ? BCTranslationRotation.Fixed : BCTranslationRotation.Released;
-                    if (state == BCState.User && bc.Parameters.TryGetValue(DofNames[i], out value)) dof[i] = (BCTranslationRotation)(int)value;
+                    if (state == BCState.User) dof[i] = (BCTranslationRotation)IntParameter(bc, DofNames[i]);
                     if (dof[i] == BCTranslationRotation.Spring) bc.Parameters.TryGetValue(DofNames[i] + " Spring Modulus", out spring[i]);
                 }
                 int[] f = dof.Select(x => x == BCTranslationRotation.Fixed ? 1 : 0).ToArray();
@@ -523,6 +495,12 @@ namespace MelriLix
             }
         }
 
+        private static int IntParameter(Element e, string name)
+        {
+            Parameter p = e.LookupParameter(name);
+            return p == null ? 0 : p.AsInteger();
+        }
+
         private static readonly string[] ReleaseNames = { "Fx", "Fy", "Fz", "Mx", "My", "Mz" };
 
         /// <summary>The "Start Fx".."End Mz" flags (1 = released) give each end's release string.</summary>
@@ -531,9 +509,8 @@ namespace MelriLix
             string flagI = "", flagJ = "";
             foreach (string name in ReleaseNames)
             {
-                double value;
-                flagI += fi.Parameters.TryGetValue("Start " + name, out value) && value != 0 ? "1" : "0";
-                flagJ += fi.Parameters.TryGetValue("End " + name, out value) && value != 0 ? "1" : "0";
+                flagI += IntParameter(fi, "Start " + name) != 0 ? "1" : "0";
+                flagJ += IntParameter(fi, "End " + name) != 0 ? "1" : "0";
             }
             if (flagI == "000000" && flagJ == "000000") return;
             m_release.addFrameRls(iEl, true, flagI, 0, 0, 0, 0, 0, 0, flagJ, 0, 0, 0, 0, 0, 0, "");
@@ -549,8 +526,7 @@ namespace MelriLix
             foreach (MsElement e in m_elements.Where(x => x.Type == ElementType.BEAM || x.Type == ElementType.CURVEDBEAM).ToList())
             {
                 FamilyInstance fi = m_doc.GetElement(new ElementId(e.RevitId)) as FamilyInstance;
-                double on;
-                if (fi == null || !fi.Parameters.TryGetValue("Rigid Links", out on) || on == 0) continue;
+                if (fi == null || IntParameter(fi, "Rigid Links") == 0) continue;
                 foreach (int slave in new[] { e.Nodes.N1, e.Nodes.N2 })
                 {
                     if (m_columnNodes.Contains(slave)) continue;
@@ -683,7 +659,7 @@ namespace MelriLix
         private bool HostElement(LoadBase load, out int iEl)
         {
             iEl = 0;
-            return load.HostElementId != null && m_elementOfRevitId.TryGetValue(load.HostElementId.IntegerValue, out iEl);
+            return m_elementOfRevitId.TryGetValue(load.HostElementId.IntegerValue, out iEl);
         }
 
         private string LoadCaseName(LoadBase load)
@@ -727,11 +703,11 @@ namespace MelriLix
                     }
                     WriteEnd(sw, m_materials.Count);
 
-                    WriteHeader(sw, "SECTION", "Sections", "; iSEC, SHAPE, NAME, MATERIAL, FAMILY, D1, ..., D12", m_sections.Count);
+                    WriteHeader(sw, "SECTION", "Sections", "; iSEC, SHAPE, NAME, MATERIAL, FAMILY, D1, ..., D12, STEELTYPE", m_sections.Count);
                     foreach (Section s in m_sections)
                     {
-                        sw.WriteLine("   {0},  {1},  {2},  {3},  {4},  {5}", s.Id, s.shape, s.name, s.MsSteelType, s.familyName,
-                            string.Join(",  ", s.Parameters.Take(12)));
+                        sw.WriteLine("   {0},  {1},  {2},  {3},  {4},  {5},  {6}", s.Id, s.shape, s.name, s.material, s.familyName,
+                            string.Join(",  ", s.Parameters.Take(12)), s.MsSteelType);
                     }
                     WriteEnd(sw, m_sections.Count);
 
@@ -860,7 +836,6 @@ namespace MelriLix
                 Line(MelriLixText.Columns, m_columns),
                 Line(MelriLixText.Walls, m_walls),
                 Line(MelriLixText.Floors, m_floors),
-                Line(MelriLixText.Footings, m_footings),
                 Line(MelriLixText.Materials, m_materials.Count),
                 Line(MelriLixText.Sections, m_sections.Count),
                 Line(MelriLixText.Thicknesses, m_elements.Where(x => x.SurfaceId > 0).Select(x => x.SurfaceId).Distinct().Count()),
