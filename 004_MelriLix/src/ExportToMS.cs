@@ -689,9 +689,8 @@ namespace MelriLix
                     m_grid.writeCmd(sw);
 
                     WriteHeader(sw, "NODE", "Nodes", "; iNO, X, Y, Z", m_nodes.Count);
-                    foreach (DictionaryEntry entry in m_nodes)
+                    foreach (Node n in m_nodes.Keys.Cast<Node>().OrderBy(x => x.iNo))
                     {
-                        Node n = (Node)entry.Key;
                         sw.WriteLine("   {0},  {1},  {2},  {3}", n.iNo, n.cx * ratio, n.cy * ratio, n.cz * ratio);
                     }
                     WriteEnd(sw, m_nodes.Count);
@@ -726,7 +725,6 @@ namespace MelriLix
                         sw.WriteLine("  {0}, {1}, {2}", map.m_idRevitElementID.IntegerValue, map.m_iMSNumber, map.m_sMSType);
                     }
                     sw.WriteLine(" ");
-                    sw.WriteLine("*ENDDATA");
                 }
             }
             catch (Exception ex)
