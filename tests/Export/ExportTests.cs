@@ -108,16 +108,21 @@ namespace Tests.Export
             Assert.Contains("Columns: 1", summary);
             Assert.Contains("complete!", File.ReadAllText(RevitToMS.Logfilepath));
 
-            Assert.Equal("m", Read(new MSDataUnitSystem(), file).Original["kN"].LengthUnit);
-            var stories = Read(new DataStoryList(), file).Original;
+            // read as the import reads a base file: the same file as base and revision gives no change
+            var data = new MSToDataModel();
+            Assert.True(data.ReadOrigMelriLixMappingData(file) && data.ReadRevisedMelriLixMappingData(file));
+            Assert.True(data.ReadOriginalMsData(file) && data.ReadRevisedMSData(file));
+            Assert.Empty(data.DiffOfOrigAndRevisedMS());
+            Assert.Equal(0.3048, MSDataUnitSystem.Unit.LengthRatio, 6);
+
+            var stories = data.DataStoryList.Revised;
             Assert.Equal(4.0, stories[level2.Id.IntegerValue].level, 6);
             Assert.Equal("Level 1", stories[level1.Id.IntegerValue].sName);
-            var grids = Read(new DataGridLineList(), file).Original;
-            Assert.Equal(7.0, grids["A"].Y2, 6);
-            Assert.Equal(2, grids.Count);
+            Assert.Equal(7.0, data.DataGridLineList.Revised["A"].Y2, 6);
+            Assert.Equal(2, data.DataGridLineList.Revised.Count);
 
-            var map = Read(new DataMelriLixMappingList(), file).MelriLixMappingList;
-            var elements = Read(new DataElementList(), file).Original;
+            var map = data.DataMelriLixMappingList.Revised;
+            var elements = data.DataElementList.Revised;
             MsElement Of(Element e) => elements[map[e.Id.IntegerValue].m_iMSNumber];
             Assert.Equal(5, elements.Count);
             Assert.Equal(new[] { 0, 0, 4, 6, 0, 4.0 }, Of(beam).Coordinates.Select(x => Math.Round(x, 6)));
@@ -127,12 +132,10 @@ namespace Tests.Export
             Assert.Equal(new[] { 6, 6, 4.0 }, Of(wall).Coordinates.Skip(6).Take(3).Select(x => Math.Round(x, 6)));
             Assert.Equal(5 * 3, Of(floor).Coordinates.Length);
 
-            var sections = Read(new DataSectionList(), file).Original;
-            Assert.Equal("Steel Framing", sections[Of(beam).SectionId].name);
-            Assert.Equal("Steel Column", sections[Of(column).SectionId].name);
-            var thickness = Read(new DataSurfaceList(), file).Original[Of(floor).SurfaceId];
-            Assert.Equal(0.3, thickness.ThicknessIn, 6);
-            Assert.Equal(MaterialType.CONC, Read(new DataMaterialList(), file).Original[Of(wall).MaterialId].type);
+            Assert.Equal("Steel Framing", data.DataSectionList.RevisedMSListFromISEC(Of(beam).SectionId).name);
+            Assert.Equal("Steel Column", data.DataSectionList.RevisedMSListFromISEC(Of(column).SectionId).name);
+            Assert.Equal(0.3, data.DataSurfaceList.Revised[Of(floor).SurfaceId].ThicknessIn, 6);
+            Assert.Equal(MaterialType.CONC, data.DataMaterialList.Revised[Of(wall).MaterialId].type);
         }
 
         [Fact]
