@@ -57,7 +57,7 @@ namespace MelriLix
         private List<int> m_columnNodes = new List<int>();
         private SharedFunctionClass m_functions;
 
-        private int m_levels, m_grids, m_frames, m_columns, m_walls, m_floors, m_footings;
+        private int m_levels, m_grids, m_frames, m_columns, m_walls, m_floors;
         private int m_supports, m_releases, m_rigidLinks, m_pointLoads, m_lineLoads, m_areaLoads, m_skipped;
 
         public ExportToMS(UIDocument uiDoc, string file, string version, string revitFileName, string force, string length,
@@ -96,7 +96,6 @@ namespace MelriLix
                 GetFrames();
                 GetWalls();
                 GetFloors();
-                GetFootings();
                 GetBoundaryConditions();
                 GetLoadCases();
                 GetLoads();
@@ -138,7 +137,7 @@ namespace MelriLix
         {
             foreach (Grid grid in Collect<Grid>())
             {
-                Line line = grid.Curve as Line;
+                Line line = grid.GetCurve() as Line;
                 if (line == null)
                 {
                     Trace.WriteLine(string.Format(MelriLixText.GridLineIsCurved, grid.Name));
@@ -256,9 +255,8 @@ namespace MelriLix
             foreach (Wall wall in Collect<Wall>())
             {
                 if (!Take(wall)) continue;
-                LocationCurve lc = wall.Location as LocationCurve;
-                Line line = lc == null ? null : lc.Curve as Line;
-                if (line == null)
+                IList<Curve> profile = wall.GetProfile();
+                if (!(wall.Location is LocationCurve) || !(((LocationCurve)wall.Location).Curve is Line) || profile.Any(c => !(c is Line)))
                 {
                     Trace.WriteLine(string.Format("{0} {1}", wall.Id.IntegerValue, MelriLixText.NotRegularWall));
                     continue;
@@ -276,13 +274,7 @@ namespace MelriLix
                     Trace.WriteLine(string.Format(MelriLixText.NotExportingNonSteelConcrete, wall.Id.IntegerValue));
                     continue;
                 }
-                double zBtm = LevelElevation(wall.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT), 0) + ParameterDouble(wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET));
-                Parameter topLevel = wall.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE);
-                double zTop = topLevel != null && m_doc.GetElement(topLevel.AsElementId()) is Level
-                    ? LevelElevation(topLevel, 0) + ParameterDouble(wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET))
-                    : zBtm + ParameterDouble(wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM));
-                XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
-                List<XYZ> outline = new List<XYZ> { new XYZ(a.X, a.Y, zBtm), new XYZ(b.X, b.Y, zBtm), new XYZ(b.X, b.Y, zTop), new XYZ(a.X, a.Y, zTop) };
+                List<XYZ> outline = profile.Select(c => c.GetEndPoint(0)).ToList();
                 AddSurface(wall, ElementType.WALL, outline, GetMaterialNumber(type, material.Name), GetThicknessNumber(width, material.Name));
                 m_walls++;
             }
@@ -306,8 +298,7 @@ namespace MelriLix
                     Trace.WriteLine(string.Format("{0} {1}", floor.Id.IntegerValue, MelriLixText.NotSteelOrConcreteMaterial));
                     continue;
                 }
-                double z = LevelElevation(floor.get_Parameter(BuiltInParameter.LEVEL_PARAM), 0) + ParameterDouble(floor.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM));
-                List<XYZ> outline = floor.GetBoundary().Select(c => new XYZ(c.GetEndPoint(0).X, c.GetEndPoint(0).Y, z)).ToList();
+                List<XYZ> outline = floor.GetBoundary().Select(c => c.GetEndPoint(0)).ToList();
                 if (outline.Count < 3) continue;
                 AddSurface(floor, ElementType.FLOOR, outline, GetMaterialNumber(type, material.Name), GetThicknessNumber(width, material.Name));
                 m_floors++;
@@ -331,12 +322,12 @@ namespace MelriLix
             material = null;
             width = 0;
             if (structure == null) return false;
-            foreach (CompoundStructureLayer layer in structure.GetLayers())
+            for (int i = 0; i < structure.LayerCount; i++)
             {
-                width += layer.Width;
-                if (material == null || layer.Function == MaterialFunctionAssignment.Structure)
+                width += structure.GetLayerWidth(i);
+                if (material == null || structure.GetLayerFunction(i) == MaterialFunctionAssignment.Structure)
                 {
-                    material = m_doc.GetElement(layer.MaterialId) as Autodesk.Revit.DB.Material ?? material;
+                    material = m_doc.GetElement(structure.GetMaterialId(i)) as Autodesk.Revit.DB.Material ?? material;
                 }
             }
             return material != null;
@@ -461,19 +452,6 @@ namespace MelriLix
         #endregion
 
         #region Supports, releases and rigid links
-        /// <summary>Isolated footings hold the node at their point fixed.</summary>
-        private void GetFootings()
-        {
-            foreach (FamilyInstance fi in Collect<FamilyInstance>())
-            {
-                if (fi.StructuralType != StructuralType.Footing || !(fi.Location is LocationPoint) || !Take(fi)) continue;
-                XYZ p = ((LocationPoint)fi.Location).Point;
-                m_constraint.addConstraint(GetNode(p), p.X, p.Y, p.Z, 1, 1, 1, 1, 1, 1, "");
-                m_footings++;
-                m_supports++;
-            }
-        }
-
         private static readonly string[] DofNames = { "X Translation", "Y Translation", "Z Translation", "X Rotation", "Y Rotation", "Z Rotation" };
 
         /// <summary>
@@ -856,7 +834,6 @@ namespace MelriLix
                 Line(MelriLixText.Columns, m_columns),
                 Line(MelriLixText.Walls, m_walls),
                 Line(MelriLixText.Floors, m_floors),
-                Line(MelriLixText.Footings, m_footings),
                 Line(MelriLixText.Materials, m_materials.Count),
                 Line(MelriLixText.Sections, m_sections.Count),
                 Line(MelriLixText.Thicknesses, m_elements.Where(x => x.SurfaceId > 0).Select(x => x.SurfaceId).Distinct().Count()),

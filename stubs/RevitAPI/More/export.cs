@@ -1,9 +1,67 @@
-// Stand-in for the Revit API (Autodesk.Revit.DB.Structure loads, load cases and combinations, boundary
-// conditions, which the .RMS export reads): Revit can't run here. Added by the export helper beside
-// the stand-in's own classes.
+// Stand-in for the Revit API (members the .RMS export reads: grid curves, layer structures, wall and
+// floor profiles, arc points, loads, load cases and combinations, boundary conditions): Revit can't
+// run here. Added by the export helper as partial classes beside the stand-in's own.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public partial class Grid
+    {
+        public Curve GetCurve() => Curve;
+    }
+
+    public partial class CompoundStructure
+    {
+        public int LayerCount => layers.Count;
+        public double GetLayerWidth(int layerIdx) => layers[layerIdx].Width;
+        public ElementId GetMaterialId(int layerIdx) => layers[layerIdx].MaterialId;
+        public MaterialFunctionAssignment GetLayerFunction(int layerIdx) => layers[layerIdx].Function;
+    }
+
+    public partial class Wall
+    {
+        /// <summary>The elevation profile the wall was made from.</summary>
+        public IList<Curve> GetProfile() => Profile.ToList();
+    }
+
+    public partial class Floor
+    {
+        /// <summary>The outer loop of the floor's boundary.</summary>
+        public IList<Curve> GetBoundary() => Profile.Count == 0 ? new List<Curve>() : Profile[0].ToList();
+    }
+
+    public abstract partial class Curve
+    {
+        /// <summary>The point at the parameter (0 at end 0, 1 at end 1 when normalized).</summary>
+        public XYZ Evaluate(double parameter, bool normalized)
+        {
+            XYZ a = points[0], b = points[1];
+            if (!(this is Arc)) return a + (b - a) * parameter;
+            // the circle through the ends and the point on the arc, in their plane
+            XYZ c = points[2], u = b - a, v = c - a, n = Cross(u, v);
+            XYZ centre = a + (Cross(v, n) * Dot(u, u) + Cross(n, u) * Dot(v, v)) / (2 * Dot(n, n));
+            double r = (a - centre).GetLength();
+            XYZ e1 = (a - centre) / r, e2 = Cross(n / n.GetLength(), e1);
+            double angB = Angle(b - centre, e1, e2), angC = Angle(c - centre, e1, e2);
+            // counter-clockwise about n when the point on the arc comes before end 1
+            double sweep = angC <= angB ? angB : angB - 2 * Math.PI;
+            double t = sweep * parameter;
+            return centre + (e1 * Math.Cos(t) + e2 * Math.Sin(t)) * r;
+        }
+
+        private static XYZ Cross(XYZ p, XYZ q) => new XYZ(p.Y * q.Z - p.Z * q.Y, p.Z * q.X - p.X * q.Z, p.X * q.Y - p.Y * q.X);
+        private static double Dot(XYZ p, XYZ q) => p.X * q.X + p.Y * q.Y + p.Z * q.Z;
+
+        /// <summary>Angle of p in the plane of e1, e2, within [0, 2pi).</summary>
+        private static double Angle(XYZ p, XYZ e1, XYZ e2)
+        {
+            double a = Math.Atan2(Dot(p, e2), Dot(p, e1));
+            return a < 0 ? a + 2 * Math.PI : a;
+        }
+    }
+}
 
 namespace Autodesk.Revit.DB.Structure
 {
