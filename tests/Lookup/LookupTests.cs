@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
@@ -140,7 +141,30 @@ namespace Tests.Lookup
         {
             Assert.True(functions.OpenDatabase(null));
             functions.CloseDatabase();
-            Assert.False(functions.OpenDatabase("Data Source=127.0.0.1,1;Initial Catalog=RenleDor Section Mapping Database;User ID=renledor;Password=renledor;Connect Timeout=2"));
+            string setting = Settings.Default.RenleDorMappingConnection;
+            Settings.Default.RenleDorMappingConnection = "Data Source=127.0.0.1,1;Initial Catalog=RenleDor Section Mapping Database;User ID=renledor;Password=renledor;Connect Timeout=2";
+            try
+            {
+                Assert.False(functions.OpenDatabase(null));
+
+                // the import stops with its message
+                var app = new Autodesk.Revit.ApplicationServices.Application();
+                var doc = new UIDocument(app.NewProjectDocument());
+                Type type = typeof(SharedFunctionClass).Assembly.GetType("MelriLix.AnalyticalModelUpdate");
+                object updater = Activator.CreateInstance(type, null, doc, null, true, true, true, true, true, true, "2023");
+                string message = null;
+                Modal.Answer(form =>
+                {
+                    message = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
+                    return Modal.MessageBox("OK")(form);
+                });
+                Assert.False((bool)type.GetMethod("UpdateModelWithRevisedMSMember").Invoke(updater, null));
+                Assert.Equal("Error connecting to the RenleDor Revit Family Mapping Database. Import aborted.", message);
+            }
+            finally
+            {
+                Settings.Default.RenleDorMappingConnection = setting;
+            }
         }
     }
 }
