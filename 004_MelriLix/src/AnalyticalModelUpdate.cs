@@ -845,8 +845,6 @@ namespace MelriLix
                 if (etemp.Flag == MemberStatus.Edit)
                 {
                     ModifyRevitModelElement(etemp);
-                    // Edits are counted in NumMembersAdded here.
-                    SummaryInfo.NumMembersAdded += 1;
                 }
 
                 if (etemp.Flag == MemberStatus.New && _createNew)

@@ -40,23 +40,26 @@ namespace MelriLix
             {
                 ModifyCoordinates(ref instance, element, points);
                 status += " Geometry";
+                _updater.SummaryInfo.Edit.NumEndPointEdits++;
             }
 
             if (element.FlagEdit.Section && _updater.UpdateSections)
             {
                 ModifySection(ref instance, element);
                 status += " Section";
+                _updater.SummaryInfo.Edit.NumSectionIdEdits++;
             }
 
             if (element.FlagEdit.Angle)
             {
                 ModifyAngle(ref instance, element);
                 status += " Beta-Angle";
+                _updater.SummaryInfo.Edit.NumRotationEdits++;
             }
 
             if (status != "Changed")
             {
-                instance.SetParameter("MS_Status", status);
+                instance.SetParameter(status, "MS_Status");
             }
 
         }
@@ -83,6 +86,7 @@ namespace MelriLix
             {
                 symbol = GetDefaultSymbol();
                 _isDefault = true;
+                _updater.SummaryInfo.Edit.NumDefaultSectionEdits++;
             }
 
             // The result, default included, is cached under the section id, so later elements with
