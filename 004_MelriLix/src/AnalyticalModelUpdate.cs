@@ -205,6 +205,9 @@ namespace MelriLix
                     Functions.CloseDatabase();
                     return false;
                 }
+                // Existing elements are reset to unchanged once the review is accepted, so the
+                // status afterwards shows only this revision's changes.
+                SetElementsMS_StatusToUnchanged();
             }
 
             #region Grids and Levels

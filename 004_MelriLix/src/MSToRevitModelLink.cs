@@ -121,13 +121,7 @@ namespace MelriLix
             string revitVersion = m_revit.Application.VersionNumber.Substring(0, 4);
             AnalyticalModelUpdate updater = new AnalyticalModelUpdate(
                 this, m_doc, converter, true, true, true, true, true, NewModel, revitVersion);
-            
-            // Existing elements are reset to unchanged before a link update, so the status
-            // afterwards shows only this revision's changes.
-            if (MSRLink && !NewModel)
-            {
-                updater.SetElementsMS_StatusToUnchanged();
-            }
+
 
             if (!updater.UpdateModelWithRevisedMSMember())
                 return false;
