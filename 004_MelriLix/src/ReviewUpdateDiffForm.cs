@@ -920,17 +920,17 @@ namespace MelriLix
                             // view tests only for an empty string.
                             if (!string.IsNullOrWhiteSpace(eleDiff.Current.Shift))
                             {
-                                updateNode.Nodes.Add(iEle + "!curCord", "RenleDor " + eleDiff.Current.Shift);
+                                updateNode.Nodes.Add(iEle + "!curCord", "Revit " + eleDiff.Current.Shift);
                                 // HideCheckBox needs the node's handle, so the node must already
                                 // be in the tree when this is called.
                                 HideCheckBox(updateDifftrv, updateNode.Nodes[0]);
 
-                                updateNode.Nodes.Add(iEle + "!orgCord", "Revit " + eleDiff.Revised.Shift);
+                                updateNode.Nodes.Add(iEle + "!orgCord", "RenleDor " + eleDiff.Revised.Shift);
                                 HideCheckBox(updateDifftrv, updateNode.Nodes[1]);
                             }
                             else
                             {
-                                updateNode.Nodes.Add(iEle + "!orgCord", "Revit " + eleDiff.Revised.Shift);
+                                updateNode.Nodes.Add(iEle + "!orgCord", "RenleDor " + eleDiff.Revised.Shift);
                                 HideCheckBox(updateDifftrv, updateNode.Nodes[0]);
                             }
                         }
