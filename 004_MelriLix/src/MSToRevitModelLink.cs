@@ -121,8 +121,7 @@ namespace MelriLix
             string revitVersion = m_revit.Application.VersionNumber.Substring(0, 4);
             AnalyticalModelUpdate updater = new AnalyticalModelUpdate(
                 this, m_doc, converter, true, true, true, true, true, NewModel, revitVersion);
-
-
+            
             if (!updater.UpdateModelWithRevisedMSMember())
                 return false;
 
