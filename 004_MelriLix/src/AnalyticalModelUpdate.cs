@@ -205,6 +205,9 @@ namespace MelriLix
                     Functions.CloseDatabase();
                     return false;
                 }
+                // Existing elements are reset to unchanged once the review is accepted, so the
+                // status afterwards shows only this revision's changes.
+                SetElementsMS_StatusToUnchanged();
             }
 
             #region Grids and Levels
@@ -845,8 +848,6 @@ namespace MelriLix
                 if (etemp.Flag == MemberStatus.Edit)
                 {
                     ModifyRevitModelElement(etemp);
-                    // Edits are counted in NumMembersAdded here.
-                    SummaryInfo.NumMembersAdded += 1;
                 }
 
                 if (etemp.Flag == MemberStatus.New && _createNew)
