@@ -79,13 +79,28 @@ namespace Tests.G1
 
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "GalraTix.exe") + "\"") { UseShellExecute = false };
             start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "registry");
+            var before = MessageWindows();
             using (Process installer = Process.Start(start))
-            using (Process search = Process.Start(new ProcessStartInfo("xdotool", "search --sync --onlyvisible --name \"" + Title + "\"") { UseShellExecute = false }))
             {
-                bool shown = search.WaitForExit(60000) && search.ExitCode == 0;
-                if (!search.HasExited) search.Kill();
-                installer.Kill();
+                bool shown = false;
+                for (int i = 0; i < 300 && !shown && !installer.HasExited; i++)
+                {
+                    System.Threading.Thread.Sleep(200);
+                    shown = MessageWindows().Exists(id => !before.Contains(id));
+                }
+                if (!installer.HasExited) installer.Kill();
                 return shown;
+            }
+        }
+
+        /// <summary>The visible windows titled as the installer's message boxes (other tests' windows may be among them).</summary>
+        static System.Collections.Generic.List<string> MessageWindows()
+        {
+            using (Process search = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name \"" + Title + "\"") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                string ids = search.StandardOutput.ReadToEnd();
+                search.WaitForExit();
+                return new System.Collections.Generic.List<string>(ids.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
             }
         }
     }
