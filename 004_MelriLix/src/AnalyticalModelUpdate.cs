@@ -336,8 +336,8 @@ namespace MelriLix
         {
             var strArr = new string[4];
 
-            strArr[0] = MelriLixText.SummaryDetele + SummaryInfo.NumMembersDeleted + " " + MelriLixText.SummaryComplete;
-            strArr[1] = MelriLixText.SummaryNewMember + SummaryInfo.NumMembersAdded + " " + MelriLixText.SummaryComplete + "\r\n\t";
+            strArr[0] = string.Format(MelriLixText.SummaryDetele, SummaryInfo.NumMembersDeleted) + " " + MelriLixText.SummaryComplete;
+            strArr[1] = string.Format(MelriLixText.SummaryNewMember, SummaryInfo.NumMembersAdded) + " " + MelriLixText.SummaryComplete + "\r\n\t";
             if (SummaryInfo.NumDefaultSections > 0)
             {
                 strArr[1] += "Warning! " + SummaryInfo.NumDefaultSections + " " + MelriLixText.SummarySetDefault + "\r\n\t";
@@ -347,7 +347,7 @@ namespace MelriLix
                 strArr[1] += "Warning! " + SummaryInfo.NumSkippedSections + " " + MelriLixText.Skipped;
             }
 
-            strArr[2] = MelriLixText.SummaryEditMember + SummaryInfo.TotalEditMem() + " " + MelriLixText.SummaryComplete + "\r\n\t";
+            strArr[2] = string.Format(MelriLixText.SummaryEditMember, SummaryInfo.TotalEditMem()) + " " + MelriLixText.SummaryComplete + "\r\n\t";
             strArr[2] += SummaryInfo.Edit.NumEndPointEdits + " " + MelriLixText.SummaryEndPoints + "\r\n\t";
             strArr[2] += SummaryInfo.Edit.NumSectionIdEdits + " " + MelriLixText.SummarySectionID + "\r\n\t";
             if (SummaryInfo.Edit.NumDefaultSectionEdits > 0)
