@@ -331,10 +331,10 @@ namespace MelriLix
         public void setInitialPath(String path, String title)
         {
             String pathWithoutTitle;
-            // The folder keeps its trailing backslash; with no backslash the whole path is used as
+            // The folder keeps its trailing separator; with no separator the whole path is used as
             // the prefix.
-            if (path != null && path.LastIndexOf('\\') != -1)
-                pathWithoutTitle = path.Substring(0, path.LastIndexOf('\\') + 1);
+            if (path != null && path.LastIndexOf(System.IO.Path.DirectorySeparatorChar) != -1)
+                pathWithoutTitle = path.Substring(0, path.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
             else
                 pathWithoutTitle = path;
             string titleWithoutExt;

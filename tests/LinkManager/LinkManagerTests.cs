@@ -154,11 +154,9 @@ namespace Tests.LinkManagerJobs
         public void M3_StandAloneExportWritesTheFileItsLogAndTheSummary()
         {
             Model();
-            string rms = Path.Combine(dir, "out.rms"), log = Path.Combine(dir, "out.log");
+            string rms = Path.Combine(dir, "model.rms"), log = Path.Combine(dir, "model.log");
             var summary = new List<string>();
-            Modal.Answer(Window("Export to Stand Alone Exchange file"),
-                StartExport(f => { Control<TextBox>(f, "MSFileText").Text = rms; Control<TextBox>(f, "logFileText").Text = log; }),
-                Summary(summary));
+            Modal.Answer(Window("Export to Stand Alone Exchange file"), StartExport(f => { }), Summary(summary));
             Assert.Equal(Result.Succeeded, Run());
             Assert.Contains("Frames: 1", summary);
             Assert.Contains("Columns: 1", summary);
