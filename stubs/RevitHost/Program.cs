@@ -96,9 +96,9 @@ namespace RevitHost
             return e is Grid g ? Point(g.Curve.GetEndPoint(0)) + " - " + Point(g.Curve.GetEndPoint(1)) : "";
         }
 
-        /// <summary>The MS_ parameters that hold a value.</summary>
+        /// <summary>The link's parameters (MS_..., MSRLnkFile) that hold a value.</summary>
         private static string ParametersOf(Element e) => string.Join("; ", e.Parameters.Cast<Parameter>()
-            .Where(p => p.Definition.Name.StartsWith("MS_"))
+            .Where(p => p.Definition.Name.StartsWith("MS"))
             .Select(p => new { p.Definition.Name, Value = p.StorageType == StorageType.Double ? (p.AsDouble() == 0 ? "" : p.AsDouble().ToString(CultureInfo.InvariantCulture)) : p.StorageType == StorageType.Integer ? (p.AsInteger() == 0 ? "" : p.AsInteger().ToString()) : p.AsString() })
             .Where(p => !string.IsNullOrEmpty(p.Value))
             .Select(p => p.Name + "=" + p.Value));
