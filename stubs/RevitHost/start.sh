@@ -7,5 +7,7 @@ dotnet build RenleDorLink.slnx -v:q -nologo >/dev/null
 stubs/SqlServer/sqlserver.sh start
 trap 'stubs/SqlServer/sqlserver.sh stop' EXIT
 export MONO_IOMAP=all
+# the add-in's data folder (CommonApplicationData is /usr/share under Mono), which the installer makes
+mkdir -p /usr/share/RenleDor/RevitAddin
 host=stubs/RevitHost/bin/Debug/net48/RevitHost.exe
 if [ -n "$DISPLAY" ]; then mono "$host" "$@"; else xvfb-run -a mono "$host" "$@"; fi
