@@ -195,7 +195,7 @@ namespace Tests.LinkManagerJobs
         }
 
         [Fact]
-        public void M4_SubmitChangesWritesTheRevisionAndMovesItOn()
+        public void M4_SubmitChangesWritesTheRevisionMovedOnOnlyOnceTheOtherSideImportedTheLastOne()
         {
             Model();
             string stem = Path.Combine(dir, "job");
@@ -206,15 +206,6 @@ namespace Tests.LinkManagerJobs
             Assert.True(File.Exists(stem + "1.RMS"));
             Assert.Contains("complete!", File.ReadAllText(stem + "1Revit Export.log"));
             Assert.Equal(1, LinkFile().RvtRevNoExported);
-        }
-
-        [Fact]
-        public void M4_RevisionMovesOnOnlyOnceTheOtherSideImportedTheLastOne()
-        {
-            Model();
-            string stem = Path.Combine(dir, "job");
-            Modal.Answer(Window("Create New Link"), Modal.FileDialog(link), Window("Submit Changes to Link"), Summary(new List<string>()));
-            Run();
 
             // revision 1 not yet imported: rewritten under the same number
             File.Delete(stem + "1.RMS");
