@@ -48,9 +48,9 @@ namespace RevitHost
             this.app = app;
             this.doc = doc;
             Text = "Revit " + app.VersionNumber + " (stand-in) - " + doc.Title;
-            ClientSize = new Size(1000, 600);
+            ClientSize = new Size(1200, 600);
             foreach (string column in new[] { "Id", "Category", "Type", "Level", "Location (mm)", "Parameters" })
-                elements.Columns.Add(column, column == "Parameters" ? 330 : column == "Location (mm)" ? 250 : 110);
+                elements.Columns.Add(column, column == "Parameters" ? 330 : column == "Location (mm)" || column == "Type" ? 250 : 90);
             var run = new Button { Text = "RenleDor Link", Dock = DockStyle.Top, Height = 32 };
             run.Click += (s, e) => RunCommand();
             Controls.Add(elements);
