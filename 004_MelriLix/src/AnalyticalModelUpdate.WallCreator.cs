@@ -156,7 +156,7 @@ namespace MelriLix
                 // The source type is duplicated rather than edited, so other walls of that type
                 // keep their structure. If no material matches, the source type is returned
                 // unchanged and gets no new name.
-                wallType = wallType.Duplicate(wallType.Name) as WallType;
+                wallType = wallType.Duplicate(name + " " + string.Format("{0:#0.00}", surface.ThicknessIn)) as WallType;
                 wallType.Name = name + " " + string.Format("{0:#0.00}", surface.ThicknessIn);
 
                 var structure = GetCompoundStructure(wallType, surface, material);
@@ -354,6 +354,9 @@ namespace MelriLix
 
                     // generate opening
                     else CreateNewOpening(ref wall, points);
+
+                    // skip the repeated closing point, so the next loop starts at a fresh vertex
+                    p += 3;
                 }
             }
 

@@ -304,8 +304,8 @@ namespace MelriLix
                     continue;
                 }
 
-                // A fresh ElementId is built from the integer value before the document lookup.
-                var passableId = new ElementId(elementId.IntegerValue);
+                // A member created in this run is found under its new id.
+                var passableId = new ElementId(ElementIdRevitIdMap.TryGetValue(elementId.IntegerValue, out int newId) ? newId : elementId.IntegerValue);
                 Element element = m_MSToRevitModelDoc.Document.GetElement(passableId);
                 var instance = element as FamilyInstance;
 

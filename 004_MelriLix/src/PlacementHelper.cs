@@ -64,7 +64,7 @@ namespace MelriLix
             Parameter renleDorId = instance.LookupParameter("MS_Id");
             if (renleDorId != null)
             {
-                renleDorId.Set(id);
+                renleDorId.Set((double)id);
             }
         }
 
