@@ -35,6 +35,7 @@ namespace MelriLix
             if (HasSlope(out minimumPoint, out maximumPoint))
             {
                 SetPoints(minimumPoint, maximumPoint);
+                IsSloped = Arrow != null;
             }
         }
 
