@@ -107,8 +107,8 @@ namespace MelriLix
             }
             if (instanceId.IntegerValue != 0 && _isDefault)
             {
-                // Types other than "beambrace" are recorded as column sections.
-                if (element.Type.ToString().EqualsIgnoreCase("beambrace"))
+                // Beams and braces are recorded as framing sections, columns as column sections.
+                if ((_updater.Document.GetElement(instanceId) as FamilyInstance)?.StructuralType != StructuralType.Column)
                 {
                     _updater.FramingSectionsNotAvailable.Add(element.SectionId);
                 }
