@@ -18,6 +18,9 @@ namespace SqlServerStandIn
             string schemaFolder = Path.GetFullPath(args.Length > 2 ? args[2] : "sql");
             Directory.CreateDirectory(dataFolder);
             var databases = new Databases(dataFolder, schemaFolder);
+            // Every database with a script is there from the start, so its file can be filled beside the server.
+            foreach (string script in Directory.GetFiles(schemaFolder, "*.sql"))
+                databases.Open(Path.GetFileNameWithoutExtension(script)).Dispose();
 
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
