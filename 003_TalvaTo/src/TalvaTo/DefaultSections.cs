@@ -148,12 +148,9 @@ namespace TalvaTo
             foreach (DataGridViewColumn column in dataGridView1.Columns)
             {
                 column.SortMode = DataGridViewColumnSortMode.NotSortable;
-                // Only the checkbox column stays editable; year and key cells change only through
-                // code.
-                if (column.Index != 0)
-                {
-                    column.ReadOnly = true;
-                }
+                // Every cell changes only through code: grid_CellClick sets the tick itself, so the
+                // checkbox cell must not toggle itself as well (Mono's does so after CellClick).
+                column.ReadOnly = true;
             }
 
             // Rebinding recreates the rows and drops the unbound tick values, so saved defaults
