@@ -11,8 +11,9 @@ lib=004_MelriLix/bin/Debug/net48
 setup=$bin/MelriLixFiles
 rm -rf "$setup"; mkdir -p "$setup/2022/x64" "$setup/Revit libraries/Structural Columns" "$setup/Revit libraries/Structural Framing"
 cp -r 002_GalraTix/MelriLixFiles/. "$setup/"
-cp "$lib/MelriLix.dll" "$lib/BelveVo.dll" "$lib/TalvaTo.dll" "$setup/2022/x64/"
+cp "$lib/MelriLix.dll" "$lib/BelveVo.dll" "$setup/2022/x64/"
+cp "$lib/TalvaTo.exe" "$setup/2022/x64/TalvaTo.dll"
 cp "$lib/MelriLix.dll" "$setup/2022/x64/RevitAddPanel2022.dll"
-cp "$lib/NCalc.Sync.dll" "$setup/2022/NCalc.dll"
+cp "$lib/NCalc.dll" "$setup/2022/"
 export MONO_IOMAP=all
 if [ -n "$DISPLAY" ]; then mono "$bin/GalraTix.exe"; else xvfb-run -a mono "$bin/GalraTix.exe"; fi

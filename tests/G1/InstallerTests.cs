@@ -37,6 +37,7 @@ namespace Tests.G1
             string target = Path.Combine(install, "RenleDorAddin2022");
             foreach (string f in new[] { "MelriLix.dll", "BelveVo.dll", "TalvaTo.dll", "NCalc.dll", "RevitAddPanel2022.dll", "MS_32x32.png" })
                 Assert.True(File.Exists(Path.Combine(target, f)), f);
+            Assert.Equal("8", RunInRevit(install, Path.Combine(target, "MelriLix.dll"), "h=2*b+1;", "3.5"));
             Assert.Contains("<Assembly>" + install + @"\RenleDorAddin2022\RevitAddPanel2022.dll</Assembly>", File.ReadAllText(addin));
             File.Delete(addin);
         }
@@ -67,9 +68,12 @@ namespace Tests.G1
             string bin = Path.Combine(root, "bin");
             string setup = Path.Combine(bin, "MelriLixFiles", "2022");
             Directory.CreateDirectory(Path.Combine(setup, "x64"));
-            foreach (string f in new[] { "MelriLix.dll", "BelveVo.dll", "TalvaTo.dll", "RevitAddPanel2022.dll" })
-                File.WriteAllText(Path.Combine(setup, "x64", f), f);
-            File.WriteAllText(Path.Combine(setup, "NCalc.dll"), "NCalc");
+            string built = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (string f in new[] { "MelriLix.dll", "BelveVo.dll" })
+                File.Copy(Path.Combine(built, f), Path.Combine(setup, "x64", f));
+            File.Copy(Path.Combine(built, "TalvaTo.exe"), Path.Combine(setup, "x64", "TalvaTo.dll"));
+            File.Copy(Path.Combine(built, "MelriLix.dll"), Path.Combine(setup, "x64", "RevitAddPanel2022.dll"));
+            File.Copy(Path.Combine(built, "NCalc.dll"), Path.Combine(setup, "NCalc.dll"));
             string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_GalraTix/MelriLixFiles");
             File.Copy(Path.Combine(shipped, "2022", "RenleDorRevitLinkRibbon2022.addin"), Path.Combine(setup, "RenleDorRevitLinkRibbon2022.addin"));
             File.Copy(Path.Combine(shipped, "MS_32x32.png"), Path.Combine(bin, "MelriLixFiles", "MS_32x32.png"));
@@ -90,6 +94,39 @@ namespace Tests.G1
                 }
                 if (!installer.HasExited) installer.Kill();
                 return shown;
+            }
+        }
+
+        /// <summary>
+        /// A program in the Revit folder, RevitAPI.dll beside it as in Revit's, loads the installed add-in from its own
+        /// folder as Revit does: its LinkManager loads and one formula section is evaluated through FamilyUtils.
+        /// </summary>
+        string RunInRevit(string revitFolder, string melriLix, params string[] formulaAndB)
+        {
+            const string source = @"using System; using System.Collections.Generic; using System.Reflection;
+class Revit { static void Main(string[] a) {
+    var addin = Assembly.LoadFrom(a[0]);
+    addin.GetType(""MelriLix.LinkManager"", true);
+    object info = Activator.CreateInstance(addin.GetType(""MelriLix.MSFamilyMappingInfo""));
+    info.GetType().GetField(""ParameterMap"").SetValue(info, new Dictionary<string, string> { { ""b"", ""b"" }, { ""h"", a[1] } });
+    object section = Activator.CreateInstance(addin.GetType(""MelriLix.Section""));
+    section.GetType().GetField(""D1"").SetValue(section, double.Parse(a[2]));
+    var map = (Dictionary<string, double>)addin.GetType(""MelriLix.FamilyUtils"")
+        .GetMethod(""GetRevitNameSectionValueMap"", new[] { info.GetType(), section.GetType() }).Invoke(null, new[] { info, section });
+    Console.Write(map.ContainsKey(""h"") ? map[""h""].ToString() : ""no value"");
+} }";
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RevitAPI.dll"), Path.Combine(revitFolder, "RevitAPI.dll"));
+            string exe = Path.Combine(revitFolder, "Revit.exe");
+            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+                new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll" }, exe, false) { GenerateExecutable = true }, source);
+            Assert.Empty(compiled.Errors);
+            var start = new ProcessStartInfo("mono", "\"" + exe + "\" \"" + melriLix + "\" \"" + string.Join("\" \"", formulaAndB) + "\"")
+                { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process revit = Process.Start(start))
+            {
+                string output = revit.StandardOutput.ReadToEnd();
+                revit.WaitForExit();
+                return output;
             }
         }
 
