@@ -5,7 +5,8 @@ namespace TalvaTo
     using System.Windows.Forms;
 
     /// <summary>
-    /// Asks the Revit year from which a new default section applies; OK hands it back in year.
+    /// Asks the Revit year from which a new default section applies, one of the years the add-in supports;
+    /// OK hands it back in year.
     /// </summary>
     public class RevitYearDialog : Form
     {
@@ -16,7 +17,7 @@ namespace TalvaTo
         public RevitYearDialog()
         {
             Label label1 = new Label { Text = "Revit year:", Location = new Point(12, 15), AutoSize = true };
-            comboBox1 = new ComboBox { Name = "comboBox1", Location = new Point(90, 12), Size = new Size(120, 21) };
+            comboBox1 = new ComboBox { Name = "comboBox1", Location = new Point(90, 12), Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
             comboBox1.Items.AddRange(new object[] { "2020", "2021", "2022" });
             comboBox1.SelectedIndex = 0;
             Button ok = new Button { Name = "buttonOK", Text = "OK", DialogResult = DialogResult.OK, Location = new Point(54, 45) };
