@@ -129,6 +129,8 @@ namespace MelriLix
             for (int i = 0; i < changes.Count; i++)
             {
                 Story story = (Story)changes[i];
+                // "" unless the model's level differs from the original: the review marks a conflict otherwise
+                story.CurLevelDescription = "";
                 story.RevisedLevelDescription = DescribeLevel(story.sName, story.level * ratio);
                 Story original;
                 if (story.Flag == MemberStatus.Edit && originals.TryGetValue(story.revitID, out original))

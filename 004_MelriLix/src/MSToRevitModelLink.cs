@@ -123,7 +123,10 @@ namespace MelriLix
                 this, m_doc, converter, true, true, true, true, true, NewModel, revitVersion);
             
             if (!updater.UpdateModelWithRevisedMSMember())
+            {
+                Trace.Close();
                 return false;
+            }
 
             if (MSRLink)
             {
