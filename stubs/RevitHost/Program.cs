@@ -32,6 +32,8 @@ namespace RevitHost
             Document doc = app.NewProjectDocument();
             if (path != null) doc.SaveAs(path);
             Application.EnableVisualStyles();
+            // as Windows Forms on Windows: an exception in a window's handler is shown and the program goes on
+            Application.ThreadException += (sender, e) => MessageBox.Show(e.Exception.Message, "Unhandled exception");
             Application.Run(new HostWindow(app, doc));
         }
     }
@@ -58,11 +60,21 @@ namespace RevitHost
             FillList();
         }
 
-        /// <summary>Runs LinkManager.Execute as Revit's button does and shows a failed command's message.</summary>
+        /// <summary>Runs LinkManager.Execute as Revit's button does and shows a failed command's message or exception.</summary>
         public Result RunCommand()
         {
             string message = "";
-            Result result = new MelriLix.LinkManager().Execute(new ExternalCommandData(new UIApplication(app)), ref message, new ElementSet());
+            Result result;
+            try
+            {
+                result = new MelriLix.LinkManager().Execute(new ExternalCommandData(new UIApplication(app)), ref message, new ElementSet());
+            }
+            catch (Exception ex)
+            {
+                // as Revit: an exception that leaves the command fails it, the document stays open
+                result = Result.Failed;
+                message = ex.Message;
+            }
             if (result == Result.Failed && message != "") MessageBox.Show(this, message, "Revit");
             Text = "Revit " + app.VersionNumber + " (stand-in) - " + doc.Title;
             FillList();
@@ -80,11 +92,16 @@ namespace RevitHost
         }
 
         private static string TypeOf(Element e) =>
-            e is FamilyInstance i ? i.Symbol.Family.Name + " : " + i.Symbol.Name : e.GetType().Name + " " + e.Name;
+            e is FamilyInstance i ? i.Symbol.Family.Name + " : " + i.Symbol.Name
+            : e is Wall w ? "Wall : " + w.WallType.Name
+            : e is Floor f ? "Floor : " + f.FloorType.Name
+            : e.GetType().Name + " " + e.Name;
 
         private string LevelOf(Element e)
         {
             if (e is Level level) return Mm(level.Elevation);
+            if (e is Wall) return doc.GetElement(e.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).AsElementId())?.Name ?? "";
+            if (e is Floor floor) return doc.GetElement(floor.LevelId)?.Name ?? "";
             Parameter p = e.Parameters.Cast<Parameter>().FirstOrDefault(x => x.StorageType == StorageType.ElementId && x.Definition.Name.Contains("LEVEL"));
             return p == null ? "" : doc.GetElement(p.AsElementId())?.Name ?? "";
         }
@@ -93,6 +110,7 @@ namespace RevitHost
         {
             if (e.Location is LocationCurve c) return Point(c.Curve.GetEndPoint(0)) + " - " + Point(c.Curve.GetEndPoint(1));
             if (e.Location is LocationPoint p) return Point(p.Point);
+            if (e is Floor f) return string.Join(" - ", f.GetBoundary().Select(x => Point(x.GetEndPoint(0))));
             return e is Grid g ? Point(g.Curve.GetEndPoint(0)) + " - " + Point(g.Curve.GetEndPoint(1)) : "";
         }
 

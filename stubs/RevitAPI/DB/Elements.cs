@@ -296,7 +296,7 @@ namespace Autodesk.Revit.DB
     public partial class Floor : Element
     {
         internal IList<CurveLoop> Profile;
-        internal ElementId LevelId;
+        public ElementId LevelId { get; internal set; }
         internal Line SlopeArrow;
         internal double Slope;
         public FloorType FloorType { get; set; }
