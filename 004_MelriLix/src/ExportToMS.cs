@@ -137,7 +137,7 @@ namespace MelriLix
         {
             foreach (Grid grid in Collect<Grid>())
             {
-                Line line = grid.GetCurve() as Line;
+                Line line = grid.Curve as Line;
                 if (line == null)
                 {
                     Trace.WriteLine(string.Format(MelriLixText.GridLineIsCurved, grid.Name));

@@ -1,4 +1,4 @@
-// Stand-in for the Revit API (members the .RMS export reads: grid curves, layer structures, wall and
+// Stand-in for the Revit API (members the .RMS export reads: layer structures, wall and
 // floor profiles, arc points, loads, load cases and combinations, boundary conditions): Revit can't
 // run here. Added by the export helper as partial classes beside the stand-in's own.
 using System;
@@ -7,11 +7,6 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public partial class Grid
-    {
-        public Curve GetCurve() => Curve;
-    }
-
     public partial class CompoundStructure
     {
         public int LayerCount => layers.Count;
