@@ -1,5 +1,4 @@
 using System;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -35,27 +34,16 @@ namespace Tests.Lookup
         public void Dispose()
         {
             LinkSettings.Settings.IncludeUserSections = false;
-            Run(Settings.Default.RenleDorMappingConnection, "DELETE FROM [I-Sections] WHERE [PK] = @p0", pk);
-            Run(Settings.Default.UserMappingConnection, "DELETE FROM [I-Sections] WHERE [PK] = @p0", pk);
-            Run(Settings.Default.DefaultSectionsConnection, "DELETE FROM [Default Sections] WHERE [Id] = @p0", pk);
-            Run(Settings.Default.UserDirectMappingConnection, "DELETE FROM [User Sections] WHERE [RenleDor Section Name] = @p0", family);
+            Setup.Sql(Settings.Default.RenleDorMappingConnection, "DELETE FROM [I-Sections] WHERE [PK] = @p0", pk);
+            Setup.Sql(Settings.Default.UserMappingConnection, "DELETE FROM [I-Sections] WHERE [PK] = @p0", pk);
+            Setup.Sql(Settings.Default.DefaultSectionsConnection, "DELETE FROM [Default Sections] WHERE [Id] = @p0", pk);
+            Setup.Sql(Settings.Default.UserDirectMappingConnection, "DELETE FROM [User Sections] WHERE [RenleDor Section Name] = @p0", family);
             Directory.Delete(dir, true);
-        }
-
-        static void Run(string connection, string sql, params object[] values)
-        {
-            using (var con = new SqlConnection(connection))
-            using (var cmd = new SqlCommand(sql, con))
-            {
-                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                con.Open();
-                cmd.ExecuteNonQuery();
-            }
         }
 
         void InsertISection(string connection, string path)
         {
-            Run(connection, "INSERT INTO [I-Sections] ([PK], [Revit Framing/Column], [Revit Family Name], [RenleDor Section Type], [Path], [D], [B], [tw], [T], [r1]) " +
+            Setup.Sql(connection, "INSERT INTO [I-Sections] ([PK], [Revit Framing/Column], [Revit Family Name], [RenleDor Section Type], [Path], [D], [B], [tw], [T], [r1]) " +
                 "VALUES (@p0, 'Framing', @p1, 'UB, UC', @p2, 'd', 'bf', 'tw', 'tf', 'k=r1+T; r1=k-tf')", pk, family, path);
         }
 
@@ -65,7 +53,7 @@ namespace Tests.Lookup
         public void RenleDorDatabaseMapsTheSectionWithItsDefaultYear()
         {
             InsertISection(Settings.Default.RenleDorMappingConnection, "");
-            Run(Settings.Default.DefaultSectionsConnection, "INSERT INTO [Default Sections] ([Id], [Database], [Table Name], [Primary Key], [Year]) VALUES (@p0, 'RenleDor Database', 'I-Sections', @p0, '2019+')", pk);
+            Setup.Sql(Settings.Default.DefaultSectionsConnection, "INSERT INTO [Default Sections] ([Id], [Database], [Table Name], [Primary Key], [Year]) VALUES (@p0, 'RenleDor Database', 'I-Sections', @p0, '2019+')", pk);
 
             var found = functions.GetFamilyList(SectionShape.SteelISection, true, UB());
             var info = Assert.Single(found);
@@ -126,7 +114,7 @@ namespace Tests.Lookup
         public void UserSectionComesFromTheDirectMapping()
         {
             Section section = new Section { shape = "usersec", name = family };
-            Run(Settings.Default.UserDirectMappingConnection, "INSERT INTO [User Sections] VALUES (@p0, @p1, 'My Beams', 'MB 1')", family, dir);
+            Setup.Sql(Settings.Default.UserDirectMappingConnection, "INSERT INTO [User Sections] VALUES (@p0, @p1, 'My Beams', 'MB 1')", family, dir);
             Assert.Null(functions.GetUserSection(section));
 
             LinkSettings.Settings.IncludeUserSections = true;
