@@ -176,8 +176,11 @@ public class MSRvtLinkManager : Form
                 if (result == DialogResult.Yes)
                 {
                     // Assigning the property reloads the file through the setter, which runs the
-                    // version check, sets the radio buttons and may already save.
+                    // version check, sets the radio buttons and may already save. A file it refuses
+                    // leaves no link name, and nothing is saved or recorded.
                     LinkFileName = NewLinkFileName;
+                    if (Operators.CompareString(mLinkFileName, "", false) == 0)
+                        return;
                     mInitalPath = Path.GetDirectoryName(NewLinkFileName);
                     if (FromRevit)
                         mLink.CurRevitFile = RevitFileName;
@@ -218,6 +221,7 @@ public class MSRvtLinkManager : Form
                     {
                         FileExists = false;
                         TxtBidirectionalLink.Text = value.Trim() + " is a link file from an older version of the link manager and is not compatible with with this version. Please create a new link file.";
+                        mLinkFileName = "";
                     }
 
                     if (FileExists)
@@ -418,6 +422,9 @@ public class MSRvtLinkManager : Form
         }
         private void SaveLink_Click(object sender, EventArgs e)
         {
+            // No link file to save to once the link is removed or refused.
+            if (Operators.CompareString(mLinkFileName, "", false) == 0)
+                return;
             SaveSoapData(mLink);
             if (SaveLinkInModelFile != null)
                 SaveLinkInModelFile(mLinkFileName);

@@ -168,7 +168,8 @@ namespace GalraTix
                                             var directoryInfo = new DirectoryInfo(isPath);
                                             // get the directory's current ACL
                                             DirectorySecurity fileSecurity = directoryInfo.GetAccessControl();
-                                            NTAccount account = new NTAccount("Users");
+                                            // the Users group by its well-known SID, whose name differs with the language of Windows
+                                            IdentityReference account = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
                                             // add a full control permission
                                             fileSecurity.AddAccessRule(new FileSystemAccessRule(account, FileSystemRights.FullControl, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow));
                                             // write it back to the directory
@@ -313,6 +314,7 @@ namespace GalraTix
                         }
                         catch (Exception ex)
                         {
+                            Interaction.MsgBox("Failed to copy " + file.Name + " to " + destinationDir + "\r" + "\r" + ex.Message, MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
                         }
                     }
 
@@ -341,6 +343,7 @@ namespace GalraTix
                         }
                         catch (Exception ex)
                         {
+                            Interaction.MsgBox("Failed to copy " + file.Name + " to " + destinationDir + "\r" + "\r" + ex.Message, MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
                         }
                     }
                 }
@@ -400,6 +403,11 @@ namespace GalraTix
                         {
                         }
                     }
+                }
+                else
+                {
+                    Interaction.MsgBox("The " + addin + " file was not found." + "\r" + "\r" + "Installation of " + rvtName + "- RenleDor Addins aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
+                    return false;
                 }
             }
             else

@@ -78,6 +78,8 @@ namespace Tests.BelveVo
             Assert.False(Find(second, "RemoveLink").Enabled);
             Assert.Equal("No valid link file found", Find(second, "TxtBidirectionalLink").Text);
             Assert.Equal(new[] { link, link, link, "" }, recorded);
+            Handler(second, "SaveLink_Click");
+            Assert.Equal(4, recorded.Count);
             second.Close();
         }
 
@@ -95,6 +97,26 @@ namespace Tests.BelveVo
             Assert.Contains("older version", Find(window, "TxtBidirectionalLink").Text);
             Assert.False(Find(window, "GroupBox2").Enabled);
             Assert.True(Find(window, "NewLink").Enabled);
+
+            // Connecting to it is refused too: the file stays as it was and the model records nothing.
+            var recorded = new List<string>();
+            window.SaveLinkInModelFile = recorded.Add;
+            Modal.Answer(Modal.FileDialog(link));
+            Handler(window, "ConnectExisting_Click");
+            Assert.Equal("", window.LoadSoapData(link).CurRevitFile);
+            Assert.Empty(recorded);
+
+            // A link of another model, declined, leaves the window with no link.
+            string other = Path.Combine(dir, "other.MRLnk");
+            var bound = new LinkSettings();
+            bound.Initialise();
+            bound.CurRevitFile = Path.Combine(dir, "other.rvt");
+            using (var writer = new StreamWriter(other))
+                new XmlSerializer(typeof(LinkSettings)).Serialize(writer, bound);
+            Modal.Answer(Modal.FileDialog(other), Modal.MessageBox("No"));
+            Handler(window, "ConnectExisting_Click");
+            Assert.Equal("No valid link file found", Find(window, "TxtBidirectionalLink").Text);
+            Assert.Empty(recorded);
             window.Close();
         }
 

@@ -290,6 +290,7 @@ namespace TalvaTo
             {
                 dataGridView1.Rows[rowIndex].Cells[0].Value = false;
             }
+            revitYearDialog.Dispose();
         }
 
         /// <summary>
