@@ -60,9 +60,7 @@ namespace MelriLix
             b_plate = new Property("b_plt", 0);
             tf1 = new Property("tf1", 0);
             tw1 = new Property("tw1", 0);
-            // Named "b1" here but "bf1" in SetFromSection and IsMatch, so a default-built object
-            // writes a different parameter than one built from a section.
-            bf1 = new Property("b1", 0);
+            bf1 = new Property("bf1", 0);
             r1 = new Property("r1", 0);
             bf = new Property("bf", 0);
             tf = new Property("tf", 0);
@@ -251,14 +249,14 @@ namespace MelriLix
                 LeftSide
             };
 
-            // TrySetValue is expected to copy the symbol's value into the property; lengths are
-            // divided by LengthRatio to get analysis units.
+            // TryGetValue copies the symbol's value into the property; lengths are multiplied by
+            // LengthRatio to get analysis units.
             foreach (Property prop in properties)
             {
-                if (prop.IsBoolean)
-                    symbol.Parameters.TrySetValue(prop.Name, prop.BooleanValue);
-                else
-                    symbol.Parameters.TrySetValue(prop.Name, prop.DoubleValue / MSDataUnitSystem.Unit.LengthRatio);
+                if (prop.IsBoolean && symbol.Parameters.TryGetValue(prop.Name, out bool flag))
+                    prop.BooleanValue = flag;
+                else if (!prop.IsBoolean && symbol.Parameters.TryGetValue(prop.Name, out double value))
+                    prop.DoubleValue = value * MSDataUnitSystem.Unit.LengthRatio;
             }
 
             double platePxl;

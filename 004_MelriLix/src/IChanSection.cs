@@ -51,9 +51,7 @@ namespace MelriLix
         /// </summary>
         public override void SetDefaultValues()
         {
-            // This flag is stored only in the local list, so bottom_plate stays unset until
-            // SetFromSection runs.
-            Property has_plates = new Property("Bottom Plate", false);
+            bottom_plate = new Property("Bottom Plate", false);
             t_plate = new Property("t_plate", 0);
             b_plate = new Property("b_plate", 0);
             bf1 = new Property("bf1", 0);
@@ -66,7 +64,6 @@ namespace MelriLix
             r1 = new Property("r1", 0);
             k = new Property("k", 0);
             d = new Property("d", 0);
-            // The default list omits d1, bf1, tf1, tw1 and r1, which SetFromSection includes.
             _properties = new List<Property>
             {
                 d,
@@ -74,9 +71,14 @@ namespace MelriLix
                 tf,
                 tw,
                 k,
+                d1,
+                bf1,
+                tf1,
+                tw1,
+                r1,
                 t_plate,
                 b_plate,
-                has_plates
+                bottom_plate
             };
         }
 
@@ -224,10 +226,10 @@ namespace MelriLix
 
             foreach (Property prop in properties)
             {
-                if (prop.IsBoolean)
-                    symbol.Parameters.TrySetValue(prop.Name, prop.BooleanValue);
-                else
-                    symbol.Parameters.TrySetValue(prop.Name, prop.DoubleValue / MSDataUnitSystem.Unit.LengthRatio);
+                if (prop.IsBoolean && symbol.Parameters.TryGetValue(prop.Name, out bool flag))
+                    prop.BooleanValue = flag;
+                else if (!prop.IsBoolean && symbol.Parameters.TryGetValue(prop.Name, out double value))
+                    prop.DoubleValue = value * MSDataUnitSystem.Unit.LengthRatio;
             }
 
             // The overhang is derived from full plate width so it can be compared with D12, which

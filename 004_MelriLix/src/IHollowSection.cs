@@ -227,10 +227,10 @@ namespace MelriLix
 
             foreach (Property prop in properties)
             {
-                if (prop.IsBoolean)
-                    symbol.Parameters.TrySetValue(prop.Name, prop.BooleanValue);
-                else
-                    symbol.Parameters.TrySetValue(prop.Name, prop.DoubleValue / MSDataUnitSystem.Unit.LengthRatio);
+                if (prop.IsBoolean && symbol.Parameters.TryGetValue(prop.Name, out bool flag))
+                    prop.BooleanValue = flag;
+                else if (!prop.IsBoolean && symbol.Parameters.TryGetValue(prop.Name, out double value))
+                    prop.DoubleValue = value * MSDataUnitSystem.Unit.LengthRatio;
             }
 
             // The overhang is derived from full plate width so it can be compared with D12, which

@@ -223,7 +223,7 @@ namespace MelriLix
             Property plt_top_proj = new Property("plt_top_proj", 0.0);
             Property plt_bot_t = new Property("plt_bot_t", 0.0);
             Property plt_bot_proj = new Property("plt_bot_proj", 0.0);
-            Property left_proj = new Property("Left Plate Projection", true);
+            Property left_proj = new Property("Plate Left Projection", true);
             Property right_proj = new Property("Plate Right Projection", true);
             Property bot_plate = new Property("Bottom Plate", false);
             Property top_plate = new Property("Top Plate", false);
@@ -245,17 +245,17 @@ namespace MelriLix
                 top_plate
             };
 
-            // Each dimension is divided by the unit length ratio before it is written to the
+            // Each dimension is multiplied by the unit length ratio when it is read from the
             // symbol.
             foreach (Property p in properties)
             {
-                if (p.IsBoolean)
+                if (p.IsBoolean && symbol.Parameters.TryGetValue(p.Name, out bool flag))
                 {
-                    symbol.Parameters.TrySetValue(p.Name, p.BooleanValue);
+                    p.BooleanValue = flag;
                 }
-                else
+                else if (!p.IsBoolean && symbol.Parameters.TryGetValue(p.Name, out double value))
                 {
-                    symbol.Parameters.TrySetValue(p.Name, p.DoubleValue/MSDataUnitSystem.Unit.LengthRatio);
+                    p.DoubleValue = value*MSDataUnitSystem.Unit.LengthRatio;
                 }
             } 
             if (!top_plate.BooleanValue)

@@ -128,14 +128,12 @@ namespace MelriLix
                 val = 2;
             }
 
-            return new Section(0, Shape, fs.FamilyName, "Steel", fm.Name, "", "CC", _height.DoubleValue, _width.DoubleValue, _thickness.DoubleValue,
-                _topThickness.DoubleValue, _btmThickness.DoubleValue, _topProjection.DoubleValue, _btmProjection.DoubleValue, val, 0, 0, 0, 0, 0);
+            return new Section(0, Shape, fs.Name, "Steel", fm.Name, "", "CC", _height.DoubleValue, _width.DoubleValue, _thickness.DoubleValue,
+                val, _topThickness.DoubleValue, _topProjection.DoubleValue, _btmThickness.DoubleValue, _btmProjection.DoubleValue, 0, 0, 0, 0, 0);
         }
 
         /// <summary>
-        /// Writes the default dimensions onto the symbol, then checks the section against those
-        /// same defaults, so only a section whose dimensions are all zero with plates on both sides
-        /// can match.
+        /// Reads the symbol's dimensions and flags, then checks the section against them.
         /// </summary>
         public static bool IsMatch(Family family, FamilySymbol symbol, Section section)
         {
@@ -153,18 +151,18 @@ namespace MelriLix
             Property _width = new Property("Width", 0d);
             List<Property> props = new List<Property>() { _width, _height, _thickness, _topThickness, _btmThickness, _btmProjection, _topProjection, _hasTopPlate, _hasBtmPlate, _hasLhsProjection, _hasRhsProjection };
 
-            //Set the symbol to be the desired dimensions
+            //Read the symbol's dimensions
             foreach (var prop in props)
             {
-                if (prop.IsBoolean)
+                if (prop.IsBoolean && symbol.Parameters.TryGetValue(prop.Name, out bool flag))
                 {
-                    symbol.Parameters.TrySetValue(prop.Name, prop.BooleanValue);
+                    prop.BooleanValue = flag;
                 }
-                else
+                else if (!prop.IsBoolean && symbol.Parameters.TryGetValue(prop.Name, out double value))
                 {
-                    // Lengths are divided by the unit length ratio before being written to the
-                    // family; boolean flags are written as they are.
-                    symbol.Parameters.TrySetValue(prop.Name, prop.DoubleValue / MSDataUnitSystem.Unit.LengthRatio);
+                    // Lengths are multiplied by the unit length ratio when read from the family;
+                    // boolean flags are read as they are.
+                    prop.DoubleValue = value * MSDataUnitSystem.Unit.LengthRatio;
                 }
             }
 

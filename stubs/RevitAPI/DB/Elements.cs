@@ -171,7 +171,8 @@ namespace Autodesk.Revit.DB
 
         /// <summary>
         /// The type catalogue beside the family file (same name, .txt), by type name, or null without one.
-        /// Header: the type name column, then "name##spec##unit" columns; length values are turned into feet.
+        /// Header: the type name column, then "name##spec##unit" columns; length values are turned into feet,
+        /// whole numbers of an "other" column (Yes/No as 1 or 0) give integer parameters.
         /// </summary>
         private static Dictionary<string, List<Parameter>> ReadCatalogue(string familyPath)
         {
@@ -188,7 +189,9 @@ namespace Autodesk.Revit.DB
                 for (int i = 1; i < Math.Min(cells.Length, header.Length); i++)
                 {
                     string[] h = header[i];
-                    if (double.TryParse(cells[i], NumberStyles.Float, CultureInfo.InvariantCulture, out double v))
+                    if (h.Length > 1 && h[1].Equals("other", StringComparison.OrdinalIgnoreCase) && int.TryParse(cells[i], out int n))
+                        values.Add(new Parameter(h[0], StorageType.Integer, n));
+                    else if (double.TryParse(cells[i], NumberStyles.Float, CultureInfo.InvariantCulture, out double v))
                         values.Add(new Parameter(h[0], StorageType.Double, h.Length > 2 && h[1].Equals("length", StringComparison.OrdinalIgnoreCase) ? v / FeetPer(h[2]) : v));
                     else
                         values.Add(new Parameter(h[0], StorageType.String, cells[i]));
