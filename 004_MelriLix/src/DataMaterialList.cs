@@ -22,13 +22,12 @@ namespace MelriLix
         public ArrayList DiffOfOrigAndRevisedMaterialMS()
         {
             ArrayList changes = new ArrayList();
-            // tempL refers to the same dictionary as _original, so each removal below also removes
-            // the entry from _original.
-            Dictionary<int, MsMaterial> tempL = _original;
+            // tempL is a copy of _original, so the removals below leave _original as read.
+            Dictionary<int, MsMaterial> tempL = new Dictionary<int, MsMaterial>(_original);
 
             for (int i = 0; i < _revised.Count; i++)
             {
-                MsMaterial item = _revised[i];
+                MsMaterial item = _revised.ElementAt(i).Value;
                 if (tempL.Keys.Contains(item.iMAT))
                 {
                     if (item.CompareTo(tempL[item.iMAT]) != 0)

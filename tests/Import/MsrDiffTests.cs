@@ -116,6 +116,23 @@ namespace Tests.Import
         }
 
         [Fact]
+        public void MaterialsDiffLeavesTheBaseAsReadSoARepeatGivesTheSame()
+        {
+            string orig = MsrReadTests.Write(dir, "mat1.MSR", "*MATERIAL-MS\n   1,  STEEL,  S275,  275,  0\n   2,  CONC,  C30,  0,  30\n");
+            string rev = MsrReadTests.Write(dir, "mat2.MSR", "*MATERIAL-MS\n   1,  STEEL,  S355,  355,  0\n   3,  STEEL,  S275,  275,  0\n");
+            var data = new MSToDataModel();
+            Assert.True(data.ReadOriginalMsData(orig));
+            Assert.True(data.ReadRevisedMSData(rev));
+
+            for (int run = 0; run < 2; run++)
+            {
+                var changes = data.DataMaterialList.DiffOfOrigAndRevisedMaterialMS().Cast<MsMaterial>().ToDictionary(m => m.iMAT);
+                Assert.Equal(new[] { MemberStatus.Edit, MemberStatus.Delete, MemberStatus.New }, changes.Values.OrderBy(m => m.iMAT).Select(m => m.Flag).ToArray());
+            }
+            Assert.Equal(2, data.DataMaterialList.Original.Count);
+        }
+
+        [Fact]
         public void AMemberAlsoMovedInRevitShowsItsCurrentPlace()
         {
             var app = new Autodesk.Revit.ApplicationServices.Application();
