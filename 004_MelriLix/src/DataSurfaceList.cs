@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 
 namespace MelriLix
 {
@@ -74,13 +75,13 @@ namespace MelriLix
                 // Only the exact text "YES" after trimming counts as true; "yes" or "Y" read as
                 // false.
                 section.SameInOutPlane = array[2].ToString().Trim() == "YES";
-                section.ThicknessIn = Double.Parse(array[3]);
-                section.ThicknessOut = Double.Parse(array[4]);
+                section.ThicknessIn = Double.Parse(array[3], CultureInfo.InvariantCulture);
+                section.ThicknessOut = Double.Parse(array[4], CultureInfo.InvariantCulture);
                 // Material and span direction are read only when both trailing fields are present;
                 // a row with six fields drops the material too.
                 bool bnRFOption = array.Length >= 7;
                 section.MaterialName = bnRFOption ? array[5].Trim() : "";
-                section.SpanDirection = bnRFOption ? Double.Parse(array[6]) : 0.0;
+                section.SpanDirection = bnRFOption ? Double.Parse(array[6], CultureInfo.InvariantCulture) : 0.0;
 
                 return Tuple.Create(section.Id, section);
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 
 namespace MelriLix
 {
@@ -38,9 +39,8 @@ namespace MelriLix
         /// <summary>
         /// Scans for the line that starts with the command name, then parses each following
         /// non-blank, non-';' line until a line starting with '*'. Any exception (a bad number or
-        /// too few fields) is caught and written to the console, so the table holds only the rows
-        /// parsed before the failure. The table is cleared first, so a repeated call does not mix
-        /// files.
+        /// too few fields) is written to the console and thrown on to the caller. The table is
+        /// cleared first, so a repeated call does not mix files.
         /// </summary>
         public System.Collections.Hashtable ReadOriginalMSCmd(ref string[] strArr)
         {
@@ -86,6 +86,7 @@ namespace MelriLix
             {
                 string s = e.ToString();
                 Console.WriteLine(e);
+                throw;
             }
 
             return m_OrigMSList;
@@ -136,6 +137,7 @@ namespace MelriLix
             {
                 string s = e.ToString();
                 Console.WriteLine(e);
+                throw;
             }
             return m_RevisedMSList;
         }
@@ -189,7 +191,8 @@ namespace MelriLix
         }
 
         /// <summary>
-        /// Returns every entry of the original table as a Section copy flagged Delete. The loop
+        /// Returns every entry of the original table as a Section flagged Delete (number, type, and
+        /// inner and outer thickness as D1 and D2). The loop
         /// over the revised list is empty, so no original entry is removed by matching. htTemp
         /// refers to the same table as m_OrigMSList, not a copy.
         /// </summary>
@@ -206,9 +209,9 @@ namespace MelriLix
             {
                 foreach (System.Collections.DictionaryEntry entry in htTemp)
                 {
-                    // Each value is cast to Section. The values AddToOriginalList stores are
-                    // Thickness, so unless the table was filled another way, this cast throws.
-                    Section data = new Section((Section)entry.Value);
+                    // The values AddToOriginalList stores are Thickness.
+                    Thickness thickness = (Thickness)entry.Value;
+                    Section data = new Section { Id = thickness.iTHK, shape = thickness.sType, D1 = thickness.dTHIK_IN, D2 = thickness.dTHIK_OUT };
                     data.Flag = MemberStatus.Delete;
                     alDeletedThicknessMS.Add(data);
                 }
@@ -252,15 +255,15 @@ namespace MelriLix
             data.sType = mpArr[1].ToString().Trim();
             data.bSAME = (mpArr[2].ToString().Trim() == "YES" ? true : false);
 
-            data.dTHIK_IN = Double.Parse(mpArr[3].ToString().Trim());
-            data.dTHIK_OUT = Double.Parse(mpArr[4].ToString().Trim());
+            data.dTHIK_IN = Double.Parse(mpArr[3].ToString().Trim(), CultureInfo.InvariantCulture);
+            data.dTHIK_OUT = Double.Parse(mpArr[4].ToString().Trim(), CultureInfo.InvariantCulture);
 
             // Layer info and span direction are read only when both are present. A row with 6
             // fields drops the sixth.
             if (mpArr.Length >= 7)
             {
                 data.LayerInfo = mpArr[5].Trim();
-                data.SpanDir = Double.Parse(mpArr[6].ToString().Trim());
+                data.SpanDir = Double.Parse(mpArr[6].ToString().Trim(), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -288,13 +291,13 @@ namespace MelriLix
             data.sType = mpArr[1].ToString().Trim();
             data.bSAME = (mpArr[2].ToString().Trim() == "YES" ? true : false);
 
-            data.dTHIK_IN = Double.Parse(mpArr[3].ToString().Trim());
-            data.dTHIK_OUT = Double.Parse(mpArr[4].ToString().Trim());
+            data.dTHIK_IN = Double.Parse(mpArr[3].ToString().Trim(), CultureInfo.InvariantCulture);
+            data.dTHIK_OUT = Double.Parse(mpArr[4].ToString().Trim(), CultureInfo.InvariantCulture);
 
             if (mpArr.Length >= 7)
             {
                 data.LayerInfo = mpArr[5].Trim();
-                data.SpanDir = Double.Parse(mpArr[6].ToString().Trim());
+                data.SpanDir = Double.Parse(mpArr[6].ToString().Trim(), CultureInfo.InvariantCulture);
             }
             else
             {

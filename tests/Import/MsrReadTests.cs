@@ -153,6 +153,31 @@ namespace Tests.Import
         }
 
         [Fact]
+        public void ThicknessesReadWithPointDecimalsUnderACommaLocaleAndTheBaseTableListsAsDeleted()
+        {
+            string[] lines = { "*THICKNESS", "   1,  WALL,  YES,  0.3,  0.3,  Concrete,  0", "   2,  FLOOR,  NO,  0.2,  0.25", "*ELEMENT" };
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var table = new DataThicknessList();
+                table.ReadOriginalMSCmd(ref lines);
+                Assert.Equal(0.25, ((Thickness)table.OrigMSList[2]).dTHIK_OUT);
+                var deleted = table.DiffOfOrigAndRevisedThicknessMS().Cast<Section>().OrderBy(s => s.Id).ToList();
+                Assert.Equal(new[] { 1, 2 }, deleted.Select(s => s.Id));
+                Assert.All(deleted, s => Assert.Equal(MemberStatus.Delete, s.Flag));
+
+                var data = new MSToDataModel();
+                Assert.True(data.ReadRevisedMSData(Write(dir, "thickness.MSR", string.Join("\n", lines))));
+                Assert.Equal(0.25, data.DataSurfaceList.Revised[2].ThicknessOut);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void AMissingFileIsAFailedRead()
         {
             var data = new MSToDataModel();
