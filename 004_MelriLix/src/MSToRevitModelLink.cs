@@ -133,9 +133,9 @@ namespace MelriLix
                 // record changed IDs
                 int[] changed = updater.changedIDsArr();
 
-                // New IDs are appended only when the caller's array already has entries. A null or
-                // empty changedIDs is left as it is.
-                if (changed != null && changed.Length != 0 && changedIDs != null && changedIDs.Length != 0)
+                // New IDs are appended to the caller's array, even an empty one. A null changedIDs
+                // is left as it is.
+                if (changed != null && changed.Length != 0 && changedIDs != null)
                 {
                     // append the changed list IDs
                     int oldLength = changedIDs.Length;
@@ -185,6 +185,7 @@ namespace MelriLix
             // between each CRLF pair.
             StreamReader reader = new StreamReader(MSRFileName);
             string FileContent = reader.ReadToEnd();
+            reader.Close();
             string[] strContent = FileContent.Split("\r\n".ToCharArray());
 
             int MSRFileVerNo = 0;
@@ -205,7 +206,6 @@ namespace MelriLix
                     break;
                 }
             }
-            reader.Close();
             if (MSRFileVerNo != CurFileVerNo)
             {
                 return false;

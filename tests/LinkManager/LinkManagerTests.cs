@@ -195,6 +195,26 @@ namespace Tests.LinkManagerJobs
         }
 
         [Fact]
+        public void M6_ANewModelFromALinkWithNoChangedIdsYetRecordsTheCreatedMember()
+        {
+            doc = app.NewProjectDocument();
+            doc.SaveAs(model);
+            var settings = new LinkSettings();
+            settings.Initialise();
+            settings.ChangedIds = new int[0];
+            settings.MSRevNoExported = 1;
+            using (var w = new StreamWriter(link)) new System.Xml.Serialization.XmlSerializer(typeof(LinkSettings)).Serialize(w, settings);
+            File.WriteAllText(Path.Combine(dir, "job1.MSR"), "*VERSION\r\n   15.02.01\r\n*UNIT\r\n   kN, m\r\n*STORY\r\n   Level 1,  0,  YES\r\n   Level 2,  4,  NO\r\n" +
+                "*SECTION\r\n   1,  steelISection,  UB 203x133x25,  Steel,  UB-Universal Beams,  0.2032, 0.1332, 0.0057, 0.0078, 0.0076, 0, 0, 0, 0, 0, 0, 0,  UB\r\n" +
+                "*ELEMENT\r\n   1,  BEAM,  1,  1,  1,  2,  0,  0, 0, 4,  6, 0, 4\r\n*REVITMGTMAP\r\n  9001, 1, element\r\n");
+
+            Modal.Answer(Window("Create New Model from Link", w => w.LinkFileName = link), Modal.MessageBox("Yes"), Summary(new List<string>()));
+            Assert.Equal(Result.Succeeded, Run());
+            int created = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Single().Id.IntegerValue;
+            Assert.Equal(new[] { 9001, created }, LinkFile().ChangedIds);
+        }
+
+        [Fact]
         public void M4_SubmitChangesWritesTheRevisionMovedOnOnlyOnceTheOtherSideImportedTheLastOne()
         {
             Model();
