@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace MelriLix
 {
@@ -18,12 +19,11 @@ namespace MelriLix
             string[] columns = row.Split(',');
             Constraint constraint = new Constraint();
 
-            // int.Parse and double.Parse throw on blank or malformed fields, and the current
-            // culture decides the decimal separator.
+            // int.Parse and double.Parse throw on blank or malformed fields; decimals have a point.
             constraint.iNo = int.Parse(columns[0]);
-            constraint.x = double.Parse(columns[1]);
-            constraint.y = double.Parse(columns[2]);
-            constraint.z = double.Parse(columns[3]);
+            constraint.x = double.Parse(columns[1], CultureInfo.InvariantCulture);
+            constraint.y = double.Parse(columns[2], CultureInfo.InvariantCulture);
+            constraint.z = double.Parse(columns[3], CultureInfo.InvariantCulture);
             constraint.constraint = columns[4].Trim();
             constraint.group = columns[5].Trim();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -105,7 +106,7 @@ namespace MelriLix
             // 6. Curved beams, walls and floors do not.
             if (item.Type < ElementType.CURVEDBEAM)
             {
-                item.Angle = double.Parse(columns[6].Trim());
+                item.Angle = double.Parse(columns[6].Trim(), CultureInfo.InvariantCulture);
             }
             
             return Tuple.Create(item.Id, item);
@@ -175,13 +176,13 @@ namespace MelriLix
             // Six values: the start point x, y, z, then the end point x, y, z.
             e.InitializeCoordinates(6);
 
-            e.Coordinates[0] = double.Parse(columns[7]);
-            e.Coordinates[1] = double.Parse(columns[8]);
-            e.Coordinates[2] = double.Parse(columns[9]);
+            e.Coordinates[0] = double.Parse(columns[7], CultureInfo.InvariantCulture);
+            e.Coordinates[1] = double.Parse(columns[8], CultureInfo.InvariantCulture);
+            e.Coordinates[2] = double.Parse(columns[9], CultureInfo.InvariantCulture);
 
-            e.Coordinates[3] = double.Parse(columns[10]);
-            e.Coordinates[4] = double.Parse(columns[11]);
-            e.Coordinates[5] = double.Parse(columns[12]);
+            e.Coordinates[3] = double.Parse(columns[10], CultureInfo.InvariantCulture);
+            e.Coordinates[4] = double.Parse(columns[11], CultureInfo.InvariantCulture);
+            e.Coordinates[5] = double.Parse(columns[12], CultureInfo.InvariantCulture);
 
             // default
             e.ZJust = 0;
@@ -207,21 +208,21 @@ namespace MelriLix
             // Each point is one column of the form "x:y:z".
             string[] start = columns[7].Split(':');
             e.StartPoint = new double[3];
-            e.StartPoint[0] = double.Parse(start[0]);
-            e.StartPoint[1] = double.Parse(start[1]);
-            e.StartPoint[2] = double.Parse(start[2]);
+            e.StartPoint[0] = double.Parse(start[0], CultureInfo.InvariantCulture);
+            e.StartPoint[1] = double.Parse(start[1], CultureInfo.InvariantCulture);
+            e.StartPoint[2] = double.Parse(start[2], CultureInfo.InvariantCulture);
 
             string[] mid = columns[8].Split(':');
             e.MidPoint = new double[3];
-            e.MidPoint[0] = double.Parse(mid[0]);
-            e.MidPoint[1] = double.Parse(mid[1]);
-            e.MidPoint[2] = double.Parse(mid[2]);
+            e.MidPoint[0] = double.Parse(mid[0], CultureInfo.InvariantCulture);
+            e.MidPoint[1] = double.Parse(mid[1], CultureInfo.InvariantCulture);
+            e.MidPoint[2] = double.Parse(mid[2], CultureInfo.InvariantCulture);
             
             string[] end = columns[9].Split(':');
             e.EndPoint = new double[3];
-            e.EndPoint[0] = double.Parse(end[0]);
-            e.EndPoint[1] = double.Parse(end[1]);
-            e.EndPoint[2] = double.Parse(end[2]);
+            e.EndPoint[0] = double.Parse(end[0], CultureInfo.InvariantCulture);
+            e.EndPoint[1] = double.Parse(end[1], CultureInfo.InvariantCulture);
+            e.EndPoint[2] = double.Parse(end[2], CultureInfo.InvariantCulture);
 
             // this is still used by topo comparison routines
             e.InitializeCoordinates(9);
@@ -258,9 +259,9 @@ namespace MelriLix
                 if (!String.IsNullOrWhiteSpace(data[index]))
                 {
                     string[] cordArr = data[index].Split(',');
-                    e.Coordinates[i * 3] = double.Parse(cordArr[0]); 
-                    e.Coordinates[(i * 3) + 1] = double.Parse(cordArr[1]); 
-                    e.Coordinates[(i * 3) + 2] = double.Parse(cordArr[2]);   
+                    e.Coordinates[i * 3] = double.Parse(cordArr[0], CultureInfo.InvariantCulture); 
+                    e.Coordinates[(i * 3) + 1] = double.Parse(cordArr[1], CultureInfo.InvariantCulture); 
+                    e.Coordinates[(i * 3) + 2] = double.Parse(cordArr[2], CultureInfo.InvariantCulture);   
                     i++;
                 }
             }            

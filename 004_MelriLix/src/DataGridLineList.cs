@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace MelriLix
 {
@@ -17,10 +18,10 @@ namespace MelriLix
             string[] columns = row.Split(',');
             GridLine item = new GridLine();
             item.glName = columns[0].Trim();
-            item.X1 = double.Parse(columns[1]);
-            item.X2 = double.Parse(columns[2]);
-            item.Y1 = double.Parse(columns[3]);
-            item.Y2 = double.Parse(columns[4]);
+            item.X1 = double.Parse(columns[1], CultureInfo.InvariantCulture);
+            item.X2 = double.Parse(columns[2], CultureInfo.InvariantCulture);
+            item.Y1 = double.Parse(columns[3], CultureInfo.InvariantCulture);
+            item.Y2 = double.Parse(columns[4], CultureInfo.InvariantCulture);
 
             return Tuple.Create(item.glName, item);
         }

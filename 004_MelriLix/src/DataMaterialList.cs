@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -84,8 +85,8 @@ namespace MelriLix
             }
 
             // Column order in the file is type, name, fy, fc.
-            item.fy = double.Parse(columns[3]);
-            item.fc = double.Parse(columns[4]);
+            item.fy = double.Parse(columns[3], CultureInfo.InvariantCulture);
+            item.fc = double.Parse(columns[4], CultureInfo.InvariantCulture);
             item.mName = columns[2].Trim();
 
             return Tuple.Create(item.iMAT, item);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,9 +83,9 @@ namespace MelriLix
             string[] columns = row.Split(',');
             Node node = new Node();
             node.iNo = int.Parse(columns[0].ToString().Trim());
-            node.cx = double.Parse(columns[1].ToString().Trim());
-            node.cy = double.Parse(columns[2].ToString().Trim());
-            node.cz = double.Parse(columns[3].ToString().Trim());
+            node.cx = double.Parse(columns[1].ToString().Trim(), CultureInfo.InvariantCulture);
+            node.cy = double.Parse(columns[2].ToString().Trim(), CultureInfo.InvariantCulture);
+            node.cz = double.Parse(columns[3].ToString().Trim(), CultureInfo.InvariantCulture);
 
             return Tuple.Create(node.iNo, node);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace MelriLix
 {
@@ -19,25 +20,25 @@ namespace MelriLix
             AnalysisResults item = new AnalysisResults();
             
             item.IMem = int.Parse(columns[0]);
-            item.Fvx1 = double.Parse(columns[1]);
-            item.Fvx2 = double.Parse(columns[2]);
-            item.Fvy1 = double.Parse(columns[3]);
-            item.Fvy2 = double.Parse(columns[4]);
-            item.MxMax1 = double.Parse(columns[5]);
-            item.MxMax2 = double.Parse(columns[6]);
-            item.MxMaxInt = double.Parse(columns[7]);
-            item.MxMin1 = double.Parse(columns[8]);
-            item.MxMin2 = double.Parse(columns[9]);
-            item.MyMax1 = double.Parse(columns[10]);
-            item.MyMax2 = double.Parse(columns[11]);
-            item.MyMaxInt = double.Parse(columns[12]);
-            item.MyMin1 = double.Parse(columns[13]);
-            item.MyMin2 = double.Parse(columns[14]);
-            item.AxialComp = double.Parse(columns[15]);
-            item.AxialTen = double.Parse(columns[16]);
-            item.TorqMax1 = double.Parse(columns[17]);
-            item.TorqMax2 = double.Parse(columns[18]);
-            item.CompTransvReinf = double.Parse(columns[19]);
+            item.Fvx1 = double.Parse(columns[1], CultureInfo.InvariantCulture);
+            item.Fvx2 = double.Parse(columns[2], CultureInfo.InvariantCulture);
+            item.Fvy1 = double.Parse(columns[3], CultureInfo.InvariantCulture);
+            item.Fvy2 = double.Parse(columns[4], CultureInfo.InvariantCulture);
+            item.MxMax1 = double.Parse(columns[5], CultureInfo.InvariantCulture);
+            item.MxMax2 = double.Parse(columns[6], CultureInfo.InvariantCulture);
+            item.MxMaxInt = double.Parse(columns[7], CultureInfo.InvariantCulture);
+            item.MxMin1 = double.Parse(columns[8], CultureInfo.InvariantCulture);
+            item.MxMin2 = double.Parse(columns[9], CultureInfo.InvariantCulture);
+            item.MyMax1 = double.Parse(columns[10], CultureInfo.InvariantCulture);
+            item.MyMax2 = double.Parse(columns[11], CultureInfo.InvariantCulture);
+            item.MyMaxInt = double.Parse(columns[12], CultureInfo.InvariantCulture);
+            item.MyMin1 = double.Parse(columns[13], CultureInfo.InvariantCulture);
+            item.MyMin2 = double.Parse(columns[14], CultureInfo.InvariantCulture);
+            item.AxialComp = double.Parse(columns[15], CultureInfo.InvariantCulture);
+            item.AxialTen = double.Parse(columns[16], CultureInfo.InvariantCulture);
+            item.TorqMax1 = double.Parse(columns[17], CultureInfo.InvariantCulture);
+            item.TorqMax2 = double.Parse(columns[18], CultureInfo.InvariantCulture);
+            item.CompTransvReinf = double.Parse(columns[19], CultureInfo.InvariantCulture);
             item.CompNoOfStuds = int.Parse(columns[20]);
             item.CompStudType = columns[21].Trim();
 

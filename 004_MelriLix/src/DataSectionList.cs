@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace MelriLix
 {
@@ -33,7 +34,7 @@ namespace MelriLix
             double[] d = new double[12];
             for (int i = 0; i < d.Length; i++)
             {
-                d[i] = double.Parse(columns[5 + i]);
+                d[i] = double.Parse(columns[5 + i], CultureInfo.InvariantCulture);
             }
             string steelType = columns.Length > 17 ? columns[17].Trim() : "";
 

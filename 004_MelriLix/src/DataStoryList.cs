@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using System;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -88,7 +89,7 @@ namespace MelriLix
             Story item = new Story();
 
             item.sName = columns[0].Trim();
-            item.level = double.Parse(columns[1]);            
+            item.level = double.Parse(columns[1], CultureInfo.InvariantCulture);            
             // Only "YES" in any case counts as true.
             item.bFLDIAP = (columns[2].ToUpper().Trim() == "YES") ? true : false;
             // default, old Plain MS files will not have this item, we populate them after reading.

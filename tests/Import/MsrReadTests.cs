@@ -153,6 +153,21 @@ namespace Tests.Import
         }
 
         [Fact]
+        public void ReadsTheSameUnderACommaLocale()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                ReadsEveryRecordOfANewModelsFile();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ThicknessesReadWithPointDecimalsUnderACommaLocaleAndTheBaseTableListsAsDeleted()
         {
             string[] lines = { "*THICKNESS", "   1,  WALL,  YES,  0.3,  0.3,  Concrete,  0", "   2,  FLOOR,  NO,  0.2,  0.25", "*ELEMENT" };
