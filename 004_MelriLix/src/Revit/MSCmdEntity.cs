@@ -256,12 +256,16 @@ namespace Revit
             public int CompareTo(MsElement obj)
             {
                 MsElement e = (MsElement)obj;
+                if(Coordinates.Length!=e.Coordinates.Length)
+                {
+                    return 1;
+                }
                 if(Coordinates.Length==6)
                 {
                     bool match = true;
                     for(int i=0; i<Coordinates.Length; i++)
                     {
-                        if(Math.Abs(Coordinates[i])-e.Coordinates[i]>PRECISION)
+                        if(Math.Abs(Coordinates[i]-e.Coordinates[i])>PRECISION)
                         {
                             match = false;
                             break;
@@ -271,11 +275,11 @@ namespace Revit
                     {
                         for(int i=0; i<Coordinates.Length-3; i++)
                         {
-                            if(Math.Abs(Coordinates[i])-e.Coordinates[i+3]>PRECISION)
+                            if(Math.Abs(Coordinates[i]-e.Coordinates[i+3])>PRECISION)
                             {
                                 return 1;
                             }
-                            else if(Math.Abs(Coordinates[i+3])-e.Coordinates[i]>PRECISION)
+                            else if(Math.Abs(Coordinates[i+3]-e.Coordinates[i])>PRECISION)
                             {
                                 return 1;
                             }
@@ -300,11 +304,11 @@ namespace Revit
                 {
                     return 1;
                 }
-                if(SurfaceId>e.SurfaceId)
+                if(SurfaceId!=e.SurfaceId)
                 {
                     return 1;
                 }
-                if(SubTypeId>e.SubTypeId)
+                if(SubTypeId!=e.SubTypeId)
                 {
                     return 1;
                 }
