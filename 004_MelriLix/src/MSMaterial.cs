@@ -115,10 +115,9 @@ namespace MelriLix {
 		{ 
 			// Throws InvalidCastException unless obj is a boxed MsMaterial.
 			var tmp = (MsMaterial) obj;
-			// Any two different types return 1 in both directions, so type alone gives no
-			// consistent order.
+			// Different types are ordered by type, e.g. STEEL before CONC.
 			if (type != tmp.type)
-				return 1;
+				return type < tmp.type ? -1 : 1;
 			if (type == MaterialType.STEEL)
 			{
 				// Only steel materials are ordered by fy, e.g. 250 before 355; all others compare
