@@ -2,8 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
@@ -673,8 +675,11 @@ namespace MelriLix
         /// <summary>Writes every record; false when the file can't be written.</summary>
         public bool writeRevitModelToMS()
         {
+            // Numbers are written with a decimal point whatever the user's culture: commas separate the fields.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             try
             {
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
                 using (StreamWriter sw = new StreamWriter(m_file))
                 {
                     double ratio = RevitToMS.unitConversion.LengthRatio;
@@ -731,6 +736,10 @@ namespace MelriLix
             {
                 Trace.WriteLine(MelriLixText.WriteMSException + " " + ex.Message);
                 return false;
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
             return true;
         }

@@ -77,11 +77,11 @@ namespace MelriLix
 
         private void convertRevitBeamLoadPressureToDisplayUnit(ref Pressure pre)
         {
-            // Only the three load magnitudes are scaled by the line load ratio. Vx, Vy and Vz are
+            // Only the three load magnitudes are scaled by the area load ratio. Vx, Vy and Vz are
             // written unchanged.
-            pre.P1 = pre.P1 * RevitToMS.unitConversion.LineLoadForceRatio;
-            pre.P2 = pre.P2 * RevitToMS.unitConversion.LineLoadForceRatio;
-            pre.PU = pre.PU * RevitToMS.unitConversion.LineLoadForceRatio;
+            pre.P1 = pre.P1 * RevitToMS.unitConversion.AreaLoadRatio;
+            pre.P2 = pre.P2 * RevitToMS.unitConversion.AreaLoadRatio;
+            pre.PU = pre.PU * RevitToMS.unitConversion.AreaLoadRatio;
         }
 
         public override void writeCmd(StreamWriter sw)
