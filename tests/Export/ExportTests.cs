@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -200,6 +201,26 @@ namespace Tests.Export
             Assert.Equal("DL", Read(new DataSTLoadCaseList(), file).Original["DL"].lcName);
             string conload = File.ReadAllLines(file).SkipWhile(l => !l.StartsWith("*CONLOAD")).ElementAt(2);
             Assert.Equal(-10, double.Parse(conload.Split(',')[3]), 6);
+        }
+
+        [Fact]
+        public void LoadsAreWrittenInFileUnitsWithADecimalPointInACommaCulture()
+        {
+            var dead = LoadCase.Create(doc, "DL", LoadNatureCategory.Dead);
+            // 2.5 kN down at the beam's far end, 1.5 kN/m2 down on the floor, in Revit's internal units
+            PointLoad.Create(doc, P(6000, 0, 4000), new XYZ(0, 0, -2500 / 0.3048), XYZ.Zero, dead.Id);
+            AreaLoad.Create(doc, floor.Id, new XYZ(0, 0, -1500 * 0.3048), dead.Id);
+            CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            string file;
+            try { file = Export("m", false); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+
+            string[] Record(string cmd) => File.ReadAllLines(file).SkipWhile(l => !l.StartsWith(cmd)).ElementAt(2).Split(',');
+            Assert.Equal(7, Record("*CONLOAD").Length);
+            Assert.Equal(-2.5, double.Parse(Record("*CONLOAD")[3], CultureInfo.InvariantCulture), 6);
+            Assert.Equal(13, Record("*PRESSURE").Length);
+            Assert.Equal(-1.5, double.Parse(Record("*PRESSURE")[9], CultureInfo.InvariantCulture), 6);
         }
     }
 }
