@@ -251,10 +251,11 @@ namespace MelriLix
                 Wall wall = GetWall(convertedCoordinates, wallType);
 
                 // add element id to element map
-                if (wall.Id.IntegerValue != 0 && element.Id != 0)
+                if (wall.Id.IntegerValue != 0 && element.RevitId != 0)
                 {
-                    // The id is checked but RevitId is the key. Add throws on a duplicate key, and
-                    // the catch below then drops the Regenerate call.
+                    // A RevitId of 0 marks an element with no key to record, so walls without one
+                    // don't share the key 0. Add throws on a duplicate key, and the catch below
+                    // then drops the Regenerate call.
                     _updater.ElementIdRevitIdMap.Add(element.RevitId, wall.Id.IntegerValue);
                 }
 

@@ -230,8 +230,10 @@ namespace MelriLix
                     if (MessageBox.Show(sMsg, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
                     {
                         // Returning inside the using block disposes the started transaction
-                        // without a commit, which rolls it back. The progress form is already
-                        // shown at this point, and the database is left open on this path.
+                        // without a commit, which rolls it back. The progress form shown above
+                        // is closed, and the database too.
+                        m_MSToRevitModelLink.ImportProgressForm.Close();
+                        Functions.CloseDatabase();
                         return false;
                     }
 
@@ -243,6 +245,8 @@ namespace MelriLix
                     var caption = "RenleDor Revit Import";
                     if (MessageBox.Show(sMsg, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
                     {
+                        m_MSToRevitModelLink.ImportProgressForm.Close();
+                        Functions.CloseDatabase();
                         return false;
                     }
 
@@ -518,11 +522,11 @@ namespace MelriLix
                 Element element = m_MSToRevitModelDoc.Document.GetElement(elementId);
                 if ((element != null))
                 {
-                    m_MSToRevitModelDoc.Document.Delete(elementId);
                     Level level2 = element as Level;
-                    // The key is read from the deleted element reference. An exception here is
-                    // caught below and makes the method return false.
+                    // The key is read before the level is deleted, as a deleted element can't be
+                    // read. An exception here is caught below and makes the method return false.
                     LevelMap.Remove((int)Math.Round(level2.ProjectElevation * 1000));
+                    m_MSToRevitModelDoc.Document.Delete(elementId);
                 }
             }
             catch (Exception err)
@@ -650,7 +654,7 @@ namespace MelriLix
 
             int pos1 = symbolName.IndexOf("[");
             int pos2 = symbolName.IndexOf("]");
-            if (Math.Abs(pos1 - pos2) > 0)
+            if (pos1 >= 0 && Math.Abs(pos1 - pos2) > 0)
                 symbolName = symbolName.Substring(0, pos1);
             else
             {

@@ -196,9 +196,10 @@ namespace MelriLix
                     asset.MinimumTensileStrength = 195072000; // 28300psi ~ N/m^2
                     asset.MinimumYieldStress = 140208000;
                 }
-                // PropertySetElement.Create throws if an asset with the same name already exists,
-                // and that exception is logged and returns false.
-                pse = PropertySetElement.Create(_updater.Document, asset);
+                // An asset of the grade made for an earlier material is used again, as
+                // PropertySetElement.Create throws on a name already in use.
+                pse = new FilteredElementCollector(_updater.Document).OfClass(typeof(PropertySetElement)).Cast<PropertySetElement>().FirstOrDefault(x => x.Name == asset.Name)
+                    ?? PropertySetElement.Create(_updater.Document, asset);
                 return true;
             }
             catch (Exception ex)
