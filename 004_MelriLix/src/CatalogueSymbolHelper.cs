@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -239,7 +240,7 @@ namespace MelriLix
                 foreach (var pName in _nameValueMap)
                 {
                     double aValue;
-                    if (columnTitleIndexMap.TryGetValue(pName.Key, out var index) && index < strValues.Length && double.TryParse(strValues[index], out aValue))
+                    if (columnTitleIndexMap.TryGetValue(pName.Key, out var index) && index < strValues.Length && double.TryParse(strValues[index], NumberStyles.Float, CultureInfo.InvariantCulture, out aValue))
                     {
                         numberMatchCounter++;
 

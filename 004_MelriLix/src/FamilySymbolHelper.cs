@@ -180,7 +180,8 @@ namespace MelriLix
             Family family;
             // A family is loaded only when no usable type is already available and the file exists
             // on disk.
-            if (symbol == null && File.Exists(familyPath) && _updater.Document.LoadFamily(familyPath, out family))
+            // A family already in the document does not load again; its types are used instead.
+            if (symbol == null && File.Exists(familyPath) && (_updater.Document.LoadFamily(familyPath, out family) || TryGetLoadedFamily(familyPath, out family)))
             {
                 foreach (ElementId id in family.GetFamilySymbolIds())
                 {
@@ -209,6 +210,16 @@ namespace MelriLix
             }
 
             return symbol;
+        }
+
+        private bool TryGetLoadedFamily(string familyPath, out Family family)
+        {
+            using (var collector = new FilteredElementCollector(_updater.Document))
+            {
+                family = collector.OfClass(typeof(Family)).Cast<Family>()
+                    .FirstOrDefault(x => x.Name.EqualsIgnoreCase(Path.GetFileNameWithoutExtension(familyPath)));
+            }
+            return family != null;
         }
 
         /// <summary>
@@ -274,8 +285,9 @@ namespace MelriLix
                         duplicate = csh.TryGetCatalogueSymbol(currentPath, catalogueInfo, duplicate);
                         if (duplicate == null)
                         {
-                            // duplicate is null at this point, so SetSymbolParameterValues
-                            // receives a null symbol to duplicate.
+                            // Without a catalogue type the existing type is duplicated and
+                            // resized.
+                            duplicate = existing;
                             SetSymbolParameterValues(_section, catalogueInfo, ref duplicate);
                         }
 
@@ -312,12 +324,13 @@ namespace MelriLix
                         if (ParametersMatch(existingSection, parameterNames))
                         {
                             bestMatch = info;
-                            // For channels mapped with swapped legs, D1 and D2 of the shared
-                            // section are exchanged; this change persists in _section for every
-                            // later step and call.
+                            // For angles mapped with swapped legs, D1 and D2 are exchanged in a
+                            // copy of the section, so _section keeps its legs for every later
+                            // comparison, step and call.
+                            var section = _section;
                             if (info.Shape == SectionShape.SteelUnEqAngSLBB && info.HasSwappedLegs)
                             {
-                                SwapSectionLegs(ref _section);
+                                SwapSectionLegs(ref section);
                             }
 
                             //  Values cannot just be changed - the section family is used to detailing and
@@ -326,7 +339,7 @@ namespace MelriLix
                             duplicate = existingSection;
                             // An exact dimensional match is returned as is, with no new type
                             // created.
-                            if (ShapeAndParametersMatch(_section, info, existingSection))
+                            if (ShapeAndParametersMatch(section, info, existingSection))
                             {
                                 return true;
                             }
@@ -342,6 +355,10 @@ namespace MelriLix
                 //  We can't just change the parameters because we may need to change
                 //  a linked value such as the depth
                 // check for custom catalogue family first
+                if (bestMatch.Shape == SectionShape.SteelUnEqAngSLBB && bestMatch.HasSwappedLegs)
+                {
+                    SwapSectionLegs(ref _section);
+                }
                 duplicate = CheckForCatalogueSymbol(bestMatch, duplicate);
                 return true;
             }
@@ -521,10 +538,11 @@ namespace MelriLix
         }
 
         /// <summary>
-        /// Swaps the two leg dimensions of the section passed in.
+        /// Replaces the section passed in with a copy whose two leg dimensions are swapped.
         /// </summary>
         private void SwapSectionLegs(ref Section section)
         {
+            section = new Section(section);
             var temp = section.D1;
             section.D1 = section.D2;
             section.D2 = temp;
