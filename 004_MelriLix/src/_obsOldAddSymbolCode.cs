@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -56,12 +57,12 @@ namespace MelriLix
                             bool fhasCatalogFile = File.Exists(fcatLogFilePath);
                             // The result can be either a catalogue type from the same family file
                             // or a copy of the matched type with the section's dimensions.
-                            newSect = checkUnequalAngle(famMap, newSect);
+                            Section legSect = checkUnequalAngle(famMap, newSect);
                             bool boolp;
-                            dupFamSymbol = loadSymbolFromCatologueFile(fhasCatalogFile, famMap, newSect, fcatLogFilePath, fUsedfam, dupFamSymbol, out boolp);
+                            dupFamSymbol = loadSymbolFromCatologueFile(fhasCatalogFile, famMap, legSect, fcatLogFilePath, fUsedfam, dupFamSymbol, out boolp);
                             if (dupFamSymbol == null)
                             {
-                                dupFamSymbol = DuplicateSectSetParams(newSect, fs, famMap); 
+                                dupFamSymbol = DuplicateSectSetParams(legSect, fs, famMap); 
                             }
                             if (dupFamSymbol != null)
                             {
@@ -139,12 +140,12 @@ namespace MelriLix
                     string fUsedfam = Path.Combine(matchfamMap.FamilyPath, matchfamMap.FamilyName) + ".rfa";
                     string fcatLogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
                     bool fhasCatalogFile = File.Exists(fcatLogFilePath);
-                    newSect = checkUnequalAngle(matchfamMap, newSect);
+                    Section legSect = checkUnequalAngle(matchfamMap, newSect);
                     bool boolp;
-                    dupFamSymbol = loadSymbolFromCatologueFile(fhasCatalogFile, matchfamMap, newSect, fcatLogFilePath, fUsedfam, dupFamSymbol, out boolp);
+                    dupFamSymbol = loadSymbolFromCatologueFile(fhasCatalogFile, matchfamMap, legSect, fcatLogFilePath, fUsedfam, dupFamSymbol, out boolp);
                     if (dupFamSymbol == null)
                     {
-                        dupFamSymbol = DuplicateSectSetParams(newSect, matchfs, matchfamMap);
+                        dupFamSymbol = DuplicateSectSetParams(legSect, matchfs, matchfamMap);
                     }
                     if (dupFamSymbol != null)
                     {
@@ -257,12 +258,12 @@ namespace MelriLix
                     string fUsedfam = Path.Combine(matchfamMap.FamilyPath, matchfamMap.FamilyName) + ".rfa";
                     string fcatLogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
                     bool fhasCatalogFile = File.Exists(fcatLogFilePath);
-                    newSect = checkUnequalAngle(matchfamMap, newSect);
+                    Section legSect = checkUnequalAngle(matchfamMap, newSect);
                     bool boolp;
-                    dupFamSymbol = loadSymbolFromCatologueFile(fhasCatalogFile, matchfamMap, newSect, fcatLogFilePath, fUsedfam, dupFamSymbol, out boolp);
+                    dupFamSymbol = loadSymbolFromCatologueFile(fhasCatalogFile, matchfamMap, legSect, fcatLogFilePath, fUsedfam, dupFamSymbol, out boolp);
                     if (dupFamSymbol == null)
                     {
-                        dupFamSymbol = DuplicateSectSetParams(newSect, matchfs, matchfamMap);
+                        dupFamSymbol = DuplicateSectSetParams(legSect, matchfs, matchfamMap);
                     }
                     if (dupFamSymbol != null)
                     {
@@ -318,8 +319,9 @@ namespace MelriLix
                     MSFamilyMappingInfo fam = latest.Item2;
                     // This result is not added to m_ModelSectionsList and is not activated before
                     // it is returned, unlike the other paths.
-                    dupFamSymbol = DuplicateSectSetParams(newSect, dupFamSymbol, fam);
-                    return dupFamSymbol;
+                    dupFamSymbol = DuplicateSectSetParams(checkUnequalAngle(fam, newSect), dupFamSymbol, fam);
+                    if (dupFamSymbol != null)
+                        return dupFamSymbol;
                 }
                 else
                 {
@@ -378,11 +380,12 @@ namespace MelriLix
         Section checkUnequalAngle(MSFamilyMappingInfo familyMap, Section section)
         {
             // The mapping marks families whose legs are defined the other way round, so the first
-            // two dimensions are swapped before matching or setting values. Section is passed by
-            // reference, so the caller's object is changed too.
-            if (familyMap.Shape == SectionShape.EqualLeg && familyMap.HasSwappedLegs)
+            // two dimensions are swapped before matching or setting values, in a copy, so the
+            // caller's object stays as it is.
+            if (familyMap.Shape == SectionShape.SteelUnEqAngSLBB && familyMap.HasSwappedLegs)
             {
                 //swap d1 and d2
+                section = new Section(section);
                 double d1 = section.D1;
                 section.D1 = section.D2;
                 section.D2 = d1;
@@ -445,17 +448,20 @@ namespace MelriLix
                 }
 
                 int j = -1;
+                int n = 0; //Dimension entries compared
                 int c = 0; //Match counter
                 //Check for relevant section name. Exclude script fields.
                 foreach (var map in famMap.ParameterMap)
                 {
                     // Script fields such as leg or single/double choices are not dimensions, so
-                    // they take no part in catalogue matching. They also do not advance j, which
-                    // means later entries read earlier slots of the dimension array.
+                    // they take no part in catalogue matching and do not advance j; a "null"
+                    // entry keeps its dimension slot.
                     bool isScriptField = map.Key.Contains("Long/Short Leg") || map.Key.Contains("Single/Double");
+                    if (!isScriptField)
+                        j++;
                     if (!isScriptField && map.Value != "null")
                     {
-                        j++;
+                        n++;
                         Dictionary<string, double> parameters = getParametersAndValues(map.Value, dimensions, j, famMap);
                         foreach (KeyValuePair<string, double> kvp in parameters)
                         {
@@ -466,7 +472,7 @@ namespace MelriLix
                 }
 
                 //If the number of relevant columns does not match, no symbols will match. Break function
-                if (c < j)
+                if (c < n)
                     return false;
 
                 //Confirm all parameters match with catalogue
@@ -481,18 +487,19 @@ namespace MelriLix
                     foreach (var map in famMap.ParameterMap)
                     {
                         bool isScriptField = map.Key.Contains("Long/Short Leg") || map.Key.Contains("Single/Double");
+                        if (!isScriptField)
+                            j++;
                         if (!isScriptField && map.Value != "null")
                         {
-                            j++;
                             Dictionary<string, double> parameters = getParametersAndValues(map.Value, dimensions, j, famMap);
                             foreach (KeyValuePair<string, double> kvp in parameters)
                             {
                                 double value;
                                 // Cells that are missing or not numeric are skipped rather than
                                 // failing the row. A row therefore matches only when every
-                                // compared cell is within tolerance and at least j cells were
+                                // compared cell is within tolerance and at least n cells were
                                 // compared.
-                                if (columns.ContainsKey(kvp.Key) && double.TryParse(line[columns[kvp.Key]], out value))
+                                if (columns.ContainsKey(kvp.Key) && columns[kvp.Key] < line.Length && double.TryParse(line[columns[kvp.Key]], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                                 {
                                     c++;
                                     // Catalogue columns are in millimetres while section
@@ -516,7 +523,7 @@ namespace MelriLix
                     }
                     // A row whose compared values all agreed is still rejected when fewer
                     // parameters could be compared than the header check required.
-                    if (matched && c < j)
+                    if (matched && c < n)
                         matched = false;
 
                     if (matched)
@@ -709,7 +716,7 @@ namespace MelriLix
                 }
 
             }
-            else if ((sectionShape.Contains("chan")) || (sectionShape.Contains("chnl") && familyMapShape.Contains("chan") ||
+            else if ((sectionShape.Contains("chan") && familyMapShape.Contains("chan")) || (sectionShape.Contains("chnl") &&
                                                          familyMapShape.Contains("chnl")))
 
             {
@@ -736,14 +743,15 @@ namespace MelriLix
                 dimensions[0] = NewSect.D2;
                 dimensions[1] = NewSect.D1;
             }
-            // Total counts every map entry, including "null" entries and entries with several
-            // names. A match is reported only when exactly that many parameters were found on the
-            // symbol.
-            int j = -1; int i = 0; int Total = famMap.ParameterMap.Count;
+            // Total counts the parameter names the map entries give, none for a "null" entry and
+            // one for each of several names. A match is reported only when exactly that many
+            // parameters were found on the symbol.
+            int j = -1; int i = 0; int Total = 0;
             foreach (var item in famMap.ParameterMap)
             {
                 j++;
                 Dictionary<string, double> parameters = getParametersAndValues(item.Value, dimensions, j, famMap);
+                Total += parameters.Count;
                 foreach (KeyValuePair<string, double> kvp in parameters)
                 {
                     foreach (Parameter p in fs.Parameters)
@@ -978,6 +986,13 @@ namespace MelriLix
             // When there is no usable catalogue, the whole family is loaded and its first column
             // or framing type is used. If none qualifies, the last symbol examined is returned.
             bool loadedFamily = updater.Document.LoadFamily(rfapath, out fam);
+            // A family already in the document does not load again; its types are used instead.
+            if (!loadedFamily)
+            {
+                fam = new FilteredElementCollector(updater.Document).OfClass(typeof(Family)).Cast<Family>()
+                    .FirstOrDefault(f => f.Name.ToLower() == Path.GetFileNameWithoutExtension(rfapath).ToLower());
+                loadedFamily = fam != null;
+            }
             if (loadedFamily)
             {
                 foreach (var famtypeId in fam.GetFamilySymbolIds())
@@ -1010,7 +1025,7 @@ namespace MelriLix
 
 
             duplicateSymbol = loadSymbolFromCatologueFile(hasCatalogFile, fmi, newSection,
-                catLogFilePath, fUsedfam, duplicateSymbol, out parametersMatch);
+                catLogFilePath, fUsedfam, null, out parametersMatch);
 
             // When no catalogue type was found, this still loads a base symbol, but it returns
             // false. The caller keeps this symbol as a candidate to duplicate, not as an exact
