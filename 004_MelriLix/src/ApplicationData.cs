@@ -85,9 +85,11 @@ namespace MelriLix
         {
             // CreateSubKey opens the key, or creates it if it is absent, so this read never finds
             // the key missing.
-            var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\RenleDor\RevitAddin");
-            // Returns "" when "RootRFAPath" is not set.
-            return key.GetValue("RootRFAPath", "").ToString();
+            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\RenleDor\RevitAddin"))
+            {
+                // Returns "" when "RootRFAPath" is not set.
+                return key.GetValue("RootRFAPath", "").ToString();
+            }
         }
 
         

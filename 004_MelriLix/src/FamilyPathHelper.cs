@@ -41,8 +41,7 @@ namespace MelriLix
         {
             string databaseCountry = GetCountry(databasePath);
             string defaultLibCountry = GetCountry(libraryPath);
-            // The country is replaced only when the default library has no recognised country, so
-            // the replace runs on an empty country.
+            // The country is replaced only when both paths name a country and the countries differ.
             if (!CountriesMatchDefaultNotEmpty(databaseCountry, defaultLibCountry))
             {
                 // The library path comes back lower-cased.
@@ -60,7 +59,7 @@ namespace MelriLix
                 // of the path.
                 if (path.Contains(str.ToLower() + "\\") || path.EndsWith(str.ToLower()))
                 {
-                    return str;
+                    return str.ToLower();
                 }
             }
             return "";
@@ -68,7 +67,7 @@ namespace MelriLix
 
         private bool CountriesMatchDefaultNotEmpty(string databaseCountry, string defaultCountry)
         {
-            return databaseCountry.EqualsIgnoreCase(defaultCountry) || !string.IsNullOrWhiteSpace(defaultCountry);
+            return databaseCountry.EqualsIgnoreCase(defaultCountry) || string.IsNullOrWhiteSpace(defaultCountry) || string.IsNullOrWhiteSpace(databaseCountry);
         }
 
         private string GetPotentialPath(string databasePath, string libraryPath)

@@ -70,15 +70,12 @@ namespace MelriLix
 
         public static bool ParameterCountsMatch(MSFamilyMappingInfo info, Dictionary<string, int> columnTitleIndexMap)
         {
-            // msCount starts at -1, so the catalogue header needs one fewer matching column than
-            // there are usable map entries; e.g. 4 entries with 3 matching columns still pass.
-            int msCount = -1;
+            int msCount = 0;
             int natCount = 0;
             foreach (var parameterPair in info.ParameterMap)
             {
                 if (IsValid(parameterPair.Key) && IsNotNull(parameterPair.Value))
                 {
-                    msCount++;
                     var parameter = parameterPair.Value;
                     var parameterNames = new List<string>();
 
@@ -95,6 +92,7 @@ namespace MelriLix
                         parameterNames.Add(parameter);
                     }
 
+                    msCount += parameterNames.Count;
                     foreach(var pName in parameterNames)
                     {
                         if (columnTitleIndexMap.ContainsKey(pName))
@@ -160,11 +158,10 @@ namespace MelriLix
         public static Dictionary<string, double> GetRevitNameSectionValueMap(List<string> revitNames, MSFamilyMappingInfo info, Section section)
         {
             var paramValue = new Dictionary<string, double>();
-            // Here the whole loop is inside the try, so the first failure stops it and only the
-            // names added so far are returned.
-            try
+            // A failing name is skipped and the rest are still mapped.
+            for (int i = 0; i < revitNames.Count; i++)
             {
-                for (int i = 0; i < revitNames.Count; i++)
+                try
                 {
                     var revitName = revitNames[i];
                     if (HasSeveralNames(revitName))
@@ -179,10 +176,10 @@ namespace MelriLix
                     {
                         paramValue.Add(revitName, section.Parameters[i]);
                     }
-                } 
-            }
-            catch (Exception)
-            {
+                }
+                catch (Exception)
+                {
+                }
             }
 
             return paramValue;
@@ -225,9 +222,8 @@ namespace MelriLix
                 expression.Parameters[formulaItem.Key] = formulaItem.Value;
             }
 
-            // The cast throws unless NCalc returns a double; an integer result such as from "2+3"
-            // fails, and callers catch that.
-            var result = (double)expression.Evaluate();
+            // NCalc may return an integer or decimal, e.g. from "2+3".
+            var result = Convert.ToDouble(expression.Evaluate());
 
             parameters.Add(pName, result);
         }

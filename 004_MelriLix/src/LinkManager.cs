@@ -579,8 +579,7 @@ namespace MelriLix
 
         /// <summary>
         /// Returns the picked structural ids, the previous ids if the pick is cancelled, and null
-        /// on any other failure or an empty pick. The previous ids are preselected only when there
-        /// are more than one of them.
+        /// on any other failure or an empty pick. The previous ids are preselected.
         /// </summary>
         private int[] GetCurSelIDs(int[] existSelIds)
         {
@@ -590,7 +589,7 @@ namespace MelriLix
 
             if (existSelIds != null)
             {
-                if (existSelIds.Length > 1)
+                if (existSelIds.Length > 0)
                 {
 
                     for (int idIdx = 0; idIdx < existSelIds.Length; idIdx++)

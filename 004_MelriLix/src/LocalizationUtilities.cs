@@ -259,10 +259,10 @@ namespace MelriLix
             // Only the languages listed here pick their own resource library; any other culture
             // keeps RevitENU.dll.
             CultureInfo ui = Thread.CurrentThread.CurrentUICulture;
-            switch (ui.IetfLanguageTag)
+            switch (ui.IetfLanguageTag == "zh-CN" ? ui.IetfLanguageTag : ui.TwoLetterISOLanguageName)
             {
-                // Chinese is matched by the full tag, the other languages by the bare language
-                // code, so a tag such as "ko-KR" falls through to the default.
+                // Chinese is matched by the full tag, the other languages by the language code, so
+                // a tag such as "ko-KR" picks the Korean library.
                 case "zh-CN":
                     csRevitResourcePath = "RevitCHS.dll";
                     break;
@@ -281,19 +281,18 @@ namespace MelriLix
                 default:
                     break;
             }
-            // A missing resource or a failed load returns null, which overwrites the English
-            // default.
-            csStructuralColumns = getStringFromRevitResource(IDS_STRUCTURAL_COLUMNS);
-            csStructuralFraming = getStringFromRevitResource(IDS_STRUCTURAL_FRAMING);
+            // A missing resource or a failed load returns null, which keeps the English default.
+            csStructuralColumns = getStringFromRevitResource(IDS_STRUCTURAL_COLUMNS) ?? csStructuralColumns;
+            csStructuralFraming = getStringFromRevitResource(IDS_STRUCTURAL_FRAMING) ?? csStructuralFraming;
 
-            csAccidental = getStringFromRevitResource(IDS_LOAD_NATURE_ACCIDENTAL);
-            csDead = getStringFromRevitResource(IDS_LOAD_NATURE_DEAD);
-            csLive = getStringFromRevitResource(IDS_LOAD_NATURE_LIVE);
-            csRoofLive = getStringFromRevitResource(IDS_LOAD_NATURE_ROOF_LIVE);
-            csSeismic = getStringFromRevitResource(IDS_LOAD_NATURE_SEISMIC);
-            csSnow = getStringFromRevitResource(IDS_LOAD_NATURE_SNOW);
-            csTemperature = getStringFromRevitResource(IDS_LOAD_NATURE_TEMP);
-            csWind = getStringFromRevitResource(IDS_LOAD_NATURE_WIND);
+            csAccidental = getStringFromRevitResource(IDS_LOAD_NATURE_ACCIDENTAL) ?? csAccidental;
+            csDead = getStringFromRevitResource(IDS_LOAD_NATURE_DEAD) ?? csDead;
+            csLive = getStringFromRevitResource(IDS_LOAD_NATURE_LIVE) ?? csLive;
+            csRoofLive = getStringFromRevitResource(IDS_LOAD_NATURE_ROOF_LIVE) ?? csRoofLive;
+            csSeismic = getStringFromRevitResource(IDS_LOAD_NATURE_SEISMIC) ?? csSeismic;
+            csSnow = getStringFromRevitResource(IDS_LOAD_NATURE_SNOW) ?? csSnow;
+            csTemperature = getStringFromRevitResource(IDS_LOAD_NATURE_TEMP) ?? csTemperature;
+            csWind = getStringFromRevitResource(IDS_LOAD_NATURE_WIND) ?? csWind;
             
         }
         #endregion

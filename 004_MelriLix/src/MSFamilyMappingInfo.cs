@@ -61,7 +61,7 @@ namespace MelriLix
                 path = path.ToUpper().Replace("[RVTYR]", rvtYear);
                 string countryInPackagePath = getCrountryFromPath(path);
                 string countryInDefaultPath = getCrountryFromPath(defaultLibraryPath);
-                if (countryInPackagePath != countryInDefaultPath && !string.IsNullOrEmpty(countryInDefaultPath))
+                if (countryInPackagePath != countryInDefaultPath && !string.IsNullOrEmpty(countryInDefaultPath) && !string.IsNullOrEmpty(countryInPackagePath))
                 {
                     //replace the defalut library path with path from package. this is required because we are not using the same DSD file in all packages(AUS...)
                     defaultLibraryPath = defaultLibraryPath.ToLower().Replace(countryInDefaultPath, countryInPackagePath);

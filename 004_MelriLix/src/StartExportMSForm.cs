@@ -34,9 +34,9 @@ namespace MelriLix
                     if (logFileText.Text.Trim() == "")
                     {
                         String tmpString = MSFileText.Text;
-                        // The first dot, not the last, marks the cut, so "C:\a.b\model.rms"
-                        // becomes "C:\a.log".
-                        int indexOfExt = tmpString.IndexOf('.');
+                        // The last dot marks the cut, so "C:\a.b\model.rms" becomes
+                        // "C:\a.b\model.log".
+                        int indexOfExt = tmpString.LastIndexOf('.');
                         StringBuilder newStr = new StringBuilder(tmpString);
                         if (indexOfExt >= 0)
                         {
@@ -165,7 +165,7 @@ namespace MelriLix
             if (MSFileText.Modified && MSFileText.Text != "" && logFileText.Text.Trim() == "")
             {
                 String tmpString = MSFileText.Text;
-                int indexOfExt = tmpString.IndexOf('.');
+                int indexOfExt = tmpString.LastIndexOf('.');
                 StringBuilder newStr = new StringBuilder(tmpString);
                 if (indexOfExt >= 0)
                 {
@@ -182,7 +182,7 @@ namespace MelriLix
             if (logFileText.Modified && logFileText.Text != "" && MSFileText.Text.Trim() == "")
             {
                 String tmpString = logFileText.Text;
-                int indexOfExt = tmpString.IndexOf('.');
+                int indexOfExt = tmpString.LastIndexOf('.');
                 StringBuilder newStr = new StringBuilder(tmpString);
                 if (indexOfExt >= 0)
                 {
@@ -207,7 +207,7 @@ namespace MelriLix
                 if (MSFileText.Text.Trim() == "")
                 {
                     String tmpString = logFileText.Text;
-                    int indexOfExt = tmpString.IndexOf('.');
+                    int indexOfExt = tmpString.LastIndexOf('.');
                     StringBuilder newStr = new StringBuilder(tmpString);
                     if (indexOfExt >= 0)
                     {
@@ -245,9 +245,10 @@ namespace MelriLix
         public void setDefaultSectionDB(String unitSystem)
         {
             var culture = Thread.CurrentThread.CurrentUICulture;
-            string lang = culture.IetfLanguageTag;
-            // A culture tag not listed, including regional variants such as "ko-KR", falls through
-            // to the unit-system default.
+            string lang = culture.IetfLanguageTag == "zh-CN" ? culture.IetfLanguageTag : culture.TwoLetterISOLanguageName;
+            // Chinese is matched by the full tag, the other languages by the language code, so
+            // "ko-KR" picks the Korean database; a language not listed falls through to the
+            // unit-system default.
             switch (lang)
             {
                 case "ko":
