@@ -14,6 +14,7 @@ namespace MelriLix
         public override bool TryGetLevels(XYZ top, XYZ btm, out LevelData data)
         {
             _level = new LevelData();
+            _noOffset = false;
             _pointTop = top;
             _pointBtm = btm;
             SetLevelData();
@@ -57,10 +58,9 @@ namespace MelriLix
             // A missing key leaves that level null, and GetBaseLevel then creates it.
             _updater.LevelMap.TryGetValue(btmElev, out Level btm);
             _updater.LevelMap.TryGetValue(topElev, out Level top);
-            // Top receives the level found at the bottom key and Btm the one found at the top key.
-            // CheckBtmAndTopElevationOrder swaps them back into order afterwards by elevation.
-            _level.Top = btm;
-            _level.Btm = top;
+            // Btm receives the level found at the bottom key and Top the one found at the top key.
+            _level.Top = top;
+            _level.Btm = btm;
         }
 
         protected override void FinializeLevelData()

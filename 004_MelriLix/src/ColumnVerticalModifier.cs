@@ -59,10 +59,13 @@ namespace MelriLix
             // so only the plan orientation changes.
             XYZ point2 = new XYZ(point.Point.X, point.Point.Y, (point.Point.Z + 1.0));
             Line axis = Line.CreateBound(point1, point2);
-            // Converts the analysis angle to a relative turn: a quarter turn is added, degrees
-            // become radians with the sign reversed, and the current rotation is taken off.
-            // Example: angle 0 and current rotation 0 give -PI/2.
-            var angle = -((element.Angle + 90.0) * Math.PI / 180.0) - point.Rotation;
+            // Converts the analysis angle to a relative turn, as placement does: a quarter turn
+            // (and a half turn more for channels) is taken off, degrees become radians with the
+            // sign reversed, and the current rotation is taken off.
+            // Example: angle 0 and current rotation 0 give PI/2.
+            string name = instance.Name.ToLower();
+            var turn = name.Contains("pfc") || name.Contains("chan") ? 90.0 + 180.0 : 90.0;
+            var angle = -((element.Angle - turn) * Math.PI / 180.0) - point.Rotation;
             ElementTransformUtils.RotateElement(_updater.Document, instance.Id, axis, angle);
 
         }

@@ -15,8 +15,8 @@ namespace MelriLix
         protected LevelHelper _lh;
 
         /// <summary>
-        /// Once set by SetDefaultSymbol this flag is never cleared, so every later element made by
-        /// this creator is also treated as using a default section.
+        /// Set by SetDefaultSymbol for the element being made; cleared when the next element's
+        /// symbol is looked up.
         /// </summary>
         private bool _isDefault;
 
@@ -126,6 +126,7 @@ namespace MelriLix
         /// <returns>Revit family symbol if sucessfull.</returns>
         protected FamilySymbol GetFamilySymbol(MsElement element)
         {
+            _isDefault = false;
             // Get a symbol from the list/dictionary based on the MS element's section id
             if (TryGetSymbolFromRevit(element.SectionId, out FamilySymbol symbol))
             {

@@ -233,14 +233,14 @@ namespace MelriLix
                 var max = Math.Max(maxX, maxY);
                 var lengthXY = GetXyLengthBetweenPoints(a, b);
                 var arrowX = n.X / (lengthXY / max);
-                var arrowY = n.Y / (lengthXY * max);
+                var arrowY = n.Y / (lengthXY / max);
 
                 XYZ startPoint = new XYZ(a.X, a.Y, a.Z);
                 XYZ endPoint = new XYZ(a.X - arrowX, a.Y - arrowY, a.Z);
                 Arrow = Line.CreateBound(startPoint, endPoint);
-                // Angle is the ratio of plan length to the normal's Z part, so a normal with Z of
-                // 0 gives an infinite or NaN value.
-                Angle = lengthXY / n.Z;
+                // Angle is the ratio of the normal's plan length to its Z part, the tangent of the
+                // tilt; a normal with Z of 0 gives an infinite or NaN value.
+                Angle = len / n.Z;
             }
         }
         private MsPoint ModifyNormalPoint(MsPoint p)
@@ -255,7 +255,8 @@ namespace MelriLix
                 p.Z /= length;
             }
 
-            if (length < 0)
+            // A downward normal is turned up, so the arrow points uphill whatever the vertex order.
+            if (p.Z < 0)
             {
                 p.X *= -1;
                 p.Y *= -1;
