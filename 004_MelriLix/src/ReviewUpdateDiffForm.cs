@@ -24,7 +24,7 @@ namespace MelriLix
         /// <summary>
         /// Revit element id for the Zoom button; -1 means no member node is selected.
         /// </summary>
-        private int curEleId;
+        private int curEleId = -1;
         private System.Collections.ArrayList m_elementDiff;
         private System.Collections.ArrayList m_storyDiff;
         private UIDocument m_doc;
@@ -189,8 +189,8 @@ namespace MelriLix
                     }
                 }
             }
-            // With no conflicts shown, both navigation buttons stay disabled. The handlers below
-            // read SelectedNode without a null check.
+            // With no conflicts shown, both navigation buttons stay disabled. With no node
+            // selected, the handlers below start from the element root.
             prevConflict.Enabled = insertedConflict;
             nextConflict.Enabled = insertedConflict;
             // Starts with every update accepted. This runs under the settingup guard, so no
@@ -253,13 +253,16 @@ namespace MelriLix
         }
 
         /// <summary>
-        /// Root nodes have no name, so they give -1 and disable Zoom. Any named node resolves its
-        /// index against m_elementDiff.
+        /// Root nodes have no name, so they give -1 and disable Zoom. A named node under the element
+        /// root resolves its index against m_elementDiff (a new member, not yet in Revit, gives
+        /// -1); a level node's index is into m_storyDiff, so it gives -1 too.
         /// </summary>
         private void updateDifftrv_AfterSelect(object sender, System.Windows.Forms.TreeViewEventArgs e)
         {
             TreeNode nd = e.Node;
             string szName = nd.Name;
+            TreeNode root = nd;
+            while (root.Parent != null) root = root.Parent;
 
             int indx = szName.IndexOf("!");
 
@@ -269,11 +272,11 @@ namespace MelriLix
                 sind = szName.Substring(0, indx);
             }
 
-            if (sind != "")
+            if (sind != "" && root == updateDifftrv.Nodes[0])
             {
                 int iEle = int.Parse(sind);
                 MsElement eleDiff = (MsElement)m_elementDiff[iEle];
-                curEleId = eleDiff.RevitId;
+                curEleId = eleDiff.Flag == MemberStatus.New ? -1 : eleDiff.RevitId;
             }
             else
                 curEleId = -1;
@@ -397,7 +400,7 @@ namespace MelriLix
         /// <summary>
         /// Applies choices from the update-grouped tree. It relies on BuildTreeViewOrderByEdit
         /// adding Coordinates, Sections and Angles as the first three children, in that order. New
-        /// and Delete member nodes come after index 2 and are not visited here.
+        /// and Delete member nodes come after index 2; an unchecked one reverts to Original.
         /// </summary>
         private void SetUpdatesForGroupByEdit()
         {
@@ -416,6 +419,15 @@ namespace MelriLix
                 SetElementFlags(coordinatesNode);
                 SetElementFlags(sectionsNode);
                 SetElementFlags(anglesNode);
+
+                for (int i = 3; i < mainElementNode.Nodes.Count; i++)
+                {
+                    if (mainElementNode.Nodes[i].Checked == false)
+                    {
+                        string szName = mainElementNode.Nodes[i].Name;
+                        ((MsElement)m_elementDiff[int.Parse(szName.Substring(0, szName.IndexOf("!")))]).Flag = MemberStatus.Original;
+                    }
+                }
             }
 
             // level node
@@ -693,6 +705,7 @@ namespace MelriLix
             // Zoomtobtn
             // 
             this.Zoomtobtn.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.Zoomtobtn.Enabled = false;
             this.Zoomtobtn.Location = new System.Drawing.Point(10, 336);
             this.Zoomtobtn.Name = "Zoomtobtn";
             this.Zoomtobtn.Size = new System.Drawing.Size(180, 26);
@@ -762,11 +775,11 @@ namespace MelriLix
         /// <summary>
         /// Moves to the nearest conflict in a member with a lower list index than the selected
         /// node. Conflicts are compared by member index, so several conflicts in one member count
-        /// as one stop. A selection with no "!" counts as index 0.
+        /// as one stop. No selection, or one with no "!", counts as index 0.
         /// </summary>
         private void prevConflict_Click(object sender, EventArgs e)
         {
-            TreeNode curSelection = updateDifftrv.SelectedNode;
+            TreeNode curSelection = updateDifftrv.SelectedNode ?? updateDifftrv.Nodes[0];
             string szName = curSelection.Name;
             string nodeText;
             int indx = szName.IndexOf("!");
@@ -822,7 +835,7 @@ namespace MelriLix
         /// </summary>
         private void nextConflict_Click(object sender, EventArgs e)
         {
-            TreeNode curSelection = updateDifftrv.SelectedNode;
+            TreeNode curSelection = updateDifftrv.SelectedNode ?? updateDifftrv.Nodes[0];
             string szName = curSelection.Name;
             string nodeText;
             int indx = szName.IndexOf("!");
@@ -994,6 +1007,11 @@ namespace MelriLix
                     else if (sDiff.Flag == MemberStatus.New)
                     {
                         szText = "Create New Level " + sDiff.RevisedLevelDescription;
+                        parentLevelNode.Nodes.Add(iStory + "!level", szText);
+                    }
+                    else if (sDiff.Flag == MemberStatus.Delete)
+                    {
+                        szText = "Delete Existing Level ID " + sDiff.revitID;
                         parentLevelNode.Nodes.Add(iStory + "!level", szText);
                     }
                 }
