@@ -153,9 +153,9 @@ namespace MelriLix
         {
             double z = double.MaxValue;
             MsPoint min = new MsPoint();
-            // The loop stops before the last point, so that point is never tested for the minimum.
-            // An empty or single-point list returns a default MsPoint.
-            for (int i = 0; i < coordinates.Count - 3; i += 3)
+            // Every point is tested for the minimum, the last one too. An empty list returns a
+            // default MsPoint.
+            for (int i = 0; i <= coordinates.Count - 3; i += 3)
             {
                 var temp = new MsPoint
                 {

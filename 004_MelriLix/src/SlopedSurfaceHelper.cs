@@ -83,9 +83,8 @@ namespace MelriLix
             // Get the 3D point of minimum z coordinates             
             double min = double.MaxValue;
             var minimumP = new MsPoint();
-            // The bound Count - 3 skips the last triple; the loop in GetPointForMaxLengthInXY
-            // covers all triples.
-            for (int i = 0; i < _coordinates.Count - 3; i = i + 3)
+            // Every triple is looked at, the last one too.
+            for (int i = 0; i <= _coordinates.Count - 3; i = i + 3)
             {
                 MsPoint p = new MsPoint
                 {
@@ -110,7 +109,7 @@ namespace MelriLix
             // Get the 3D point of maximum z coordinates
             double max = double.MinValue;
             var maximumP = new MsPoint();
-            for (int i = 0; i < _coordinates.Count - 3; i = i + 3)
+            for (int i = 0; i <= _coordinates.Count - 3; i = i + 3)
             {
                 MsPoint p = new MsPoint
                 {
