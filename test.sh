@@ -9,6 +9,8 @@ if [ -n "$need" ]; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq --no-install-recommends $need >/dev/null
 fi
 export MONO_IOMAP=all
+# Mono's file dialogs open in ~/Desktop the first time and stop at an error box when it is missing
+mkdir -p "$HOME/Desktop"
 dotnet build RenleDorLink.slnx -v:q -nologo
 rm -rf out/sqldata-test
 SQL_DATA="$PWD/out/sqldata-test" stubs/SqlServer/sqlserver.sh start
