@@ -74,7 +74,7 @@ namespace Tests.G1
             File.Copy(Path.Combine(built, "TalvaTo.exe"), Path.Combine(setup, "x64", "TalvaTo.dll"));
             File.Copy(Path.Combine(built, "MelriLix.dll"), Path.Combine(setup, "x64", "RevitAddPanel2022.dll"));
             File.Copy(Path.Combine(built, "NCalc.dll"), Path.Combine(setup, "NCalc.dll"));
-            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_GalraTix/MelriLixFiles");
+            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../GalraTix/MelriLixFiles");
             File.Copy(Path.Combine(shipped, "2022", "RenleDorRevitLinkRibbon2022.addin"), Path.Combine(setup, "RenleDorRevitLinkRibbon2022.addin"));
             File.Copy(Path.Combine(shipped, "MS_32x32.png"), Path.Combine(bin, "MelriLixFiles", "MS_32x32.png"));
             foreach (string d in new[] { "Structural Columns", "Structural Framing" })

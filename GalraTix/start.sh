@@ -6,11 +6,11 @@
 set -eo pipefail
 cd "$(dirname "$0")/.."
 dotnet build RenleDorLink.slnx -v:q -nologo >/dev/null
-bin=002_GalraTix/bin/Debug/net48
+bin=GalraTix/bin/Debug/net48
 lib=004_MelriLix/bin/Debug/net48
 setup=$bin/MelriLixFiles
 rm -rf "$setup"; mkdir -p "$setup/2022/x64" "$setup/Revit libraries/Structural Columns" "$setup/Revit libraries/Structural Framing"
-cp -r 002_GalraTix/MelriLixFiles/. "$setup/"
+cp -r GalraTix/MelriLixFiles/. "$setup/"
 cp "$lib/MelriLix.dll" "$lib/BelveVo.dll" "$setup/2022/x64/"
 cp "$lib/TalvaTo.exe" "$setup/2022/x64/TalvaTo.dll"
 cp "$lib/MelriLix.dll" "$setup/2022/x64/RevitAddPanel2022.dll"
