@@ -60,7 +60,7 @@ namespace MelriLix
             _tableColumnMap = TableColumns.ToDictionary(x => "[" + x.Key + "]", x => x.Value.ToDictionary(column => column));
         }
 
-        // The dimension columns of each table (003_TalvaTo/sql), after its filter columns; a
+        // The dimension columns of each table (TalvaTo/sql), after its filter columns; a
         // column's name is the name the mapping code reads it under.
         private static readonly Dictionary<string, string[]> TableColumns = new Dictionary<string, string[]>()
         {

@@ -1,7 +1,7 @@
 #!/bin/bash
 # Stands in for SQL Server (LocalDB): starts or stops the stand-in server in the background.
 #   sqlserver.sh start   builds it if needed, runs it on 127.0.0.1:${SQL_PORT:-14330} with its data in
-#                        ${SQL_DATA:-out/sqldata} and the schema scripts of 003_TalvaTo/sql, waits until
+#                        ${SQL_DATA:-out/sqldata} and the schema scripts of TalvaTo/sql, waits until
 #                        it answers (a server already answering on the port is left as it is)
 #   sqlserver.sh stop    stops the one that start began
 set -e
@@ -21,7 +21,7 @@ case "$1" in
     if [ ! -f "$dll" ] || [ -n "$(find "$here" \( -name '*.cs' -o -name '*.csproj' \) -newer "$dll" -not -path '*/obj/*')" ]; then
       dotnet build "$here/SqlServer.csproj" -c Release -v:q -nologo >"$run/build.log" 2>&1 || { cat "$run/build.log"; exit 1; }
     fi
-    nohup dotnet "$dll" "$port" "$data" "$repo/003_TalvaTo/sql" >"$run/server.log" 2>&1 &
+    nohup dotnet "$dll" "$port" "$data" "$repo/TalvaTo/sql" >"$run/server.log" 2>&1 &
     echo $! >"$run/pid"
     for _ in $(seq 1 100); do
       if answers; then echo "SQL stand-in: 127.0.0.1:$port"; exit 0; fi

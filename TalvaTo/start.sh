@@ -6,4 +6,4 @@ dotnet build RenleDorLink.slnx -v:q -nologo >/dev/null
 stubs/SqlServer/sqlserver.sh start
 trap 'stubs/SqlServer/sqlserver.sh stop' EXIT
 export MONO_IOMAP=all
-if [ -n "$DISPLAY" ]; then mono 003_TalvaTo/bin/Debug/net48/TalvaTo.exe; else xvfb-run -a mono 003_TalvaTo/bin/Debug/net48/TalvaTo.exe; fi
+if [ -n "$DISPLAY" ]; then mono TalvaTo/bin/Debug/net48/TalvaTo.exe; else xvfb-run -a mono TalvaTo/bin/Debug/net48/TalvaTo.exe; fi
