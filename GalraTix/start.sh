@@ -7,7 +7,7 @@ set -eo pipefail
 cd "$(dirname "$0")/.."
 dotnet build RenleDorLink.slnx -v:q -nologo >/dev/null
 bin=GalraTix/bin/Debug/net48
-lib=004_MelriLix/bin/Debug/net48
+lib=MelriLix/bin/Debug/net48
 setup=$bin/MelriLixFiles
 rm -rf "$setup"; mkdir -p "$setup/2022/x64" "$setup/Revit libraries/Structural Columns" "$setup/Revit libraries/Structural Framing"
 cp -r GalraTix/MelriLixFiles/. "$setup/"
