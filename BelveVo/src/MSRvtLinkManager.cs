@@ -3,9 +3,7 @@ using System.Collections;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using Microsoft.Win32;
 
@@ -15,7 +13,6 @@ using BelveVo.My;
 using TalvaTo;
 namespace BelveVo
 {
-[Microsoft.VisualBasic.CompilerServices.DesignerGenerated()]
 public class MSRvtLinkManager : Form
     {
         private string mLinkFileName;
@@ -119,7 +116,7 @@ public class MSRvtLinkManager : Form
             SaveFileDialog1.DefaultExt = "MRLnk";
             SaveFileDialog1.CheckFileExists = false;
             SaveFileDialog1.InitialDirectory = mInitalPath;
-            if (Conversions.ToBoolean(SaveFileDialog1.ShowDialog() == DialogResult.OK))
+            if (SaveFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 // A new link always starts in full-model mode with this side's and the other
                 // side's current model names.
@@ -153,7 +150,7 @@ public class MSRvtLinkManager : Form
             OpenFileDialog1.DefaultExt = "MRLnk";
             OpenFileDialog1.CheckFileExists = true;
             OpenFileDialog1.InitialDirectory = mInitalPath;
-            if (Conversions.ToBoolean(OpenFileDialog1.ShowDialog() == DialogResult.OK))
+            if (OpenFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 string NewLinkFileName = OpenFileDialog1.FileName;
                 LinkSettings lNewLnkSet = LoadSoapData(NewLinkFileName);
@@ -163,14 +160,14 @@ public class MSRvtLinkManager : Form
                     // A prompt appears only when the file names a different, non-empty model.
                     // Unbound files and files for this model connect without asking, because
                     // result starts as Yes.
-                    if (Operators.CompareString(lNewLnkSet.CurRevitFile, RevitFileName, false) != 0 & lNewLnkSet.CurRevitFile != null && Operators.CompareString(lNewLnkSet.CurRevitFile, "", false) != 0)
+                    if (lNewLnkSet.CurRevitFile != RevitFileName && !string.IsNullOrEmpty(lNewLnkSet.CurRevitFile))
                         // check to see if its previously connected to a different Revit file
-                        result = MessageBox.Show("The selected MSRLink file is connected to a different Revit model " + Constants.vbCr + Constants.vbCr + lNewLnkSet.CurRevitFile + Constants.vbCr + Constants.vbCr + "Do you wish to proceed with the Link and overwite the current connection?", "RenleDor Revit Link", MessageBoxButtons.YesNo);
+                        result = MessageBox.Show("The selected MSRLink file is connected to a different Revit model \r\r" + lNewLnkSet.CurRevitFile + "\r\rDo you wish to proceed with the Link and overwite the current connection?", "RenleDor Revit Link", MessageBoxButtons.YesNo);
                 }
-                else if (Operators.CompareString(lNewLnkSet.CurMSFile, MSFileName, false) != 0 & lNewLnkSet.CurMSFile != null && Operators.CompareString(lNewLnkSet.CurMSFile, "", false) != 0)
+                else if (lNewLnkSet.CurMSFile != MSFileName && !string.IsNullOrEmpty(lNewLnkSet.CurMSFile))
                 // RenleDor
                 {
-                    result = MessageBox.Show("The selected MSRLink file is connected to a different RenleDor model " + Constants.vbCr + Constants.vbCr + lNewLnkSet.CurMSFile + Constants.vbCr + Constants.vbCr + "Do you wish to proceed with the Link and overwite the current connection?", "RenleDor Revit Link", MessageBoxButtons.YesNo);
+                    result = MessageBox.Show("The selected MSRLink file is connected to a different RenleDor model \r\r" + lNewLnkSet.CurMSFile + "\r\rDo you wish to proceed with the Link and overwite the current connection?", "RenleDor Revit Link", MessageBoxButtons.YesNo);
                 }
 
                 if (result == DialogResult.Yes)
@@ -179,7 +176,7 @@ public class MSRvtLinkManager : Form
                     // version check, sets the radio buttons and may already save. A file it refuses
                     // leaves no link name, and nothing is saved or recorded.
                     LinkFileName = NewLinkFileName;
-                    if (Operators.CompareString(mLinkFileName, "", false) == 0)
+                    if (string.IsNullOrEmpty(mLinkFileName))
                         return;
                     mInitalPath = Path.GetDirectoryName(NewLinkFileName);
                     if (FromRevit)
@@ -288,7 +285,7 @@ public class MSRvtLinkManager : Form
         {
             // When mLinkFileName is non-empty, mLink must be non-null, since the branch below
             // dereferences it.
-            if (mLinkFileName is null || Operators.CompareString(mLinkFileName, "", false) == 0)
+            if (string.IsNullOrEmpty(mLinkFileName))
                 TxtBidirectionalLink.Text = "No valid link file found";
             else
             {
@@ -300,7 +297,7 @@ public class MSRvtLinkManager : Form
                     UpdateModel.Text = "Update Model from Link";
                 if (FromRevit)
                 {
-                    if (mLink.CurMSFile is null || Operators.CompareString(mLink.CurMSFile, "", false) == 0)
+                    if (string.IsNullOrEmpty(mLink.CurMSFile))
                     {
                         TxtBidirectionalLink.Text += "\r\nNo RenleDor model connected.";
                     }
@@ -322,7 +319,7 @@ public class MSRvtLinkManager : Form
                 }
                 else
                 {
-                    if (mLink.CurRevitFile is null || Operators.CompareString(mLink.CurRevitFile, "", false) == 0)
+                    if (string.IsNullOrEmpty(mLink.CurRevitFile))
                     {
                         TxtBidirectionalLink.Text += "\r\nNo Revit model connected.";
                     }
@@ -341,12 +338,12 @@ public class MSRvtLinkManager : Form
 
                 if (mLink.RvtRevNoExported > 0)
                 {
-                    TxtBidirectionalLink.Text += Conversions.ToString(Operators.ConcatenateObject("\r\nRevit Rev. No. " + mLink.RvtRevNoExported.ToString(), RuntimeHelpers.GetObjectValue(Interaction.IIf(mLink.RvtRevNoExported > mLink.RvtRevNoImportedtoMS, " not yet", " has been"))) + " imported to MS.");
+                    TxtBidirectionalLink.Text += "\r\nRevit Rev. No. " + mLink.RvtRevNoExported.ToString() + (mLink.RvtRevNoExported > mLink.RvtRevNoImportedtoMS ? " not yet" : " has been") + " imported to MS.";
                 }
 
                 if (mLink.MSRevNoExported > 0)
                 {
-                    TxtBidirectionalLink.Text += Conversions.ToString(Operators.ConcatenateObject("\r\nDordeNix Rev. No. " + mLink.MSRevNoExported.ToString(), RuntimeHelpers.GetObjectValue(Interaction.IIf(mLink.MSRevNoExported > mLink.MSRevNoImportedtoRvt, " not yet", " has been"))) + " imported to Revit.");
+                    TxtBidirectionalLink.Text += "\r\nDordeNix Rev. No. " + mLink.MSRevNoExported.ToString() + (mLink.MSRevNoExported > mLink.MSRevNoImportedtoRvt ? " not yet" : " has been") + " imported to Revit.";
                 }
             }
             // Runs whether or not a link is connected.
@@ -363,10 +360,9 @@ public class MSRvtLinkManager : Form
                 // is therefore written as full-model mode.
                 if (o.SelectedIds is null || o.SelectedIds.Length == 0)
                     RadioButton1.Checked = true;
-                StreamWriter mySR = null;
                 // The path is always mLinkFileName, not a parameter. Callers must set it before
                 // saving, and an existing file is overwritten.
-                mySR = new StreamWriter(mLinkFileName);
+                var mySR = new StreamWriter(mLinkFileName);
 
                 // serialise to to a file
                 var mySerializer = new XmlSerializer(o.GetType());
@@ -393,9 +389,8 @@ public class MSRvtLinkManager : Form
                     a = (LinkSettings)mySerializer.Deserialize(fs);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string strErrorMessage = ex.Message;
             }
 
             return a;
@@ -423,7 +418,7 @@ public class MSRvtLinkManager : Form
         private void SaveLink_Click(object sender, EventArgs e)
         {
             // No link file to save to once the link is removed or refused.
-            if (Operators.CompareString(mLinkFileName, "", false) == 0)
+            if (string.IsNullOrEmpty(mLinkFileName))
                 return;
             SaveSoapData(mLink);
             if (SaveLinkInModelFile != null)
@@ -464,7 +459,7 @@ public class MSRvtLinkManager : Form
         {
             if (!SettingUp)
             {
-                if (Conversions.ToBoolean(((RadioButton)sender).Checked))
+                if (((RadioButton)sender).Checked)
                     mLink.SelectedElems = RadioButton2.Checked;
                 ChooseSel.Enabled = RadioButton2.Checked;
             }
@@ -524,7 +519,7 @@ public class MSRvtLinkManager : Form
 
             OpenFileDialog1.CheckFileExists = true;
             OpenFileDialog1.InitialDirectory = mInitalPath;
-            if (Conversions.ToBoolean(OpenFileDialog1.ShowDialog() == DialogResult.OK))
+            if (OpenFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 StandaloneExchFile = OpenFileDialog1.FileName;
                 DialogResult = DialogResult.OK;
