@@ -16,7 +16,7 @@ namespace BelveVo
 public class MSRvtLinkManager : Form
     {
         private string mLinkFileName;
-        private string mInitalPath;
+        private string mInitialPath;
         public bool FromRevit;
         public string RevitFileName;
         public string MSFileName;
@@ -27,7 +27,7 @@ public class MSRvtLinkManager : Form
         /// Called after each save with the link path so the host can record it in its model file. A
         /// null delegate is skipped.
         /// </summary>
-        public delegate void SaveLinkDg(string fileanme);
+        public delegate void SaveLinkDg(string fileName);
 
         public string Metric_Lib_Path;
 
@@ -91,8 +91,8 @@ public class MSRvtLinkManager : Form
         internal TextBox TxtBidirectionalLink;
         internal ImageList ImageList1;
         internal GroupBox GroupBox4;
-        internal Button Button1;
-        internal Button Button2;
+        internal Button OpenDatabase;
+        internal Button ConnectionSettings;
         internal Label Label1;
         internal CheckBox ChkIncludeUserSections;
 
@@ -108,14 +108,14 @@ public class MSRvtLinkManager : Form
             ChkIncludeUserSections.Checked = MySettingsProperty.Settings.IncludeUserSections;
         }
 
-        private void Button1_Click(object sender, EventArgs e)
+        private void NewLink_Click(object sender, EventArgs e)
         {
 
             // open the save file dialog to create a new *.MRLnk file
             SaveFileDialog1.Filter = "MRLnk files(*.MRLnk)|*.MRLnk|All files(*.*)|*.*";
             SaveFileDialog1.DefaultExt = "MRLnk";
             SaveFileDialog1.CheckFileExists = false;
-            SaveFileDialog1.InitialDirectory = mInitalPath;
+            SaveFileDialog1.InitialDirectory = mInitialPath;
             if (SaveFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 // A new link always starts in full-model mode with this side's and the other
@@ -128,7 +128,7 @@ public class MSRvtLinkManager : Form
                 mLink.CurMSFile = MSFileName;
                 // The file name must be set before SaveSoapData, which writes to mLinkFileName.
                 mLinkFileName = SaveFileDialog1.FileName;
-                mInitalPath = Path.GetDirectoryName(mLinkFileName);
+                mInitialPath = Path.GetDirectoryName(mLinkFileName);
 
                 // save the settings
                 UpdateLinkStatLbl();
@@ -149,7 +149,7 @@ public class MSRvtLinkManager : Form
             OpenFileDialog1.Filter = "MRLnk files(*.MRLnk)|*.MRLnk|All files(*.*)|*.*";
             OpenFileDialog1.DefaultExt = "MRLnk";
             OpenFileDialog1.CheckFileExists = true;
-            OpenFileDialog1.InitialDirectory = mInitalPath;
+            OpenFileDialog1.InitialDirectory = mInitialPath;
             if (OpenFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 string NewLinkFileName = OpenFileDialog1.FileName;
@@ -178,7 +178,7 @@ public class MSRvtLinkManager : Form
                     LinkFileName = NewLinkFileName;
                     if (string.IsNullOrEmpty(mLinkFileName))
                         return;
-                    mInitalPath = Path.GetDirectoryName(NewLinkFileName);
+                    mInitialPath = Path.GetDirectoryName(NewLinkFileName);
                     if (FromRevit)
                         mLink.CurRevitFile = RevitFileName;
                     else
@@ -233,7 +233,7 @@ public class MSRvtLinkManager : Form
                         RadioButton2.Checked = mLink.SelectedElems;
                         SettingUp = false;
                         ChooseSel.Enabled = RadioButton2.Checked;
-                        mInitalPath = Path.GetDirectoryName(mLinkFileName);
+                        mInitialPath = Path.GetDirectoryName(mLinkFileName);
 
                         // check that its linked to the current model file, if not do so
                         if (FromRevit)
@@ -261,10 +261,10 @@ public class MSRvtLinkManager : Form
                         if (FromRevit)
                         {
                             if (File.Exists(RevitFileName))
-                                mInitalPath = Path.GetDirectoryName(RevitFileName);
+                                mInitialPath = Path.GetDirectoryName(RevitFileName);
                         }
                         else if (File.Exists(MSFileName))
-                            mInitalPath = Path.GetDirectoryName(MSFileName);
+                            mInitialPath = Path.GetDirectoryName(MSFileName);
                     }
 
                     TxtBidirectionalLink.Text = value.Trim() + " is not a valid link file or is missing";
@@ -396,7 +396,7 @@ public class MSRvtLinkManager : Form
             return a;
         }
 
-        private void Button2_Click(object sender, EventArgs e)
+        private void RemoveLink_Click(object sender, EventArgs e)
         {
             // Only this side's model name is cleared, so the other side keeps its binding in the
             // file.
@@ -495,14 +495,14 @@ public class MSRvtLinkManager : Form
                 SaveSoapData(mLink);
         }
 
-        private void Button1_Click_1(object sender, EventArgs e)
+        private void ExptStandAlone_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;
             action = Actions.ExportToMSR;
             Close();
         }
 
-        private void Button2_Click_1(object sender, EventArgs e)
+        private void ImportExchFileToNewModel_Click(object sender, EventArgs e)
         {
             // open the open file dialog to select Revit stand alone exchange file
             if (FromRevit)
@@ -518,7 +518,7 @@ public class MSRvtLinkManager : Form
             }
 
             OpenFileDialog1.CheckFileExists = true;
-            OpenFileDialog1.InitialDirectory = mInitalPath;
+            OpenFileDialog1.InitialDirectory = mInitialPath;
             if (OpenFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 StandaloneExchFile = OpenFileDialog1.FileName;
@@ -543,7 +543,7 @@ public class MSRvtLinkManager : Form
             return Conversions.ToString(Registry.CurrentUser.CreateSubKey(@"Software\RenleDor\RevitAddin").GetValue(ValueName, DefValue));
         }
 
-        private void Button1_Click_2(object sender, EventArgs e)
+        private void OpenDatabase_Click(object sender, EventArgs e)
         {
             // MS Revit Section Mapping 
             var form = new MS_RSM_Form(Metric_Lib_Path);
@@ -551,7 +551,7 @@ public class MSRvtLinkManager : Form
             form.ShowDialog();
         }
 
-        private void Button2_Click_2(object sender, EventArgs e)
+        private void ConnectionSettings_Click(object sender, EventArgs e)
         {
             // DB Connection Settings
             var form = new DefaultConnection();
@@ -612,8 +612,8 @@ public class MSRvtLinkManager : Form
             GroupBox4 = new GroupBox();
             Label1 = new Label();
             ChkIncludeUserSections = new CheckBox();
-            Button2 = new Button();
-            Button1 = new Button();
+            ConnectionSettings = new Button();
+            OpenDatabase = new Button();
             GroupBox1.SuspendLayout();
             Panel1.SuspendLayout();
             GroupBox2.SuspendLayout();
@@ -714,7 +714,7 @@ public class MSRvtLinkManager : Form
             RemoveLink.TabIndex = 2;
             RemoveLink.Text = "Remove Existing Link";
             RemoveLink.UseVisualStyleBackColor = true;
-            RemoveLink.Click += Button2_Click;
+            RemoveLink.Click += RemoveLink_Click;
             // 
             // NewLink
             // 
@@ -724,7 +724,7 @@ public class MSRvtLinkManager : Form
             NewLink.TabIndex = 1;
             NewLink.Text = "Create New Link";
             NewLink.UseVisualStyleBackColor = true;
-            NewLink.Click += Button1_Click;
+            NewLink.Click += NewLink_Click;
             // 
             // SubmitChanges
             // 
@@ -770,7 +770,7 @@ public class MSRvtLinkManager : Form
             ExptStandAlone.TabIndex = 6;
             ExptStandAlone.Text = "Export to Stand Alone Exchange file";
             ExptStandAlone.UseVisualStyleBackColor = true;
-            ExptStandAlone.Click += Button1_Click_1;
+            ExptStandAlone.Click += ExptStandAlone_Click;
             // 
             // ImportExchFileToNewModel
             // 
@@ -780,7 +780,7 @@ public class MSRvtLinkManager : Form
             ImportExchFileToNewModel.TabIndex = 7;
             ImportExchFileToNewModel.Text = "Create New Model From Stand Alone Exchange file";
             ImportExchFileToNewModel.UseVisualStyleBackColor = true;
-            ImportExchFileToNewModel.Click += Button2_Click_1;
+            ImportExchFileToNewModel.Click += ImportExchFileToNewModel_Click;
             // 
             // TabControl1
             // 
@@ -856,8 +856,8 @@ public class MSRvtLinkManager : Form
             // 
             GroupBox4.Controls.Add(Label1);
             GroupBox4.Controls.Add(ChkIncludeUserSections);
-            GroupBox4.Controls.Add(Button2);
-            GroupBox4.Controls.Add(Button1);
+            GroupBox4.Controls.Add(ConnectionSettings);
+            GroupBox4.Controls.Add(OpenDatabase);
             GroupBox4.Location = new Point(12, 420);
             GroupBox4.Name = "GroupBox4";
             GroupBox4.Size = new Size(464, 129);
@@ -884,25 +884,25 @@ public class MSRvtLinkManager : Form
             ChkIncludeUserSections.UseVisualStyleBackColor = true;
             ChkIncludeUserSections.CheckedChanged += ChkIncludeUserSections_CheckedChanged;
             // 
-            // Button2
+            // ConnectionSettings
             // 
-            Button2.Location = new Point(167, 19);
-            Button2.Name = "Button2";
-            Button2.Size = new Size(145, 42);
-            Button2.TabIndex = 1;
-            Button2.Text = "Database Connection Settings";
-            Button2.UseVisualStyleBackColor = true;
-            Button2.Click += Button2_Click_2;
+            ConnectionSettings.Location = new Point(167, 19);
+            ConnectionSettings.Name = "ConnectionSettings";
+            ConnectionSettings.Size = new Size(145, 42);
+            ConnectionSettings.TabIndex = 1;
+            ConnectionSettings.Text = "Database Connection Settings";
+            ConnectionSettings.UseVisualStyleBackColor = true;
+            ConnectionSettings.Click += ConnectionSettings_Click;
             // 
-            // Button1
+            // OpenDatabase
             // 
-            Button1.Location = new Point(16, 19);
-            Button1.Name = "Button1";
-            Button1.Size = new Size(145, 42);
-            Button1.TabIndex = 0;
-            Button1.Text = "Open Database";
-            Button1.UseVisualStyleBackColor = true;
-            Button1.Click += Button1_Click_2;
+            OpenDatabase.Location = new Point(16, 19);
+            OpenDatabase.Name = "OpenDatabase";
+            OpenDatabase.Size = new Size(145, 42);
+            OpenDatabase.TabIndex = 0;
+            OpenDatabase.Text = "Open Database";
+            OpenDatabase.UseVisualStyleBackColor = true;
+            OpenDatabase.Click += OpenDatabase_Click;
             // 
             // MSRvtLinkManager
             // 

@@ -48,7 +48,7 @@ namespace Tests.BelveVo
             MSRvtLinkManager first = Open(model);
             first.SaveLinkInModelFile = recorded.Add;
             Modal.Answer(Modal.FileDialog(link));
-            Handler(first, "Button1_Click");
+            Handler(first, "NewLink_Click");
             Assert.True(File.Exists(link));
             ((RadioButton)Find(first, "RadioButton2")).Checked = true;
             first.Link.SelectedIds = new[] { 11, 12 };
@@ -72,7 +72,7 @@ namespace Tests.BelveVo
             Assert.Equal(other, second.LoadSoapData(link).CurRevitFile);
             Assert.Equal(2, second.Link.RvtRevNoExported);
 
-            Handler(second, "Button2_Click");
+            Handler(second, "RemoveLink_Click");
             Assert.Equal("", second.LoadSoapData(link).CurRevitFile);
             Assert.True(Find(second, "NewLink").Enabled);
             Assert.False(Find(second, "RemoveLink").Enabled);
@@ -127,7 +127,7 @@ namespace Tests.BelveVo
             {
                 { "SubmitChanges_Click", MSRvtLinkManager.Actions.ExportToLink },
                 { "UpdateModel_Click", MSRvtLinkManager.Actions.ImportFromLink },
-                { "Button1_Click_1", MSRvtLinkManager.Actions.ExportToMSR },
+                { "ExptStandAlone_Click", MSRvtLinkManager.Actions.ExportToMSR },
                 { "ChooseSel_Click", MSRvtLinkManager.Actions.ChangeSelection },
             };
             foreach (var button in buttons)
@@ -142,16 +142,16 @@ namespace Tests.BelveVo
             File.WriteAllText(msr, "");
             MSRvtLinkManager import = Open(Path.Combine(dir, "model.rvt"));
             Modal.Answer(Modal.FileDialog(msr));
-            Handler(import, "Button2_Click_1");
+            Handler(import, "ImportExchFileToNewModel_Click");
             Assert.Equal(MSRvtLinkManager.Actions.ImportFromMSR, import.action);
             Assert.Equal(msr, import.StandaloneExchFile);
 
             var opened = new List<Form>();
             MSRvtLinkManager database = Open(Path.Combine(dir, "model.rvt"));
             Modal.Answer(Modal.Close<MS_RSM_Form>(opened));
-            Handler(database, "Button1_Click_2");
+            Handler(database, "OpenDatabase_Click");
             Modal.Answer(Modal.Close<DefaultConnection>(opened));
-            Handler(database, "Button2_Click_2");
+            Handler(database, "ConnectionSettings_Click");
             Assert.Equal(2, opened.Count);
             database.Close();
         }
