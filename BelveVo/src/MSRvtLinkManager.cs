@@ -126,13 +126,13 @@ public class MSRvtLinkManager : Form
                 mLink.SelectedElems = false;
                 mLink.CurRevitFile = RevitFileName;
                 mLink.CurMSFile = MSFileName;
-                // The file name must be set before SaveSoapData, which writes to mLinkFileName.
+                // The file name must be set before SaveLinkFile, which writes to mLinkFileName.
                 mLinkFileName = SaveFileDialog1.FileName;
                 mInitialPath = Path.GetDirectoryName(mLinkFileName);
 
                 // save the settings
                 UpdateLinkStatLbl();
-                SaveSoapData(mLink);
+                SaveLinkFile(mLink);
                 if (SaveLinkInModelFile != null)
                     SaveLinkInModelFile(mLinkFileName);
                 // In a new model the link is created but element selection stays locked.
@@ -153,7 +153,7 @@ public class MSRvtLinkManager : Form
             if (OpenFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 string NewLinkFileName = OpenFileDialog1.FileName;
-                LinkSettings lNewLnkSet = LoadSoapData(NewLinkFileName);
+                LinkSettings lNewLnkSet = LoadLinkFile(NewLinkFileName);
                 var result = DialogResult.Yes;
                 if (FromRevit)
                 {
@@ -183,7 +183,7 @@ public class MSRvtLinkManager : Form
                         mLink.CurRevitFile = RevitFileName;
                     else
                         mLink.CurMSFile = MSFileName;
-                    SaveSoapData(mLink);
+                    SaveLinkFile(mLink);
                     if (SaveLinkInModelFile != null)
                         SaveLinkInModelFile(mLinkFileName);
                 }
@@ -208,7 +208,7 @@ public class MSRvtLinkManager : Form
                 {
                     FileExists = true;
                     mLinkFileName = value;
-                    mLink = LoadSoapData(mLinkFileName);
+                    mLink = LoadLinkFile(mLinkFileName);
                     if (mLink is null)
                     {
                         mLink = new LinkSettings();
@@ -241,14 +241,14 @@ public class MSRvtLinkManager : Form
                             if (Operators.CompareString(mLink.CurRevitFile, RevitFileName, false) != 0)
                             {
                                 mLink.CurRevitFile = RevitFileName;
-                                SaveSoapData(mLink);
+                                SaveLinkFile(mLink);
                             }
                         }
                         else if (Operators.CompareString(mLink.CurMSFile, MSFileName, false) != 0)
                         // RenleDor                       
                         {
                             mLink.CurMSFile = MSFileName;
-                            SaveSoapData(mLink);
+                            SaveLinkFile(mLink);
                         }
                     }
                 }
@@ -350,7 +350,7 @@ public class MSRvtLinkManager : Form
             ImportExchFileToNewModel.Enabled = NewFile;
         }
 
-        public void SaveSoapData(LinkSettings o)
+        public void SaveLinkFile(LinkSettings o)
         {
             // opens or creates the link file, then saves the data to it
             if (o is not null)
@@ -376,7 +376,7 @@ public class MSRvtLinkManager : Form
         /// Any open or parse failure is swallowed and a new LinkSettings is returned without
         /// Initialise being called. Callers never get an exception from here.
         /// </summary>
-        public LinkSettings LoadSoapData(string lnkfile)
+        public LinkSettings LoadLinkFile(string lnkfile)
         {
             // opens the link file, then reads in the data from it
             // returns the loaded LinkSettings object
@@ -404,9 +404,9 @@ public class MSRvtLinkManager : Form
                 mLink.CurRevitFile = "";
             else
                 mLink.CurMSFile = "";
-            // Saved before LinkFileName is cleared, because SaveSoapData writes to the current
+            // Saved before LinkFileName is cleared, because SaveLinkFile writes to the current
             // mLinkFileName.
-            SaveSoapData(mLink);
+            SaveLinkFile(mLink);
             // An empty name takes the setter's invalid branch, which re-enables New and Connect
             // and disables Remove and exchange.
             LinkFileName = "";
@@ -420,7 +420,7 @@ public class MSRvtLinkManager : Form
             // No link file to save to once the link is removed or refused.
             if (string.IsNullOrEmpty(mLinkFileName))
                 return;
-            SaveSoapData(mLink);
+            SaveLinkFile(mLink);
             if (SaveLinkInModelFile != null)
                 SaveLinkInModelFile(mLinkFileName);
         }
@@ -492,7 +492,7 @@ public class MSRvtLinkManager : Form
         public void SaveLinkFromApp()
         {
             if (mLink is not null)
-                SaveSoapData(mLink);
+                SaveLinkFile(mLink);
         }
 
         private void ExptStandAlone_Click(object sender, EventArgs e)

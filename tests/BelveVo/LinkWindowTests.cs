@@ -69,11 +69,11 @@ namespace Tests.BelveVo
             Modal.Answer(Modal.FileDialog(link), Modal.MessageBox("Yes"));
             Handler(second, "ConnectExisting_Click");
             Assert.Equal(link, second.LinkFileName);
-            Assert.Equal(other, second.LoadSoapData(link).CurRevitFile);
+            Assert.Equal(other, second.LoadLinkFile(link).CurRevitFile);
             Assert.Equal(2, second.Link.RvtRevNoExported);
 
             Handler(second, "RemoveLink_Click");
-            Assert.Equal("", second.LoadSoapData(link).CurRevitFile);
+            Assert.Equal("", second.LoadLinkFile(link).CurRevitFile);
             Assert.True(Find(second, "NewLink").Enabled);
             Assert.False(Find(second, "RemoveLink").Enabled);
             Assert.Equal("No valid link file found", Find(second, "TxtBidirectionalLink").Text);
@@ -103,7 +103,7 @@ namespace Tests.BelveVo
             window.SaveLinkInModelFile = recorded.Add;
             Modal.Answer(Modal.FileDialog(link));
             Handler(window, "ConnectExisting_Click");
-            Assert.Equal("", window.LoadSoapData(link).CurRevitFile);
+            Assert.Equal("", window.LoadLinkFile(link).CurRevitFile);
             Assert.Empty(recorded);
 
             // A link of another model, declined, leaves the window with no link.

@@ -94,7 +94,7 @@ namespace Tests.LinkManagerJobs
 
         string StoredLink() => doc.ProjectInformation.Parameters.Cast<Parameter>().First(p => p.Definition.Name == "MSRLnkFile").AsString();
 
-        LinkSettings LinkFile() => new MSRvtLinkManager().LoadSoapData(link);
+        LinkSettings LinkFile() => new MSRvtLinkManager().LoadLinkFile(link);
 
         [Fact]
         public void M1_CommandBindsParametersAndKeepsTheLinkInTheModel()
