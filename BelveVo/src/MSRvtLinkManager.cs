@@ -105,7 +105,7 @@ public class MSRvtLinkManager : Form
             InitializeComponent();
             // Setting Checked raises CheckedChanged, which writes the same value back and saves
             // settings.
-            ChkIncludeUserSections.Checked = MySettingsProperty.Settings.IncludeUserSections;
+            ChkIncludeUserSections.Checked = MySettings.Default.IncludeUserSections;
         }
 
         private void NewLink_Click(object sender, EventArgs e)
@@ -562,8 +562,8 @@ public class MSRvtLinkManager : Form
         private void ChkIncludeUserSections_CheckedChanged(object sender, EventArgs e)
         {
             // Persisted on every toggle, not on closing.
-            MySettingsProperty.Settings.IncludeUserSections = ChkIncludeUserSections.Checked;
-            MySettingsProperty.Settings.Save();
+            MySettings.Default.IncludeUserSections = ChkIncludeUserSections.Checked;
+            MySettings.Default.Save();
         }
 
         [DebuggerNonUserCode()]

@@ -185,7 +185,7 @@ namespace MelriLix
             return new FamilyPathHelper(StructuralMaterialType.Steel, framing).GetRenleDorPath();
         }
 
-        private static bool IncludeUserSections => BelveVo.My.MySettingsProperty.Settings.IncludeUserSections;
+        private static bool IncludeUserSections => BelveVo.My.MySettings.Default.IncludeUserSections;
 
         private IEnumerable<string> MappingConnections()
         {

@@ -159,15 +159,15 @@ namespace Tests.BelveVo
         [Fact]
         public void IncludeUserSectionsIsKeptBetweenRuns()
         {
-            bool before = MySettingsProperty.Settings.IncludeUserSections;
+            bool before = MySettings.Default.IncludeUserSections;
             MSRvtLinkManager window = Open(Path.Combine(dir, "model.rvt"));
             ((CheckBox)Find(window, "ChkIncludeUserSections")).Checked = !before;
             window.Close();
-            MySettingsProperty.Settings.Reload();
-            Assert.Equal(!before, MySettingsProperty.Settings.IncludeUserSections);
+            MySettings.Default.Reload();
+            Assert.Equal(!before, MySettings.Default.IncludeUserSections);
             Assert.Equal(!before, ((CheckBox)Find(new MSRvtLinkManager(), "ChkIncludeUserSections")).Checked);
-            MySettingsProperty.Settings.IncludeUserSections = before;
-            MySettingsProperty.Settings.Save();
+            MySettings.Default.IncludeUserSections = before;
+            MySettings.Default.Save();
         }
     }
 }

@@ -9,7 +9,7 @@ using DranemexRevitSectionMapping;
 using MelriLix;
 using Xunit;
 using Settings = TalvaTo.Properties.Settings;
-using LinkSettings = BelveVo.My.MySettingsProperty;
+using BelveVo.My;
 
 namespace Tests.Lookup
 {
@@ -28,12 +28,12 @@ namespace Tests.Lookup
         {
             Directory.CreateDirectory(dir);
             functions.SetUpTableColNameMap();
-            LinkSettings.Settings.IncludeUserSections = false;
+            MySettings.Default.IncludeUserSections = false;
         }
 
         public void Dispose()
         {
-            LinkSettings.Settings.IncludeUserSections = false;
+            MySettings.Default.IncludeUserSections = false;
             Setup.Sql(Settings.Default.RenleDorMappingConnection, "DELETE FROM [I-Sections] WHERE [PK] = @p0", pk);
             Setup.Sql(Settings.Default.UserMappingConnection, "DELETE FROM [I-Sections] WHERE [PK] = @p0", pk);
             Setup.Sql(Settings.Default.DefaultSectionsConnection, "DELETE FROM [Default Sections] WHERE [Id] = @p0", pk);
@@ -78,7 +78,7 @@ namespace Tests.Lookup
             InsertISection(Settings.Default.UserMappingConnection, "");
             Assert.Empty(functions.GetFamilyList(SectionShape.SteelISection, true, UB()));
 
-            LinkSettings.Settings.IncludeUserSections = true;
+            MySettings.Default.IncludeUserSections = true;
             var info = Assert.Single(functions.GetFamilyList(SectionShape.SteelISection, true, UB()));
             Assert.True(info.IsUsersDatabase);
             Assert.False(info.IsDefaultSection);
@@ -117,7 +117,7 @@ namespace Tests.Lookup
             Setup.Sql(Settings.Default.UserDirectMappingConnection, "INSERT INTO [User Sections] VALUES (@p0, @p1, 'My Beams', 'MB 1')", family, dir);
             Assert.Null(functions.GetUserSection(section));
 
-            LinkSettings.Settings.IncludeUserSections = true;
+            MySettings.Default.IncludeUserSections = true;
             var user = functions.GetUserSection(section);
             Assert.Equal(new[] { dir, "My Beams", "MB 1" }, new[] { user.RevitFamilyPath, user.RevitFamilyName, user.RevitSymbolName });
             section.name = "not mapped";

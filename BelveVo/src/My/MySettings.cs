@@ -22,12 +22,4 @@ namespace BelveVo.My
             set { this["IncludeUserSections"] = value; }
         }
     }
-
-    public static class MySettingsProperty
-    {
-        public static MySettings Settings
-        {
-            get { return MySettings.Default; }
-        }
-    }
 }
