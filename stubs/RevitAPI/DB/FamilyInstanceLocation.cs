@@ -1,5 +1,5 @@
 // Stand-in for the Revit API (a column switched to a slanted, end-point column): Revit can't run here.
-// Added by the M5 helper as a partial class beside the stand-in's own.
+// A partial class beside the stand-in's own FamilyInstance.
 namespace Autodesk.Revit.DB
 {
     public partial class FamilyInstance

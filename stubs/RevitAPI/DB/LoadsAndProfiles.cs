@@ -1,6 +1,6 @@
 // Stand-in for the Revit API (members the .RMS export reads: layer structures, wall and
 // floor profiles, arc points, loads, load cases and combinations, boundary conditions): Revit can't
-// run here. Added by the export helper as partial classes beside the stand-in's own.
+// run here. Partial classes beside the stand-in's own.
 using System;
 using System.Collections.Generic;
 using System.Linq;
