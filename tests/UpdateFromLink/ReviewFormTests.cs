@@ -8,7 +8,7 @@ using MelriLix;
 using Revit.MS;
 using Xunit;
 
-namespace Tests.M6
+namespace Tests.UpdateFromLink
 {
     /// <summary>The update's review window, given its lists as the update gives them, and used as a user would.</summary>
     public class ReviewFormTests
