@@ -11,9 +11,9 @@ using MelriLix;
 using Xunit;
 using RevitApplication = Autodesk.Revit.ApplicationServices.Application;
 
-namespace Tests.LinkManagerJobs
+namespace Tests.LinkManagerCommand
 {
-    /// <summary>M1-M4: the add-in command as the host runs it, the link window and dialogs answered from a timer.</summary>
+    /// <summary>The add-in command as the host runs it, the link window and dialogs answered from a timer.</summary>
     public class LinkManagerTests : IDisposable
     {
         readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lm-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -97,7 +97,7 @@ namespace Tests.LinkManagerJobs
         LinkSettings LinkFile() => new MSRvtLinkManager().LoadSoapData(link);
 
         [Fact]
-        public void M1_CommandBindsParametersAndKeepsTheLinkInTheModel()
+        public void CommandBindsParametersAndKeepsTheLinkInTheModel()
         {
             Model();
             Modal.Answer(Window("Create New Link"), Modal.FileDialog(link), Window(null));
@@ -115,7 +115,7 @@ namespace Tests.LinkManagerJobs
         }
 
         [Fact]
-        public void M1_NoDocumentIsRefusedAndAnUnsavedOneIsSavedFirst()
+        public void NoDocumentIsRefusedAndAnUnsavedOneIsSavedFirst()
         {
             Modal.Answer(Modal.MessageBox("OK"));
             Assert.Equal(Result.Cancelled, Run());
@@ -129,7 +129,7 @@ namespace Tests.LinkManagerJobs
         }
 
         [Fact]
-        public void M2_ChangeSelectionKeepsThePickedIdsInTheLinkFile()
+        public void ChangeSelectionKeepsThePickedIdsInTheLinkFile()
         {
             Model();
             int[] reopened = null;
@@ -151,7 +151,7 @@ namespace Tests.LinkManagerJobs
         }
 
         [Fact]
-        public void M3_StandAloneExportWritesTheFileItsLogAndTheSummary()
+        public void StandAloneExportWritesTheFileItsLogAndTheSummary()
         {
             Model();
             string rms = Path.Combine(dir, "model.rms"), log = Path.Combine(dir, "model.log");
@@ -165,7 +165,7 @@ namespace Tests.LinkManagerJobs
         }
 
         [Fact]
-        public void M3_SelectedOnlyOverwriteAndEmptyNameRules()
+        public void ExportSelectedOnlyOverwriteAndEmptyNameRules()
         {
             Model();
             string rms = Path.Combine(dir, "out.rms"), log = Path.Combine(dir, "out.log");
@@ -195,7 +195,7 @@ namespace Tests.LinkManagerJobs
         }
 
         [Fact]
-        public void M6_ANewModelFromALinkWithNoChangedIdsYetRecordsTheCreatedMember()
+        public void ANewModelFromALinkWithNoChangedIdsYetRecordsTheCreatedMember()
         {
             doc = app.NewProjectDocument();
             doc.SaveAs(model);
@@ -215,7 +215,7 @@ namespace Tests.LinkManagerJobs
         }
 
         [Fact]
-        public void M4_SubmitChangesWritesTheRevisionMovedOnOnlyOnceTheOtherSideImportedTheLastOne()
+        public void SubmitChangesWritesTheRevisionMovedOnOnlyOnceTheOtherSideImportedTheLastOne()
         {
             Model();
             string stem = Path.Combine(dir, "job");
