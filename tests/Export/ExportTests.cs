@@ -15,7 +15,7 @@ using ElementType = MelriLix.ElementType;
 namespace Tests.Export
 {
     /// <summary>
-    /// The .RMS export (M3) through RevitToMS.ExportToRMS, its records read back by the import's
+    /// The .RMS export through RevitToMS.ExportToRMS, its records read back by the import's
     /// readers, and the rules of ExportToMS: selected elements only, what is skipped, units.
     /// </summary>
     public class ExportTests : IDisposable
