@@ -12,10 +12,7 @@ namespace Autodesk.Revit.DB.Structure
         Aluminum,
         Generic,
     }
-}
 
-namespace Autodesk.Revit.DB.Structure
-{
     public enum StructuralType { NonStructural, Beam, Brace, Column }
 
     /// <summary>Passes family instances placed with the given structural type.</summary>
