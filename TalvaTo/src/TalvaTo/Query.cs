@@ -97,17 +97,17 @@ namespace TalvaTo
             return this;
         }
 
-        public Query Columns(string[] tables)
+        public Query Columns(string[] columns)
         {
             compiledQuery += "(";
-            for (int i = 0; i < tables.Length; i++)
+            for (int i = 0; i < columns.Length; i++)
             {
-                if (i == tables.Length - 1)
+                if (i == columns.Length - 1)
                 {
-                    compiledQuery += "[" + tables[i] + "]) ";
+                    compiledQuery += "[" + columns[i] + "]) ";
                 } else
                 {
-                    compiledQuery += "[" + tables[i] + "], ";
+                    compiledQuery += "[" + columns[i] + "], ";
                 }
             }
             return this;
@@ -127,9 +127,9 @@ namespace TalvaTo
 
         public Query Values(object[] values)
         {
-            int lenghtOfArray = values.Length;
+            int lengthOfArray = values.Length;
             compiledQuery += "VALUES (";
-            for (int i = 0; i < lenghtOfArray; i++)
+            for (int i = 0; i < lengthOfArray; i++)
             {
                 if (values[i] == null)
                     values[i] = "";
@@ -151,15 +151,15 @@ namespace TalvaTo
 
                 }
 
-                if (isInt && i != lenghtOfArray - 1)
+                if (isInt && i != lengthOfArray - 1)
                 {
                     compiledQuery += values[i].ToString() + ", ";
                 }
-                else if (isInt && i == lenghtOfArray - 1)
+                else if (isInt && i == lengthOfArray - 1)
                 {
                     compiledQuery += values[i].ToString() + ") ";
                 }
-                else if (i == lenghtOfArray - 1)
+                else if (i == lengthOfArray - 1)
                 {
                     compiledQuery += "'" + values[i].ToString().Replace("'", "''") + "') ";
                 }
