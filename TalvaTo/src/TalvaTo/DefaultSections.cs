@@ -167,9 +167,8 @@ namespace TalvaTo
         /// <returns>Section types from selected sql table</returns>
         private string[] fillWithSectionTypes()
         {
-            List<string> sectionTypesFromComboBox = sql.getSectionTypes(sqlTableName);
             // Duplicate types from the table collapse to one entry each.
-            return sectionTypesFromComboBox.Distinct().ToArray();
+            return sql.getSectionTypes(sqlTableName).Distinct().ToArray();
         }
 
         /// <summary>
@@ -322,7 +321,7 @@ namespace TalvaTo
             // Cell indices follow the bound column order noted in updateDgv. A null cell throws on
             // ToString, and the key cell must hold a boxed int. The filter fields are taken from
             // the combo boxes, not from the row.
-            SavedSection section = new SavedSection.Builder()
+            return new SavedSection.Builder()
                                                    .WithFamilyName(dataGridView1.Rows[rowIndex].Cells[4].Value.ToString())
                                                    .WithRevitYear(dataGridView1.Rows[rowIndex].Cells[2].Value.ToString())
                                                    .WithDatabase(dataGridView1.Rows[rowIndex].Cells[1].Value.ToString())
@@ -332,7 +331,6 @@ namespace TalvaTo
                                                    .WithSqlTableName(comboBox3.Text)
                                                    .WithSectionType(comboBox5.Text)
                                                    .Build();
-            return section;
         }
 
         /// <summary>
@@ -491,9 +489,7 @@ namespace TalvaTo
         {
             // The overview opens automatically only once. The flag is cleared and saved at once,
             // so later windows skip it.
-            Boolean displayOverview = Properties.Settings.Default.DisplayOverview;
-
-            if (displayOverview)
+            if (Properties.Settings.Default.DisplayOverview)
             {
                 panel1.Visible = true;
                 Properties.Settings.Default["DisplayOverview"] = false;

@@ -67,8 +67,7 @@ namespace TalvaTo
         /// </summary>
         public string[] GetSectionNamesWithMaterial(string material)
         {
-            var result = _sections.Where(x => x.Material.Name == material).Select(x => x.Name).ToList();
-            return result.ToArray();
+            return _sections.Where(x => x.Material.Name == material).Select(x => x.Name).ToArray();
         }
 
         /// <summary>
