@@ -498,7 +498,7 @@ namespace TalvaTo
         }
 
         /// <summary>
-        /// Changes panel 1 0pacity to zero when the user clicks on panel 1's arrow.
+        /// Changes panel 1 opacity to zero when the user clicks on panel 1's arrow.
         /// </summary>
         /// <param name="sender">Object that creates the event.</param>
         /// <param name="e">Parameters of the event.</param>
@@ -511,7 +511,7 @@ namespace TalvaTo
         }
 
         /// <summary>
-        /// Changes panel 2 0pacity to zero when the user clicks on panel 2's arrow.
+        /// Changes panel 2 opacity to zero when the user clicks on panel 2's arrow.
         /// </summary>
         /// <param name="sender">Object that creates the event.</param>
         /// <param name="e">Parameters of the event.</param>
@@ -522,7 +522,7 @@ namespace TalvaTo
         }
 
         /// <summary>
-        /// Changes panel 3 0pacity to zero when the user clicks on panel 3's arrow.
+        /// Changes panel 3 opacity to zero when the user clicks on panel 3's arrow.
         /// </summary>
         /// <param name="sender">Object that creates the event.</param>
         /// <param name="e">Parameters of the event.</param>
@@ -533,7 +533,7 @@ namespace TalvaTo
         }
 
         /// <summary>
-        /// Changes panel 4 0pacity to zero when the user clicks on panel 4's arrow.
+        /// Changes panel 4 opacity to zero when the user clicks on panel 4's arrow.
         /// </summary>
         /// <param name="sender">Object that creates the event.</param>
         /// <param name="e">Parameters of the event.</param>
