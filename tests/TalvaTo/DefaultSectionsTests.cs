@@ -113,15 +113,15 @@ namespace Tests.TalvaTo
         [Fact]
         public void TickedSectionIsSavedAsDefaultAndUntickedIsRemoved()
         {
-            AddISection(RenleDor, 9001, "Framing", "T1 Beam", "UB");
+            AddISection(RenleDor, 9001, "Framing", "Default Beam", "UB");
             DefaultSections form = Open();
-            Click(form, "T1 Beam", "2021");
+            Click(form, "Default Beam", "2021");
             form.Close();
             Assert.Equal(new[] { "RenleDor Database|9001|2021|I-Sections|UB|Framing" }, Defaults());
 
             form = Open();
-            Assert.Equal(new[] { "RenleDor Database|T1 Beam|2021|True" }, Rows(form));
-            Click(form, "T1 Beam");
+            Assert.Equal(new[] { "RenleDor Database|Default Beam|2021|True" }, Rows(form));
+            Click(form, "Default Beam");
             Assert.Empty(Defaults());
             form.Close();
         }
