@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Security;
 using System.Security.Principal;
@@ -28,7 +29,7 @@ namespace GalraTix
 
             try
             {
-                string SetupPath = GalraTix.My.MyProject.Application.Info.DirectoryPath + @"\MelriLixFiles\";
+                string SetupPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\MelriLixFiles\";
 
                 RegistryKey UninstReg = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall");
                 var abc = UninstReg.GetSubKeyNames();
