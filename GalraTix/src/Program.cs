@@ -83,7 +83,7 @@ namespace GalraTix
                         try
                         {
                             revitYear = possible[ik].Item1;
-                            String SetupPathYearPath = SetupPath +Conversions.ToString(revitYear) + @"\";
+                            String SetupPathYearPath = SetupPath + revitYear.ToString() + @"\";
 
                             string XYZ = SetupPathYearPath;
                             if (is64Platform)
@@ -267,7 +267,7 @@ namespace GalraTix
                     }
                 }
 
-                if (Operators.CompareString(InstalledComponents, string.Empty, false) == 0)
+                if (string.IsNullOrEmpty(InstalledComponents))
                 {
                     Interaction.MsgBox( "Revit 2020 - 2022 has not been found on this computer.\r\rThe RenleDor Revit add-ins will not be installed.", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
                 }
@@ -446,7 +446,7 @@ namespace GalraTix
                         }
                         if (!updatingECNumFound)
                         {
-                            inifileLines = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray((Array)inifileLines, new string[inifileLines.Length + 7 + 1]);
+                            Array.Resize(ref inifileLines, inifileLines.Length + 8);
                             int endPoint = 0;
                             for (int j = indexof + 1, loopTo1 = inifileLines.Length - 1; j <= loopTo1; j++)
                             {
@@ -480,7 +480,7 @@ namespace GalraTix
                     {
                         // [EXTERNALCOMMAND] NOT EXISTS YET - ADD COMMANDS
                         indexof = inifileLines.Length;
-                        inifileLines = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray((Array)inifileLines, new string[inifileLines.Length + 9 + 1]);
+                        Array.Resize(ref inifileLines, inifileLines.Length + 10);
                         inifileLines[indexof] = "[ExternalCommands]";
                         inifileLines[indexof + 1] = "ECCount=2";
                         inifileLines[indexof + 2] = "ECName1=Send Model to RenleDor...";
