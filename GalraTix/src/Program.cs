@@ -54,16 +54,16 @@ namespace GalraTix
 
                 // try to back build part of the string to see if Revit is installed on this username-less system
                 var possible = new List<Tuple<int, string>>();          // Rvt Year, GUID
-                for (int k = 0, loopTo = yrs.Length - 1; k <= loopTo; k++)
+                for (int k = 0; k < yrs.Length; k++)
                 {
                     int y = yrs[k];
-                    for (int z = 0, loopTo1 = engs.Length - 1; z <= loopTo1; z++)
+                    for (int z = 0; z < engs.Length; z++)
                     {
                         int eng = engs[z];
-                        for (int d = 0, loopTo2 = mydist.Length - 1; d <= loopTo2; d++)
+                        for (int d = 0; d < mydist.Length; d++)
                         {
                             int dst = mydist[d];
-                            for (int l = 0, loopTo3 = mylang.Length - 1; l <= loopTo3; l++)
+                            for (int l = 0; l < mylang.Length; l++)
                             {
                                 int lng = mylang[l];
                                 var temp = new Tuple<int, string>(y, "{7346B4A0-" + (y - 2000).ToString(@"00") + "00-" + eng.ToString(@"00") + rUninstReg.ToString(@"0") + dst.ToString(@"0") + "-" + lng.ToString(@"0000") + "-705C0D862004}");
@@ -75,7 +75,7 @@ namespace GalraTix
 
 
                 int ig = 0;
-                for (int ik = 0, loopTo4 = possible.Count - 1; ik <= loopTo4; ik++)
+                for (int ik = 0; ik < possible.Count; ik++)
                 {
                     var uninstkey3 =UninstReg.OpenSubKey(possible[ik].Item2);
                     if (uninstkey3 != null)
@@ -427,7 +427,7 @@ namespace GalraTix
                         // [EXTERNALCOMMAND] ALREADY EXISTS - UPDATE COMMANDS
                         bool updatingECNumFound = false;
                         int ecNum = Convert.ToInt32(Math.Round(Conversion.Val(inifileLines[indexof + 1].Substring(inifileLines[indexof + 1].IndexOf("=") + 1))));
-                        for (int x = 1, loopTo = ecNum; x <= loopTo; x++)
+                        for (int x = 1; x <= ecNum; x++)
                         {
                             if (inifileLines[indexof + (x - 1) * 4 + 3].Contains("Revit.MGT.RevitToMgt"))
                             {
@@ -448,7 +448,7 @@ namespace GalraTix
                         {
                             Array.Resize(ref inifileLines, inifileLines.Length + 8);
                             int endPoint = 0;
-                            for (int j = indexof + 1, loopTo1 = inifileLines.Length - 1; j <= loopTo1; j++)
+                            for (int j = indexof + 1; j < inifileLines.Length; j++)
                             {
                                 if (inifileLines[j].StartsWith("["))
                                 {
@@ -460,7 +460,7 @@ namespace GalraTix
                             {
                                 endPoint = inifileLines.Length - 8;
                             }
-                            for (int j = inifileLines.Length - 1, loopTo2 = endPoint + 8; j >= loopTo2; j += -1)
+                            for (int j = inifileLines.Length - 1; j >= endPoint + 8; j--)
                             {
                                 inifileLines[j] = inifileLines[j - 8];
                             }
@@ -505,7 +505,7 @@ namespace GalraTix
                     }
 
                     var objrvtInisWriter = new StreamWriter(inifileName, false, Encoding.Unicode);
-                    for (int i = 0, loopTo3 = inifileLines.Length - 1; i <= loopTo3; i++)
+                    for (int i = 0; i < inifileLines.Length; i++)
                     {
                         objrvtInisWriter.WriteLine(inifileLines[i]);
                     }
