@@ -66,8 +66,7 @@ namespace GalraTix
                             for (int l = 0; l < mylang.Length; l++)
                             {
                                 int lng = mylang[l];
-                                var temp = new Tuple<int, string>(y, "{7346B4A0-" + (y - 2000).ToString(@"00") + "00-" + eng.ToString(@"00") + rUninstReg.ToString(@"0") + dst.ToString(@"0") + "-" + lng.ToString(@"0000") + "-705C0D862004}");
-                                possible.Add(temp);
+                                possible.Add(new Tuple<int, string>(y, "{7346B4A0-" + (y - 2000).ToString(@"00") + "00-" + eng.ToString(@"00") + rUninstReg.ToString(@"0") + dst.ToString(@"0") + "-" + lng.ToString(@"0000") + "-705C0D862004}"));
                             }
                         }
                     }
@@ -357,8 +356,6 @@ namespace GalraTix
 
         public static bool AddCommands( string SetupPath,  string revitpath,  string MSRvtAssmblName,  string rvtName,  int rvtYear)
         {
-            bool fileCopied;
-
             if (rvtYear >= 2011)
             {
                 string addinName = "RenleDorRevitLinkRibbon2022.addin";
@@ -500,7 +497,6 @@ namespace GalraTix
                     catch (Exception ex)
                     {
                         Interaction.MsgBox("Failed to edit " + inifileName + " file" + "\r" + "\r" + ex.Message + "\r" + "\r" + "Installation of " + rvtName + "- RenleDor Addins aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Addin");
-                        fileCopied = false;
                         return false;
                     }
 
@@ -514,12 +510,10 @@ namespace GalraTix
                 else
                 {
                     Interaction.MsgBox("The " + inifileName + " file was not found." + "\r" + "\r" + "Installation of " + rvtName + "- RenleDor Addins aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Addin");
-                    fileCopied = false;
                     return false;
                 }
             }
-            fileCopied = true;
-            return fileCopied;
+            return true;
         }
     }
 }
