@@ -25,18 +25,18 @@ namespace GalraTix
             String DisplayName = "";
             String RevitInstallPath = "";
             String InstalledComponents = "";
-            string MSArxAssemblyName = "RenleDorAddin2022";
+            string AddinFolderName = "RenleDorAddin2022";
 
             try
             {
                 string SetupPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\MelriLixFiles\";
 
                 RegistryKey UninstReg = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall");
-                var abc = UninstReg.GetSubKeyNames();
-                string FileLog = string.Empty;
+                var subKeyNames = UninstReg.GetSubKeyNames();
+                string SectionMappingAssemblyFile = string.Empty;
                 string ElsaLixAssemblyFile = string.Empty;
-                string ElsaLixNetAssemblyFile = string.Empty;
-                string ElsaLixNCalcAssemblyFile = string.Empty;
+                string NCalcAssemblyFile = string.Empty;
+                string LinkWindowAssemblyFile = string.Empty;
                 int[] yrs = { 2022, 2021, 2020 };       // version numbers of Revit
                 int[] engs = { 2, 5 };                  // Engish and Metric dist
                 int rUninstReg;
@@ -76,25 +76,25 @@ namespace GalraTix
                 int ig = 0;
                 for (int ik = 0; ik < possible.Count; ik++)
                 {
-                    var uninstkey3 =UninstReg.OpenSubKey(possible[ik].Item2);
-                    if (uninstkey3 != null)
+                    var revitUninstKey =UninstReg.OpenSubKey(possible[ik].Item2);
+                    if (revitUninstKey != null)
                     {
                         try
                         {
                             revitYear = possible[ik].Item1;
                             String SetupPathYearPath = SetupPath + revitYear.ToString() + @"\";
 
-                            string XYZ = SetupPathYearPath;
+                            string SetupPathPlatformPath = SetupPathYearPath;
                             if (is64Platform)
                             {
-                                XYZ += "x64" + @"\";
+                                SetupPathPlatformPath += "x64" + @"\";
                             }
                             else
                             {
-                                XYZ += "x86" + @"\";
+                                SetupPathPlatformPath += "x86" + @"\";
                             }
 
-                            RevitInstallPath = Conversions.ToString(uninstkey3.GetValue("InstallLocation"));
+                            RevitInstallPath = Conversions.ToString(revitUninstKey.GetValue("InstallLocation"));
                             if (!RevitInstallPath.EndsWith(@"\"))
                             {
                                 RevitInstallPath += @"\";
@@ -106,12 +106,12 @@ namespace GalraTix
                                 RevitInstallPath = RevitInstallPath + @"Program\";
                             }
 
-                            DisplayName = Conversions.ToString(uninstkey3.GetValue("DisplayName"));
+                            DisplayName = Conversions.ToString(revitUninstKey.GetValue("DisplayName"));
 
                             // copy library files to revit addin folder
                             string ElsaLixAssemblyName = "MelriLix.dll";
                             string ElsaLixNetAssemblyName = "RevitAddPanel2022.dll";
-                            string ElsaLixNCalcAssemblyName = "BelveVo.dll";
+                            string LinkWindowAssemblyName = "BelveVo.dll";
                             string SectionMappingAssemblyName = "TalvaTo.dll";
                             string NCalcAssemblyName = "NCalc.dll";
 
@@ -121,36 +121,36 @@ namespace GalraTix
                             string RenleDorSectionsMappingDatabase = "RenleDor Section Mapping Database.mdf";
                             // check if directory exists or not
 
-                            if (!System.IO.Directory.Exists(RevitInstallPath + MSArxAssemblyName))
+                            if (!System.IO.Directory.Exists(RevitInstallPath + AddinFolderName))
                             {
                                 try
                                 {
-                                    System.IO.Directory.CreateDirectory(RevitInstallPath + MSArxAssemblyName);
+                                    System.IO.Directory.CreateDirectory(RevitInstallPath + AddinFolderName);
                                 }
                                 catch (Exception ex)
                                 {
-                                    Interaction.MsgBox("Failed to create directory" + RevitInstallPath + MSArxAssemblyName + "\r" + "\r" + ex.Message + "\r" + "\r" + "Installation of RenleDor Revit Add-ins aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
+                                    Interaction.MsgBox("Failed to create directory" + RevitInstallPath + AddinFolderName + "\r" + "\r" + ex.Message + "\r" + "\r" + "Installation of RenleDor Revit Add-ins aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
                                     return;
                                 }
                             }
 
                             // build destination paths of the add-in assemblies
 
-                            if (System.IO.File.Exists(XYZ + ElsaLixAssemblyName))
+                            if (System.IO.File.Exists(SetupPathPlatformPath + ElsaLixAssemblyName))
                             {
-                                ElsaLixAssemblyFile = RevitInstallPath + MSArxAssemblyName + @"\" + ElsaLixAssemblyName;
-                                ElsaLixNCalcAssemblyFile = RevitInstallPath + MSArxAssemblyName + @"\" + ElsaLixNCalcAssemblyName;
-                                FileLog = RevitInstallPath + MSArxAssemblyName + @"\" + SectionMappingAssemblyName;
-                                ElsaLixNetAssemblyFile = RevitInstallPath + MSArxAssemblyName + @"\" + NCalcAssemblyName;
+                                ElsaLixAssemblyFile = RevitInstallPath + AddinFolderName + @"\" + ElsaLixAssemblyName;
+                                LinkWindowAssemblyFile = RevitInstallPath + AddinFolderName + @"\" + LinkWindowAssemblyName;
+                                SectionMappingAssemblyFile = RevitInstallPath + AddinFolderName + @"\" + SectionMappingAssemblyName;
+                                NCalcAssemblyFile = RevitInstallPath + AddinFolderName + @"\" + NCalcAssemblyName;
 
 
                                 try
                                 {
                                     // copy files
-                                    System.IO.File.Copy(XYZ + ElsaLixAssemblyName, ElsaLixAssemblyFile, true);
-                                    System.IO.File.Copy(XYZ + ElsaLixNCalcAssemblyName, ElsaLixNCalcAssemblyFile, true);
-                                    System.IO.File.Copy(XYZ + SectionMappingAssemblyName, FileLog, true);
-                                    System.IO.File.Copy(SetupPathYearPath + NCalcAssemblyName, ElsaLixNetAssemblyFile, true);
+                                    System.IO.File.Copy(SetupPathPlatformPath + ElsaLixAssemblyName, ElsaLixAssemblyFile, true);
+                                    System.IO.File.Copy(SetupPathPlatformPath + LinkWindowAssemblyName, LinkWindowAssemblyFile, true);
+                                    System.IO.File.Copy(SetupPathPlatformPath + SectionMappingAssemblyName, SectionMappingAssemblyFile, true);
+                                    System.IO.File.Copy(SetupPathYearPath + NCalcAssemblyName, NCalcAssemblyFile, true);
 
                                     // copy database files
                                     string SectionDatabasePath = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\RenleDor\RevitAddin\";
@@ -221,21 +221,21 @@ namespace GalraTix
                                         }
                                     }
 
-                                    string SectionAssemblyFileDestination = RevitInstallPath + MSArxAssemblyName + @"\" + ElsaLixNetAssemblyName;
-                                    System.IO.File.Copy(XYZ + ElsaLixNetAssemblyName, SectionAssemblyFileDestination, true);
+                                    string AddinAssemblyFileDestination = RevitInstallPath + AddinFolderName + @"\" + ElsaLixNetAssemblyName;
+                                    System.IO.File.Copy(SetupPathPlatformPath + ElsaLixNetAssemblyName, AddinAssemblyFileDestination, true);
 
-                                    string ImageFileDestination = RevitInstallPath + MSArxAssemblyName + @"\" + "MS_32x32.png";
+                                    string ImageFileDestination = RevitInstallPath + AddinFolderName + @"\" + "MS_32x32.png";
                                     System.IO.File.Copy(SetupPath + "MS_32x32.png", ImageFileDestination, true);
 
                                     // check if addin file is added or not
-                                    if (AddCommands(SetupPathYearPath, RevitInstallPath, SectionAssemblyFileDestination, DisplayName, revitYear))
+                                    if (AddCommands(SetupPathYearPath, RevitInstallPath, AddinAssemblyFileDestination, DisplayName, revitYear))
                                     {
                                         InstalledComponents += DisplayName + "\r";
                                     }
                                 }
                                 catch (Exception ex)
                                 {
-                                    Interaction.MsgBox("Failed to copy file " + ElsaLixAssemblyName + " to the " + RevitInstallPath + MSArxAssemblyName + @" directory." + "\r" + "\r" + ex.Message + "\r" + "\r" + "Installation of " + DisplayName + " - RenleDor Revit Add-in aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
+                                    Interaction.MsgBox("Failed to copy file " + ElsaLixAssemblyName + " to the " + RevitInstallPath + AddinFolderName + @" directory." + "\r" + "\r" + ex.Message + "\r" + "\r" + "Installation of " + DisplayName + " - RenleDor Revit Add-in aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
                                     return;
                                 }
 
