@@ -38,7 +38,7 @@ namespace GalraTix
                 string NCalcAssemblyFile = string.Empty;
                 string LinkWindowAssemblyFile = string.Empty;
                 int[] yrs = { 2022, 2021, 2020 };       // version numbers of Revit
-                int[] engs = { 2, 5 };                  // Engish and Metric dist
+                int[] engs = { 2, 5 };                  // English and Metric dist
                 int rUninstReg;
                 if (IntPtr.Size == 4)
                 {
@@ -319,7 +319,7 @@ namespace GalraTix
                     }
 
 
-                    // copy strucutral framing custom families files
+                    // copy structural framing custom families files
                     var objrSTRUCTFRAMEDir = new DirectoryInfo(SetupPath + @"Structural Framing");
                     FileInfo[] files2 = objrSTRUCTFRAMEDir.GetFiles();
 
