@@ -3,17 +3,17 @@ using System.Diagnostics;
 using System.IO;
 using Xunit;
 
-namespace Tests.G1
+namespace Tests.GalraTix
 {
     /// <summary>
-    /// G1: the installer run as a user runs it (mono GalraTix.exe, setup folder MelriLixFiles/ beside it), against
+    /// The installer run as a user runs it (mono GalraTix.exe, setup folder MelriLixFiles/ beside it), against
     /// a private Mono registry (MONO_REGISTRY_PATH) holding a Revit 2022 uninstall entry.
     /// </summary>
     public class InstallerTests : IDisposable
     {
         const string Revit2022 = "{7346B4A0-2200-0510-0409-705C0D862004}";
         const string Title = "RenleDor Revit Add-in";
-        readonly string root = Path.Combine(Path.GetTempPath(), "g1-" + Guid.NewGuid().ToString("N"));
+        readonly string root = Path.Combine(Path.GetTempPath(), "galratix-" + Guid.NewGuid().ToString("N"));
         readonly string addinsDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "AutoDesk/Revit/Addins/2022");
 
         public void Dispose()
