@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Security;
 using System.Security.Principal;
@@ -24,20 +25,20 @@ namespace GalraTix
             String DisplayName = "";
             String RevitInstallPath = "";
             String InstalledComponents = "";
-            string MSArxAssemblyName = "RenleDorAddin2022";
+            string AddinFolderName = "RenleDorAddin2022";
 
             try
             {
-                string SetupPath = GalraTix.My.MyProject.Application.Info.DirectoryPath + @"\MelriLixFiles\";
+                string SetupPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\MelriLixFiles\";
 
                 RegistryKey UninstReg = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall");
-                var abc = UninstReg.GetSubKeyNames();
-                string FileLog = string.Empty;
+                var subKeyNames = UninstReg.GetSubKeyNames();
+                string SectionMappingAssemblyFile = string.Empty;
                 string ElsaLixAssemblyFile = string.Empty;
-                string ElsaLixNetAssemblyFile = string.Empty;
-                string ElsaLixNCalcAssemblyFile = string.Empty;
+                string NCalcAssemblyFile = string.Empty;
+                string LinkWindowAssemblyFile = string.Empty;
                 int[] yrs = { 2022, 2021, 2020 };       // version numbers of Revit
-                int[] engs = { 2, 5 };                  // Engish and Metric dist
+                int[] engs = { 2, 5 };                  // English and Metric dist
                 int rUninstReg;
                 if (IntPtr.Size == 4)
                 {
@@ -53,20 +54,19 @@ namespace GalraTix
 
                 // try to back build part of the string to see if Revit is installed on this username-less system
                 var possible = new List<Tuple<int, string>>();          // Rvt Year, GUID
-                for (int k = 0, loopTo = yrs.Length - 1; k <= loopTo; k++)
+                for (int k = 0; k < yrs.Length; k++)
                 {
                     int y = yrs[k];
-                    for (int z = 0, loopTo1 = engs.Length - 1; z <= loopTo1; z++)
+                    for (int z = 0; z < engs.Length; z++)
                     {
                         int eng = engs[z];
-                        for (int d = 0, loopTo2 = mydist.Length - 1; d <= loopTo2; d++)
+                        for (int d = 0; d < mydist.Length; d++)
                         {
                             int dst = mydist[d];
-                            for (int l = 0, loopTo3 = mylang.Length - 1; l <= loopTo3; l++)
+                            for (int l = 0; l < mylang.Length; l++)
                             {
                                 int lng = mylang[l];
-                                var temp = new Tuple<int, string>(y, "{7346B4A0-" + (y - 2000).ToString(@"00") + "00-" + eng.ToString(@"00") + rUninstReg.ToString(@"0") + dst.ToString(@"0") + "-" + lng.ToString(@"0000") + "-705C0D862004}");
-                                possible.Add(temp);
+                                possible.Add(new Tuple<int, string>(y, "{7346B4A0-" + (y - 2000).ToString(@"00") + "00-" + eng.ToString(@"00") + rUninstReg.ToString(@"0") + dst.ToString(@"0") + "-" + lng.ToString(@"0000") + "-705C0D862004}"));
                             }
                         }
                     }
@@ -74,27 +74,27 @@ namespace GalraTix
 
 
                 int ig = 0;
-                for (int ik = 0, loopTo4 = possible.Count - 1; ik <= loopTo4; ik++)
+                for (int ik = 0; ik < possible.Count; ik++)
                 {
-                    var uninstkey3 =UninstReg.OpenSubKey(possible[ik].Item2);
-                    if (uninstkey3 != null)
+                    var revitUninstKey =UninstReg.OpenSubKey(possible[ik].Item2);
+                    if (revitUninstKey != null)
                     {
                         try
                         {
                             revitYear = possible[ik].Item1;
-                            String SetupPathYearPath = SetupPath +Conversions.ToString(revitYear) + @"\";
+                            String SetupPathYearPath = SetupPath + revitYear.ToString() + @"\";
 
-                            string XYZ = SetupPathYearPath;
+                            string SetupPathPlatformPath = SetupPathYearPath;
                             if (is64Platform)
                             {
-                                XYZ += "x64" + @"\";
+                                SetupPathPlatformPath += "x64" + @"\";
                             }
                             else
                             {
-                                XYZ += "x86" + @"\";
+                                SetupPathPlatformPath += "x86" + @"\";
                             }
 
-                            RevitInstallPath = Conversions.ToString(uninstkey3.GetValue("InstallLocation"));
+                            RevitInstallPath = Conversions.ToString(revitUninstKey.GetValue("InstallLocation"));
                             if (!RevitInstallPath.EndsWith(@"\"))
                             {
                                 RevitInstallPath += @"\";
@@ -106,12 +106,12 @@ namespace GalraTix
                                 RevitInstallPath = RevitInstallPath + @"Program\";
                             }
 
-                            DisplayName = Conversions.ToString(uninstkey3.GetValue("DisplayName"));
+                            DisplayName = Conversions.ToString(revitUninstKey.GetValue("DisplayName"));
 
                             // copy library files to revit addin folder
                             string ElsaLixAssemblyName = "MelriLix.dll";
                             string ElsaLixNetAssemblyName = "RevitAddPanel2022.dll";
-                            string ElsaLixNCalcAssemblyName = "BelveVo.dll";
+                            string LinkWindowAssemblyName = "BelveVo.dll";
                             string SectionMappingAssemblyName = "TalvaTo.dll";
                             string NCalcAssemblyName = "NCalc.dll";
 
@@ -121,36 +121,36 @@ namespace GalraTix
                             string RenleDorSectionsMappingDatabase = "RenleDor Section Mapping Database.mdf";
                             // check if directory exists or not
 
-                            if (!System.IO.Directory.Exists(RevitInstallPath + MSArxAssemblyName))
+                            if (!System.IO.Directory.Exists(RevitInstallPath + AddinFolderName))
                             {
                                 try
                                 {
-                                    System.IO.Directory.CreateDirectory(RevitInstallPath + MSArxAssemblyName);
+                                    System.IO.Directory.CreateDirectory(RevitInstallPath + AddinFolderName);
                                 }
                                 catch (Exception ex)
                                 {
-                                    Interaction.MsgBox("Failed to create directory" + RevitInstallPath + MSArxAssemblyName + "\r" + "\r" + ex.Message + "\r" + "\r" + "Installation of RenleDor Revit Add-ins aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
+                                    Interaction.MsgBox("Failed to create directory" + RevitInstallPath + AddinFolderName + "\r" + "\r" + ex.Message + "\r" + "\r" + "Installation of RenleDor Revit Add-ins aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
                                     return;
                                 }
                             }
 
                             // build destination paths of the add-in assemblies
 
-                            if (System.IO.File.Exists(XYZ + ElsaLixAssemblyName))
+                            if (System.IO.File.Exists(SetupPathPlatformPath + ElsaLixAssemblyName))
                             {
-                                ElsaLixAssemblyFile = RevitInstallPath + MSArxAssemblyName + @"\" + ElsaLixAssemblyName;
-                                ElsaLixNCalcAssemblyFile = RevitInstallPath + MSArxAssemblyName + @"\" + ElsaLixNCalcAssemblyName;
-                                FileLog = RevitInstallPath + MSArxAssemblyName + @"\" + SectionMappingAssemblyName;
-                                ElsaLixNetAssemblyFile = RevitInstallPath + MSArxAssemblyName + @"\" + NCalcAssemblyName;
+                                ElsaLixAssemblyFile = RevitInstallPath + AddinFolderName + @"\" + ElsaLixAssemblyName;
+                                LinkWindowAssemblyFile = RevitInstallPath + AddinFolderName + @"\" + LinkWindowAssemblyName;
+                                SectionMappingAssemblyFile = RevitInstallPath + AddinFolderName + @"\" + SectionMappingAssemblyName;
+                                NCalcAssemblyFile = RevitInstallPath + AddinFolderName + @"\" + NCalcAssemblyName;
 
 
                                 try
                                 {
                                     // copy files
-                                    System.IO.File.Copy(XYZ + ElsaLixAssemblyName, ElsaLixAssemblyFile, true);
-                                    System.IO.File.Copy(XYZ + ElsaLixNCalcAssemblyName, ElsaLixNCalcAssemblyFile, true);
-                                    System.IO.File.Copy(XYZ + SectionMappingAssemblyName, FileLog, true);
-                                    System.IO.File.Copy(SetupPathYearPath + NCalcAssemblyName, ElsaLixNetAssemblyFile, true);
+                                    System.IO.File.Copy(SetupPathPlatformPath + ElsaLixAssemblyName, ElsaLixAssemblyFile, true);
+                                    System.IO.File.Copy(SetupPathPlatformPath + LinkWindowAssemblyName, LinkWindowAssemblyFile, true);
+                                    System.IO.File.Copy(SetupPathPlatformPath + SectionMappingAssemblyName, SectionMappingAssemblyFile, true);
+                                    System.IO.File.Copy(SetupPathYearPath + NCalcAssemblyName, NCalcAssemblyFile, true);
 
                                     // copy database files
                                     string SectionDatabasePath = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\RenleDor\RevitAddin\";
@@ -221,21 +221,21 @@ namespace GalraTix
                                         }
                                     }
 
-                                    string SectionAssemblyFileDestination = RevitInstallPath + MSArxAssemblyName + @"\" + ElsaLixNetAssemblyName;
-                                    System.IO.File.Copy(XYZ + ElsaLixNetAssemblyName, SectionAssemblyFileDestination, true);
+                                    string AddinAssemblyFileDestination = RevitInstallPath + AddinFolderName + @"\" + ElsaLixNetAssemblyName;
+                                    System.IO.File.Copy(SetupPathPlatformPath + ElsaLixNetAssemblyName, AddinAssemblyFileDestination, true);
 
-                                    string ImageFileDestination = RevitInstallPath + MSArxAssemblyName + @"\" + "MS_32x32.png";
+                                    string ImageFileDestination = RevitInstallPath + AddinFolderName + @"\" + "MS_32x32.png";
                                     System.IO.File.Copy(SetupPath + "MS_32x32.png", ImageFileDestination, true);
 
                                     // check if addin file is added or not
-                                    if (AddCommands(SetupPathYearPath, RevitInstallPath, SectionAssemblyFileDestination, DisplayName, revitYear))
+                                    if (AddCommands(SetupPathYearPath, RevitInstallPath, AddinAssemblyFileDestination, DisplayName, revitYear))
                                     {
                                         InstalledComponents += DisplayName + "\r";
                                     }
                                 }
                                 catch (Exception ex)
                                 {
-                                    Interaction.MsgBox("Failed to copy file " + ElsaLixAssemblyName + " to the " + RevitInstallPath + MSArxAssemblyName + @" directory." + "\r" + "\r" + ex.Message + "\r" + "\r" + "Installation of " + DisplayName + " - RenleDor Revit Add-in aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
+                                    Interaction.MsgBox("Failed to copy file " + ElsaLixAssemblyName + " to the " + RevitInstallPath + AddinFolderName + @" directory." + "\r" + "\r" + ex.Message + "\r" + "\r" + "Installation of " + DisplayName + " - RenleDor Revit Add-in aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
                                     return;
                                 }
 
@@ -266,7 +266,7 @@ namespace GalraTix
                     }
                 }
 
-                if (Operators.CompareString(InstalledComponents, string.Empty, false) == 0)
+                if (string.IsNullOrEmpty(InstalledComponents))
                 {
                     Interaction.MsgBox( "Revit 2020 - 2022 has not been found on this computer.\r\rThe RenleDor Revit add-ins will not be installed.", MsgBoxStyle.OkOnly, "RenleDor Revit Add-in");
                 }
@@ -319,7 +319,7 @@ namespace GalraTix
                     }
 
 
-                    // copy strucutral framing custom families files
+                    // copy structural framing custom families files
                     var objrSTRUCTFRAMEDir = new DirectoryInfo(SetupPath + @"Structural Framing");
                     FileInfo[] files2 = objrSTRUCTFRAMEDir.GetFiles();
 
@@ -356,8 +356,6 @@ namespace GalraTix
 
         public static bool AddCommands( string SetupPath,  string revitpath,  string MSRvtAssmblName,  string rvtName,  int rvtYear)
         {
-            bool fileCopied;
-
             if (rvtYear >= 2011)
             {
                 string addinName = "RenleDorRevitLinkRibbon2022.addin";
@@ -426,7 +424,7 @@ namespace GalraTix
                         // [EXTERNALCOMMAND] ALREADY EXISTS - UPDATE COMMANDS
                         bool updatingECNumFound = false;
                         int ecNum = Convert.ToInt32(Math.Round(Conversion.Val(inifileLines[indexof + 1].Substring(inifileLines[indexof + 1].IndexOf("=") + 1))));
-                        for (int x = 1, loopTo = ecNum; x <= loopTo; x++)
+                        for (int x = 1; x <= ecNum; x++)
                         {
                             if (inifileLines[indexof + (x - 1) * 4 + 3].Contains("Revit.MGT.RevitToMgt"))
                             {
@@ -445,9 +443,9 @@ namespace GalraTix
                         }
                         if (!updatingECNumFound)
                         {
-                            inifileLines = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray((Array)inifileLines, new string[inifileLines.Length + 7 + 1]);
+                            Array.Resize(ref inifileLines, inifileLines.Length + 8);
                             int endPoint = 0;
-                            for (int j = indexof + 1, loopTo1 = inifileLines.Length - 1; j <= loopTo1; j++)
+                            for (int j = indexof + 1; j < inifileLines.Length; j++)
                             {
                                 if (inifileLines[j].StartsWith("["))
                                 {
@@ -459,7 +457,7 @@ namespace GalraTix
                             {
                                 endPoint = inifileLines.Length - 8;
                             }
-                            for (int j = inifileLines.Length - 1, loopTo2 = endPoint + 8; j >= loopTo2; j += -1)
+                            for (int j = inifileLines.Length - 1; j >= endPoint + 8; j--)
                             {
                                 inifileLines[j] = inifileLines[j - 8];
                             }
@@ -479,7 +477,7 @@ namespace GalraTix
                     {
                         // [EXTERNALCOMMAND] NOT EXISTS YET - ADD COMMANDS
                         indexof = inifileLines.Length;
-                        inifileLines = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray((Array)inifileLines, new string[inifileLines.Length + 9 + 1]);
+                        Array.Resize(ref inifileLines, inifileLines.Length + 10);
                         inifileLines[indexof] = "[ExternalCommands]";
                         inifileLines[indexof + 1] = "ECCount=2";
                         inifileLines[indexof + 2] = "ECName1=Send Model to RenleDor...";
@@ -499,12 +497,11 @@ namespace GalraTix
                     catch (Exception ex)
                     {
                         Interaction.MsgBox("Failed to edit " + inifileName + " file" + "\r" + "\r" + ex.Message + "\r" + "\r" + "Installation of " + rvtName + "- RenleDor Addins aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Addin");
-                        fileCopied = false;
                         return false;
                     }
 
                     var objrvtInisWriter = new StreamWriter(inifileName, false, Encoding.Unicode);
-                    for (int i = 0, loopTo3 = inifileLines.Length - 1; i <= loopTo3; i++)
+                    for (int i = 0; i < inifileLines.Length; i++)
                     {
                         objrvtInisWriter.WriteLine(inifileLines[i]);
                     }
@@ -513,12 +510,10 @@ namespace GalraTix
                 else
                 {
                     Interaction.MsgBox("The " + inifileName + " file was not found." + "\r" + "\r" + "Installation of " + rvtName + "- RenleDor Addins aborted", MsgBoxStyle.OkOnly, "RenleDor Revit Addin");
-                    fileCopied = false;
                     return false;
                 }
             }
-            fileCopied = true;
-            return fileCopied;
+            return true;
         }
     }
 }
