@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 
 namespace MelriLix
 {
-    internal class SymetricalHaunch : RenleDorSection
+    internal class SymmetricalHaunch : RenleDorSection
     {
         public Property leftHnch;
         public Property rightHnch;
@@ -16,8 +16,8 @@ namespace MelriLix
         public Property hnch_L2;
         public Property hnch_d1;
         public Property hnch_d2;
-        public SymetricalHaunch() { }
-        public SymetricalHaunch(Section newSection) : base(newSection) { }
+        public SymmetricalHaunch() { }
+        public SymmetricalHaunch(Section newSection) : base(newSection) { }
 
         public override string Shape 
         { 
