@@ -98,11 +98,11 @@ namespace MelriLix
             double iTopFlangeThickness = _section.D3;
             double iWeb = _section.D4;
             double iTotalFlangeThickness = iTopFlangeThickness + _section.D5;
-            double iBottomHaunch = _section.D6;
-            double iBottomLeftHaunchWidth = _section.D7;
-            double iBottomFlangeThickness = _section.D8;
-            double iBottomRightHaunchWidth = _section.D9;
-            double iBottomHaunchRadius = _section.D10;
+            double iMinorDepth = _section.D6;
+            double iMinorFlangeWidth = _section.D7;
+            double iMinorFlangeThickness = _section.D8;
+            double iMinorWebThickness = _section.D9;
+            double iMinorRootRadius = _section.D10;
             double iPlateThickness = _section.D11;
             double iPlateCoverWidth = _section.D12;
 
@@ -135,14 +135,14 @@ namespace MelriLix
             LeftSide = new Property("Left Side", leftSide);
             t_plate = new Property("t_plt", iPlateThickness);
             b_plate = new Property("b_plt", coverPlateWidth);
-            bf1 = new Property("bf1", iBottomLeftHaunchWidth);
-            tf1 = new Property("tf1", iBottomFlangeThickness);
-            tw1 = new Property("tw1", iBottomRightHaunchWidth);
-            r1 = new Property("r1", iBottomHaunchRadius);
+            bf1 = new Property("bf1", iMinorFlangeWidth);
+            tf1 = new Property("tf1", iMinorFlangeThickness);
+            tw1 = new Property("tw1", iMinorWebThickness);
+            r1 = new Property("r1", iMinorRootRadius);
             bf = new Property("bf", iTopFlange);
             tf = new Property("tf", iTopFlangeThickness);
             tw = new Property("tw", iWeb);
-            d1 = new Property("d1", iBottomHaunch);
+            d1 = new Property("d1", iMinorDepth);
             k = new Property("k", iTotalFlangeThickness);
             d = new Property("d", iDepth);
 
@@ -273,11 +273,11 @@ namespace MelriLix
             double iTopFlangeThickness = section.D3;
             double iWeb = section.D4;
             double iTotalFlangeThickness = iTopFlangeThickness + section.D5;
-            double iBottomHaunch = section.D6;
-            double iBottomLeftHaunchWidth = section.D7;
-            double iBottomFlangeThickness = section.D8;
-            double iBottomRightHaunchWidth = section.D9;
-            double iBottomHaunchRadius = section.D10;
+            double iMinorDepth = section.D6;
+            double iMinorFlangeWidth = section.D7;
+            double iMinorFlangeThickness = section.D8;
+            double iMinorWebThickness = section.D9;
+            double iMinorRootRadius = section.D10;
             double iPlateThickness = section.D11;
             double iPlateCoverWidth = section.D12;
 
@@ -294,11 +294,11 @@ namespace MelriLix
                 System.Math.Abs(iTopFlangeThickness - tf.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iWeb - tw.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iTotalFlangeThickness - k.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomHaunch - d1.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomLeftHaunchWidth - bf1.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomFlangeThickness - tf1.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomRightHaunchWidth - tw1.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomHaunchRadius - r1.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iMinorDepth - d1.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iMinorFlangeWidth - bf1.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iMinorFlangeThickness - tf1.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iMinorWebThickness - tw1.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iMinorRootRadius - r1.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iPlateThickness - t_plate.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iPlateCoverWidth - platePxl) < 0.0000001 &&
                 leftSide == LeftSide.BooleanValue)

@@ -98,16 +98,16 @@ namespace MelriLix
             bool sectionHasLeftHaunch = sD6 > 0 && sD8 > 0;
             bool sectionHasRightHaunch = sD7 > 0 && sD9 > 0;
 
-            double leftHnchWidth = sD6;
-            double rightHnch = sD7;
+            double leftHnchLength = sD6;
+            double rightHnchLength = sD7;
             double hnchd_1 = sD8;
             double hnchd_2 = sD9;
             // Lengths under 0.001 are set to 1 so the family gets a usable size while the flag
             // marks the haunch as absent.
-            if (leftHnchWidth < 0.001)
-                leftHnchWidth = 1;
-            if (rightHnch < 0.001)
-                rightHnch = 1;
+            if (leftHnchLength < 0.001)
+                leftHnchLength = 1;
+            if (rightHnchLength < 0.001)
+                rightHnchLength = 1;
             // A haunch depth shallower than the top flange is replaced by the full depth D1, e.g.
             // depth 5 with tf 10 and d 400 becomes 400.
             if (hnchd_1 < sD3)
@@ -117,8 +117,8 @@ namespace MelriLix
 
             this.rightHnch = new Property("Right Haunch", sectionHasRightHaunch);
             this.leftHnch = new Property("Left Haunch", sectionHasLeftHaunch);
-            hnch_L1 = new Property("hnch_L1", leftHnchWidth);
-            hnch_L2 = new Property("hnch_L2", rightHnch);
+            hnch_L1 = new Property("hnch_L1", leftHnchLength);
+            hnch_L2 = new Property("hnch_L2", rightHnchLength);
             hnch_d1 = new Property("hnch_d1", hnchd_1);
             hnch_d2 = new Property("hnch_d2", hnchd_2);
             hnch_bf = new Property("hnch_bf", sD10);
@@ -207,7 +207,7 @@ namespace MelriLix
             Property hnch_tw = new Property("hnch_tw", 0);
             Property leftHnch = new Property("Left Haunch", true);
             Property rightHnch = new Property("Right Haunch", true);
-            bool leftHaunchParametersAssigned = false;
+            bool symbolHasIndependentHaunch = false;
 
             List<Property> properties = new List<Property>
             {
@@ -240,28 +240,28 @@ namespace MelriLix
             double iTopFlangeThickness = section.D3;
             double iWeb = section.D4;
             double iTotalFlangeThickness = iTopFlangeThickness + section.D5;
-            double iBottomHaunch = section.D6;
-            double iBottomLeftHaunchWidth = section.D7;
-            double iBottomFlangeThickness = section.D8;
-            double iBottomRightHaunchWidth = section.D9;
-            double iBottomHaunchRadius = section.D10;
-            double iPlateThickness = section.D11;
-            double iPlateCoverWidth = section.D12;
+            double iLeftHaunchLength = section.D6;
+            double iRightHaunchLength = section.D7;
+            double iLeftHaunchDepth = section.D8;
+            double iRightHaunchDepth = section.D9;
+            double iHaunchFlangeWidth = section.D10;
+            double iHaunchFlangeThickness = section.D11;
+            double iHaunchWebThickness = section.D12;
 
             // A positive D10 marks an independent haunch, and a positive hnch_bf marks the same on
             // the symbol; the two must agree.
-            bool sectionHasIndependentHaunch = iBottomHaunchRadius > 0;
-            leftHaunchParametersAssigned = hnch_bf.DoubleValue > 0;
+            bool sectionHasIndependentHaunch = iHaunchFlangeWidth > 0;
+            symbolHasIndependentHaunch = hnch_bf.DoubleValue > 0;
             // Side presence here uses only the lengths D6 and D7, unlike SetFromSection, which
             // also requires positive depths.
-            bool sectionHasLeftHaunch = iBottomHaunch > 0;
-            bool sectionHasRightHaunch = iBottomLeftHaunchWidth > 0;
+            bool sectionHasLeftHaunch = iLeftHaunchLength > 0;
+            bool sectionHasRightHaunch = iRightHaunchLength > 0;
 
-            if (sectionHasIndependentHaunch == leftHaunchParametersAssigned
+            if (sectionHasIndependentHaunch == symbolHasIndependentHaunch
                 && leftHnch.BooleanValue == sectionHasLeftHaunch
                 && rightHnch.BooleanValue == sectionHasRightHaunch)
             {
-                if (!leftHaunchParametersAssigned)
+                if (!symbolHasIndependentHaunch)
                 {
                     // This branch checks D9, D10, D11 and D12 but never D8.
                     if (System.Math.Abs(iDepth - d.DoubleValue) < 0.0000001 &&
@@ -269,12 +269,12 @@ namespace MelriLix
                         System.Math.Abs(iTopFlangeThickness - tf.DoubleValue) < 0.0000001 &&
                         System.Math.Abs(iWeb - tw.DoubleValue) < 0.0000001 &&
                         System.Math.Abs(iTotalFlangeThickness - k.DoubleValue) < 0.0000001 &&
-                        System.Math.Abs(iBottomHaunch - hnch_L1.DoubleValue) < 0.0000001 &&
-                        System.Math.Abs(iBottomLeftHaunchWidth - hnch_L2.DoubleValue) < 0.0000001 &&
-                        System.Math.Abs(iBottomRightHaunchWidth - hnch_d2.DoubleValue) < 0.0000001 &&
-                        System.Math.Abs(iBottomHaunchRadius - hnch_bf.DoubleValue) < 0.0000001 &&
-                        System.Math.Abs(iPlateThickness - hnch_tf.DoubleValue) < 0.0000001 &&
-                        System.Math.Abs(iPlateCoverWidth - hnch_tw.DoubleValue) < 0.0000001)
+                        System.Math.Abs(iLeftHaunchLength - hnch_L1.DoubleValue) < 0.0000001 &&
+                        System.Math.Abs(iRightHaunchLength - hnch_L2.DoubleValue) < 0.0000001 &&
+                        System.Math.Abs(iRightHaunchDepth - hnch_d2.DoubleValue) < 0.0000001 &&
+                        System.Math.Abs(iHaunchFlangeWidth - hnch_bf.DoubleValue) < 0.0000001 &&
+                        System.Math.Abs(iHaunchFlangeThickness - hnch_tf.DoubleValue) < 0.0000001 &&
+                        System.Math.Abs(iHaunchWebThickness - hnch_tw.DoubleValue) < 0.0000001)
                         return true;
                 }
                 else
@@ -286,9 +286,9 @@ namespace MelriLix
                         System.Math.Abs(iTopFlangeThickness - tf.DoubleValue) < 0.0000001 &&
                         System.Math.Abs(iWeb - tw.DoubleValue) < 0.0000001 &&
                         System.Math.Abs(iTotalFlangeThickness - k.DoubleValue) < 0.0000001 &&
-                        System.Math.Abs(iBottomHaunch - hnch_L1.DoubleValue) < 0.0000001 &&
-                        System.Math.Abs(iBottomLeftHaunchWidth - hnch_L2.DoubleValue) < 0.0000001 &&
-                        System.Math.Abs(iBottomRightHaunchWidth - hnch_d2.DoubleValue) < 0.0000001)
+                        System.Math.Abs(iLeftHaunchLength - hnch_L1.DoubleValue) < 0.0000001 &&
+                        System.Math.Abs(iRightHaunchLength - hnch_L2.DoubleValue) < 0.0000001 &&
+                        System.Math.Abs(iRightHaunchDepth - hnch_d2.DoubleValue) < 0.0000001)
                         return true;
                 }
             }

@@ -89,11 +89,11 @@ namespace MelriLix
             double iTopFlangeThickness = _section.D3;
             double iWeb = _section.D4;
             double iTotalFlangeThickness = iTopFlangeThickness + _section.D5;
-            double iBottomHaunch = _section.D6;
-            double iBottomLeftHaunchWidth = _section.D7;
-            double iBottomFlangeThickness = _section.D8;
-            double iBottomRightHaunchWidth = _section.D9;
-            double iBottomHaunchRadius = _section.D10;
+            double iChannelDepth = _section.D6;
+            double iChannelFlangeWidth = _section.D7;
+            double iChannelFlangeThickness = _section.D8;
+            double iChannelWebThickness = _section.D9;
+            double iChannelRootRadius = _section.D10;
             double iPlateThickness = _section.D11;
             double iPlateCoverWidth = _section.D12;
 
@@ -116,14 +116,14 @@ namespace MelriLix
             bottom_plate = new Property("Bottom Plate", hasCoverPlate);
             b_plate = new Property("b_plate", coverPlateWidth);
             t_plate = new Property("t_plate", iPlateThickness);
-            bf1 = new Property("bf1", iBottomLeftHaunchWidth);
-            tf1 = new Property("tf1", iBottomFlangeThickness);
-            tw1 = new Property("tw1", iBottomRightHaunchWidth);
-            r1 = new Property("r1", iBottomHaunchRadius);
+            bf1 = new Property("bf1", iChannelFlangeWidth);
+            tf1 = new Property("tf1", iChannelFlangeThickness);
+            tw1 = new Property("tw1", iChannelWebThickness);
+            r1 = new Property("r1", iChannelRootRadius);
             bf = new Property("bf", iTopFlange);
             tf = new Property("tf", iTopFlangeThickness);
             tw = new Property("tw", iWeb);
-            d1 = new Property("d1", iBottomHaunch);
+            d1 = new Property("d1", iChannelDepth);
             k = new Property("k", iTotalFlangeThickness);
             d = new Property("d", iDepth);
 
@@ -248,11 +248,11 @@ namespace MelriLix
             double iTopFlangeThickness = section.D3;
             double iWeb = section.D4;
             double iTotalFlangeThickness = iTopFlangeThickness + section.D5;
-            double iBottomHaunch = section.D6;
-            double iBottomLeftHaunchWidth = section.D7;
-            double iBottomFlangeThickness = section.D8;
-            double iBottomRightHaunchWidth = section.D9;
-            double iBottomHaunchRadius = section.D10;
+            double iChannelDepth = section.D6;
+            double iChannelFlangeWidth = section.D7;
+            double iChannelFlangeThickness = section.D8;
+            double iChannelWebThickness = section.D9;
+            double iChannelRootRadius = section.D10;
             double iPlateThickness = section.D11;
             double iPlateCoverWidth = section.D12;
 
@@ -261,11 +261,11 @@ namespace MelriLix
                 System.Math.Abs(iTopFlangeThickness - tf.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iWeb - tw.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iTotalFlangeThickness - k.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomHaunch - d1.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomLeftHaunchWidth - bf1.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomFlangeThickness - tf1.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomRightHaunchWidth - tw1.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomHaunchRadius - r1.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iChannelDepth - d1.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iChannelFlangeWidth - bf1.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iChannelFlangeThickness - tf1.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iChannelWebThickness - tw1.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iChannelRootRadius - r1.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iPlateThickness - t_plate.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iPlateCoverWidth - platePxl) < 0.0000001)
                 return true;

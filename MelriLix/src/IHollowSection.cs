@@ -78,8 +78,8 @@ namespace MelriLix
         }
 
         /// <summary>
-        /// D7 and D8 carry hollow width and depth; D9 and D10 are ignored here, and k = D3 + D5 as
-        /// for the other shapes.
+        /// D7 and D8 carry hollow width and thickness; D9 and D10 are ignored here, and k = D3 + D5
+        /// as for the other shapes.
         /// </summary>
         public override void SetFromSection()
         {
@@ -88,9 +88,9 @@ namespace MelriLix
             double iTopFlangeThickness = _section.D3;
             double iWeb = _section.D4;
             double iTotalFlangeThickness = iTopFlangeThickness + _section.D5;
-            double iBottomHaunch = _section.D6;
+            double iHollowHeight = _section.D6;
             double iHollowWidth = _section.D7;
-            double iHollowDepth = _section.D8;
+            double iHollowThickness = _section.D8;
             double iPlateThickness = _section.D11;
             double iPlateCoverWidth = _section.D12;
 
@@ -124,9 +124,9 @@ namespace MelriLix
             bf = new Property("bf", iTopFlange);
             tf = new Property("tf", iTopFlangeThickness);
             tw = new Property("tw", iWeb);
-            Ht = new Property("Ht", iBottomHaunch);
+            Ht = new Property("Ht", iHollowHeight);
             b = new Property("b", iHollowWidth);
-            t = new Property("t", iHollowDepth);
+            t = new Property("t", iHollowThickness);
             k = new Property("k", iTotalFlangeThickness);
             d = new Property("d", iDepth);
 
@@ -148,7 +148,7 @@ namespace MelriLix
         }
 
         /// <summary>
-        /// Writes the hollow depth t into both D8 and D9 and 0 into D10, so a round trip always
+        /// Writes the hollow thickness t into both D8 and D9 and 0 into D10, so a round trip always
         /// gives a D9 equal to D8.
         /// </summary>
         public override Section GetNewSection(FamilySymbol fs, Family fm)
@@ -249,9 +249,9 @@ namespace MelriLix
             double iTopFlangeThickness = section.D3;
             double iWeb = section.D4;
             double iTotalFlangeThickness = iTopFlangeThickness + section.D5;
-            double iBottomHaunch = section.D6;
+            double iHollowHeight = section.D6;
             double iHollowWidth = section.D7;
-            double iHollowDepth = section.D8;
+            double iHollowThickness = section.D8;
             double iPlateThickness = section.D11;
             double iPlateCoverWidth = section.D12;
 
@@ -266,9 +266,9 @@ namespace MelriLix
                 System.Math.Abs(iTopFlangeThickness - tf.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iWeb - tw.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iTotalFlangeThickness - k.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iBottomHaunch - Ht.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iHollowHeight - Ht.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iHollowWidth - b.DoubleValue) < 0.0000001 &&
-                System.Math.Abs(iHollowDepth - t.DoubleValue) < 0.0000001 &&
+                System.Math.Abs(iHollowThickness - t.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iPlateThickness - t_Plt.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(iPlateCoverWidth - platePxl) < 0.0000001 &&
                 leftSide == LeftSide.BooleanValue)

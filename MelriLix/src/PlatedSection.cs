@@ -97,7 +97,7 @@ namespace MelriLix
 
             double tf = D3;
             double kdistance = tf + D5;
-            double story_no = D6;
+            double side_code = D6;
             double plt_top_t = D7;
             double plt_top_proj = D8;
             double plt_bot_t = D9;
@@ -106,8 +106,8 @@ namespace MelriLix
 
             // D6 = 2 turns off the left projection and D6 = 1 turns off the right one. Any other
             // value keeps both.
-            bool left_proj_desire1 = System.Math.Abs(story_no - 2.0) > 0.01;
-            bool left_proj_desire2 = System.Math.Abs(story_no - 1.0) > 0.01;
+            bool has_left_proj = System.Math.Abs(side_code - 2.0) > 0.01;
+            bool has_right_proj = System.Math.Abs(side_code - 1.0) > 0.01;
             bool bot_plate = false;
             // A plate thickness of zero or less means there is no plate. The thickness is still
             // set to 0.01 rather than 0.
@@ -129,8 +129,8 @@ namespace MelriLix
                 plt_top_t = 0.01;
             }
 
-            this.right_proj = new Property("Plate Right Projection", left_proj_desire2);
-            this.left_proj = new Property("Plate Left Projection", left_proj_desire1);
+            this.right_proj = new Property("Plate Right Projection", has_right_proj);
+            this.left_proj = new Property("Plate Left Projection", has_left_proj);
             this.bot_plate = new Property("Bottom Plate", bot_plate);
             this.top_proj = new Property("plt_top_proj", plt_top_proj);
             this.bot_proj = new Property("plt_bot_proj", plt_bot_proj);
@@ -177,14 +177,14 @@ namespace MelriLix
             }
             // This reverses the side code: 1 means left only, 2 means right only, and 0 means both
             // or neither.
-            double story_no = 0.0;
+            double side_code = 0.0;
             if (!this.right_proj.BooleanValue && this.left_proj.BooleanValue)
             {
-                story_no = 1.0;
+                side_code = 1.0;
             }
             else if (this.right_proj.BooleanValue && !this.left_proj.BooleanValue)
             {
-                story_no = 2.0;
+                side_code = 2.0;
             }
             // The section stores the fillet, not k, e.g. k 1.2 with tf 0.8 gives D5 0.4.
             double D5 = this.k.DoubleValue - this.tf.DoubleValue;
@@ -202,7 +202,7 @@ namespace MelriLix
                    this.tf.DoubleValue,
                    this.tw.DoubleValue,
                    D5,
-                   story_no,
+                   side_code,
                    this.top_t.DoubleValue,
                    this.top_proj.DoubleValue,
                    this.bot_t.DoubleValue,
@@ -275,15 +275,15 @@ namespace MelriLix
             double D4 = section.D4; // tw
             // k is rebuilt as tf plus the fillet, the same way SetFromSection builds it.
             double D5 = D3 + section.D5; // k
-            double D6 = section.D6; // story_no
+            double D6 = section.D6; // side code
             double D7 = section.D7; // plt_top_t
             double D8 = section.D8; // plt_top_proj
             double D9 = section.D9; // plt_bot_t
             double D10 = section.D10; // plt_bot_proj
 
-            // story-no
-            bool left_proj_desire1 = System.Math.Abs(D6 - 2.0) > 0.01;
-            bool left_proj_desire2 = System.Math.Abs(D6 - 1.0) > 0.01;
+            // side code
+            bool has_left_proj = System.Math.Abs(D6 - 2.0) > 0.01;
+            bool has_right_proj = System.Math.Abs(D6 - 1.0) > 0.01;
 
             // Dimensions must match within 1e-7. The projection flags must also match the side
             // code.
@@ -298,8 +298,8 @@ namespace MelriLix
                 System.Math.Abs(D8 - plt_top_proj.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(D9 - plt_bot_t.DoubleValue) < 0.0000001 &&
                 System.Math.Abs(D10 - plt_bot_proj.DoubleValue) < 0.0000001 &&
-                left_proj_desire1 == left_proj.BooleanValue &&
-                left_proj_desire2 == right_proj.BooleanValue
+                has_left_proj == left_proj.BooleanValue &&
+                has_right_proj == right_proj.BooleanValue
             )
 
             {
