@@ -33,8 +33,7 @@ namespace MelriLix
 
         private string GetDatabasePathWithRevitYear(string familyPath)
         {
-            string str = familyPath;
-            return str.ToUpper().Replace("[RVTYR]", ApplicationData.RevitYear);
+            return familyPath.ToUpper().Replace("[RVTYR]", ApplicationData.RevitYear);
         }
 
         private string CountriesMatchLibraryPathUpdate(string databasePath, string libraryPath)
