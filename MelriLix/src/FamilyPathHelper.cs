@@ -89,12 +89,12 @@ namespace MelriLix
             if (databasePath.Contains("\\"))
             {
                 string[] countries = { "belgium", "china", "europe", "hong_kong", "south africa", "uk", "english", "us metric", "generic" };
-                string[] temp = databasePath.ToLower().Split('\\');
+                string[] segments = databasePath.ToLower().Split('\\');
                 // For "uk\sections\…" the leading country is dropped, keeping "sections".
                 // Everything past the second segment is dropped too.
-                if (temp.Length > 1 && countries.Contains(temp[0]) && !countries.Contains(temp[1]) && !string.IsNullOrWhiteSpace(temp[1]))
+                if (segments.Length > 1 && countries.Contains(segments[0]) && !countries.Contains(segments[1]) && !string.IsNullOrWhiteSpace(segments[1]))
                 {
-                    databasePath = temp[1].Trim();
+                    databasePath = segments[1].Trim();
                 }
             }
             if (!libraryPath.EndsWith("\\"))
@@ -157,13 +157,13 @@ namespace MelriLix
             // The two prefixes mark a family as precast, in Chinese or in English. Concrete turns
             // into precast when one is present, and precast turns back into concrete when neither
             // is.
-            bool is_shanghai_china_ = familyName.ToLower().StartsWith("预制混凝土");
-            bool is_english = familyName.ToLower().StartsWith("precast");
-            if (_material == StructuralMaterialType.Concrete && is_english | is_shanghai_china_)
+            bool isChinesePrecast = familyName.ToLower().StartsWith("预制混凝土");
+            bool isEnglishPrecast = familyName.ToLower().StartsWith("precast");
+            if (_material == StructuralMaterialType.Concrete && isEnglishPrecast | isChinesePrecast)
             {
                 _material = StructuralMaterialType.PrecastConcrete;
             }
-            if (_material == StructuralMaterialType.PrecastConcrete && !(is_english | is_shanghai_china_))
+            if (_material == StructuralMaterialType.PrecastConcrete && !(isEnglishPrecast | isChinesePrecast))
             {
                 _material = StructuralMaterialType.Concrete;
             }
