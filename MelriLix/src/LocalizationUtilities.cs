@@ -350,7 +350,7 @@ namespace MelriLix
         /// <summary>
         /// Handle of the loaded resource library; zero means not loaded yet.
         /// </summary>
-        private static  IntPtr m_moduleRes = (IntPtr)0;
+        private static  IntPtr m_moduleRes = IntPtr.Zero;
         #endregion Methods
     }
 }
