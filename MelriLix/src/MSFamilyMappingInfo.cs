@@ -59,8 +59,8 @@ namespace MelriLix
                 // The path is upper-cased here, so the later "[UDP]" and "renledor" checks do not
                 // depend on case.
                 path = path.ToUpper().Replace("[RVTYR]", rvtYear);
-                string countryInPackagePath = getCrountryFromPath(path);
-                string countryInDefaultPath = getCrountryFromPath(defaultLibraryPath);
+                string countryInPackagePath = getCountryFromPath(path);
+                string countryInDefaultPath = getCountryFromPath(defaultLibraryPath);
                 if (countryInPackagePath != countryInDefaultPath && !string.IsNullOrEmpty(countryInDefaultPath) && !string.IsNullOrEmpty(countryInPackagePath))
                 {
                     //replace the defalut library path with path from package. this is required because we are not using the same DSD file in all packages(AUS...)
@@ -75,9 +75,9 @@ namespace MelriLix
 
                     if (path.ToLower().Contains("renledor"))
                     {
-                        string programDataLibracyPath = @"C:\ProgramData\RenleDor\RevitAddin\";
+                        string programDataLibraryPath = @"C:\ProgramData\RenleDor\RevitAddin\";
                         string framingColumn = framing ? @"\Structural Framing" : @"\Structural Columns";
-                        newFamilyPath = programDataLibracyPath + rvtYear + framingColumn + @"\Steel";
+                        newFamilyPath = programDataLibraryPath + rvtYear + framingColumn + @"\Steel";
                     }
                     else
                     {
@@ -116,7 +116,7 @@ namespace MelriLix
         /// Returns the first known country folder found in the path, in lower case, or an empty
         /// string if none is found.
         /// </summary>
-        private string getCrountryFromPath(string path)
+        private string getCountryFromPath(string path)
         {
             foreach (var item in GlobalData.KnownCountryPaths)
             {
