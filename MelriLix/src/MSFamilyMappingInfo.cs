@@ -173,7 +173,7 @@ namespace MelriLix
                 {
                     foreach (Parameter para in fs.Parameters)
                     {
-                        Definition d = (Definition)para.Definition;
+                        Definition d = para.Definition;
                         if (d.Name == sData[i])
                         {
                             if (para.StorageType == StorageType.Double)
@@ -225,7 +225,7 @@ namespace MelriLix
                     {
                         foreach (Parameter para in fs.Parameters)
                         {
-                            Definition d = (Definition)para.Definition;
+                            Definition d = para.Definition;
                             if (d.Name == sData[i])
                             {
                                 if (para.StorageType == StorageType.Double)
@@ -327,7 +327,7 @@ namespace MelriLix
         {
             foreach (Parameter para in fs.Parameters)
             {
-                Definition d = (Definition)para.Definition;
+                Definition d = para.Definition;
                 if (para.StorageType == StorageType.Double)
                 {
                     if (d.Name == sLegA)
