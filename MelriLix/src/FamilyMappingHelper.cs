@@ -29,7 +29,7 @@ namespace MelriLix
             public int Key;
         }
 
-        public Dictionary<string, Dictionary<string, string>> TablesTableColumnMap { get; set; }
+        public Dictionary<string, Dictionary<string, string>> TableColumnMap { get; set; }
 
         private SectionShape _shape;
         private string _sectionType;
@@ -279,10 +279,10 @@ namespace MelriLix
             for (int i = 0; i < rs.FieldCount; i++)
             {
                 string columnName = rs.GetName(i).Trim();
-                // Throws NullReferenceException if TablesTableColumnMap has not been set. Only
+                // Throws NullReferenceException if TableColumnMap has not been set. Only
                 // columns listed for the bracketed table name are kept.
-                if (TablesTableColumnMap.TryGetValue(tableName, out Dictionary<string, string> parameter_MSMap) && 
-                    parameter_MSMap.TryGetValue(columnName, out string recordName))
+                if (TableColumnMap.TryGetValue(tableName, out Dictionary<string, string> columnMap) && 
+                    columnMap.TryGetValue(columnName, out string recordName))
                 {
                     string value = "null";
                     // Non-string or NULL cells are stored as the text "null", which
@@ -396,8 +396,8 @@ namespace MelriLix
                     if(!rs.HasRows) return false;
                     while (rs.Read())
                     {
-                        if(!rs.TryGetOrdinal("Year", out int year)) return false;
-                        if(!rs.TryGetString(year, out string defYearString)) return false;
+                        if(!rs.TryGetOrdinal("Year", out int yearOrdinal)) return false;
+                        if(!rs.TryGetString(yearOrdinal, out string defYearString)) return false;
                         if(string.IsNullOrWhiteSpace(defYearString)) return false;
                         // A year like "2019+" is read as 2019.
                         if (defYearString.Contains("+"))

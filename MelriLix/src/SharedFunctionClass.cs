@@ -120,7 +120,7 @@ namespace MelriLix
             var result = new List<MSFamilyMappingInfo>();
             foreach (string connectionString in MappingConnections())
             {
-                var helper = new FamilyMappingHelper(shape, familyName, section.MsSteelType, framing) { TablesTableColumnMap = _tableColumnMap };
+                var helper = new FamilyMappingHelper(shape, familyName, section.MsSteelType, framing) { TableColumnMap = _tableColumnMap };
                 if (helper.FindAllFamilies(connectionString, out List<MSFamilyMappingInfo> families))
                 {
                     result.AddRange(families);
@@ -136,7 +136,7 @@ namespace MelriLix
         {
             foreach (string connectionString in MappingConnections())
             {
-                var helper = new FamilyMappingHelper(symbol.Family.Name, framing, anySectionType ? "" : steelType) { TablesTableColumnMap = _tableColumnMap };
+                var helper = new FamilyMappingHelper(symbol.Family.Name, framing, anySectionType ? "" : steelType) { TableColumnMap = _tableColumnMap };
                 if (helper.FindFamily(connectionString, symbol, out MSFamilyMappingInfo family))
                 {
                     return family;
