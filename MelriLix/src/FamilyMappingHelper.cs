@@ -419,7 +419,7 @@ namespace MelriLix
         private string GetDefaultQueryString(bool isUsersDatabase, string tableName, int primaryKey)
         {
             string dbName = isUsersDatabase ? "User Database" : "RenleDor Database";
-            string table = $"SELECT * FROM [Default Sections]";
+            string table = "SELECT * FROM [Default Sections]";
             string pk = $"WHERE [Primary Key] = {primaryKey}";
             string tableNameFilter = "AND [Table Name] = @tableName";
             string database = $"AND [Database] = '{dbName}'";
