@@ -187,15 +187,15 @@ namespace MelriLix
                 {
                     var element = _updater.Document.GetElement(id);
 
-                    var temp = element as FamilySymbol;
-                    if (temp != null && temp.Category != null)
+                    var candidate = element as FamilySymbol;
+                    if (candidate != null && candidate.Category != null)
                     {
                         // Only structural column or framing types are accepted, so annotation or
                         // other types in the loaded family are skipped.
-                        if (temp.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns ||
-                            temp.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming)
+                        if (candidate.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns ||
+                            candidate.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming)
                         {
-                            symbol = temp;
+                            symbol = candidate;
                             break;
                         }
                     }
@@ -480,7 +480,7 @@ namespace MelriLix
 
         private FamilySymbol DuplicateSymbol(string symbolName, FamilySymbol symbol)
         {
-            FamilySymbol family = null;
+            FamilySymbol duplicate = null;
             var success = false;
             var attempts = 0;
             // Each failed attempt appends " #n" to the name built so far, so names grow as "A #1",
@@ -489,7 +489,7 @@ namespace MelriLix
             {
                 try
                 {
-                    family = symbol.Duplicate(symbolName) as FamilySymbol;
+                    duplicate = symbol.Duplicate(symbolName) as FamilySymbol;
                     success = true;
                 }
                 catch
@@ -501,7 +501,7 @@ namespace MelriLix
             }
             while (!success && attempts < 20);
 
-            return family;
+            return duplicate;
         }
 
         private double GetSymbolParameterValue(string name, double value, Section section)
@@ -657,9 +657,9 @@ namespace MelriLix
                     parameterValue *= MSDataUnitSystem.Unit.LengthRatio;
                     // Tolerance is 0.1% of the value, held between 0.00015 and 0.0005; e.g. 0.3
                     // gives 0.0003, 0.05 gives 0.00015, 1.0 gives 0.0005.
-                    var tempError = Math.Min(Math.Max(0.001 * item.Value, 0.00015), 0.0005);
+                    var tolerance = Math.Min(Math.Max(0.001 * item.Value, 0.00015), 0.0005);
                     var diff = parameterValue - item.Value;
-                    if (Math.Abs(diff) > tempError)
+                    if (Math.Abs(diff) > tolerance)
                     {
                         return false;
                     }
