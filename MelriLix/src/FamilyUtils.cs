@@ -264,10 +264,10 @@ namespace MelriLix
             return parameter.Contains("=") && parameter.Contains(";");
         }
 
-        public static bool IsNotNull(string paramater)
+        public static bool IsNotNull(string parameter)
         {
-            return !paramater.EqualsIgnoreCase("n/a") && !paramater.EqualsIgnoreCase("null")
-                && !string.IsNullOrWhiteSpace(paramater);
+            return !parameter.EqualsIgnoreCase("n/a") && !parameter.EqualsIgnoreCase("null")
+                && !string.IsNullOrWhiteSpace(parameter);
         }
     }
 }
