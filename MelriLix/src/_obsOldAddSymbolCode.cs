@@ -53,13 +53,13 @@ namespace MelriLix
                         if (fNewFam == fUsedfam)
                         {
 
-                            string fcatLogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
-                            bool fhasCatalogFile = File.Exists(fcatLogFilePath);
+                            string fCatalogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
+                            bool fhasCatalogFile = File.Exists(fCatalogFilePath);
                             // The result can be either a catalogue type from the same family file
                             // or a copy of the matched type with the section's dimensions.
                             Section legSect = checkUnequalAngle(famMap, newSect);
                             bool boolp;
-                            dupFamSymbol = loadSymbolFromCatologueFile(fhasCatalogFile, famMap, legSect, fcatLogFilePath, fUsedfam, dupFamSymbol, out boolp);
+                            dupFamSymbol = loadSymbolFromCatalogueFile(fhasCatalogFile, famMap, legSect, fCatalogFilePath, fUsedfam, dupFamSymbol, out boolp);
                             if (dupFamSymbol == null)
                             {
                                 dupFamSymbol = DuplicateSectSetParams(legSect, fs, famMap); 
@@ -138,11 +138,11 @@ namespace MelriLix
                 if (matchfs != null && matchfamMap.Shape != SectionShape.Custom)
                 {
                     string fUsedfam = Path.Combine(matchfamMap.FamilyPath, matchfamMap.FamilyName) + ".rfa";
-                    string fcatLogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
-                    bool fhasCatalogFile = File.Exists(fcatLogFilePath);
+                    string fCatalogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
+                    bool fhasCatalogFile = File.Exists(fCatalogFilePath);
                     Section legSect = checkUnequalAngle(matchfamMap, newSect);
                     bool boolp;
-                    dupFamSymbol = loadSymbolFromCatologueFile(fhasCatalogFile, matchfamMap, legSect, fcatLogFilePath, fUsedfam, dupFamSymbol, out boolp);
+                    dupFamSymbol = loadSymbolFromCatalogueFile(fhasCatalogFile, matchfamMap, legSect, fCatalogFilePath, fUsedfam, dupFamSymbol, out boolp);
                     if (dupFamSymbol == null)
                     {
                         dupFamSymbol = DuplicateSectSetParams(legSect, matchfs, matchfamMap);
@@ -256,11 +256,11 @@ namespace MelriLix
                 if (matchfs != null && matchfamMap.Shape != SectionShape.Custom)
                 {
                     string fUsedfam = Path.Combine(matchfamMap.FamilyPath, matchfamMap.FamilyName) + ".rfa";
-                    string fcatLogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
-                    bool fhasCatalogFile = File.Exists(fcatLogFilePath);
+                    string fCatalogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
+                    bool fhasCatalogFile = File.Exists(fCatalogFilePath);
                     Section legSect = checkUnequalAngle(matchfamMap, newSect);
                     bool boolp;
-                    dupFamSymbol = loadSymbolFromCatologueFile(fhasCatalogFile, matchfamMap, legSect, fcatLogFilePath, fUsedfam, dupFamSymbol, out boolp);
+                    dupFamSymbol = loadSymbolFromCatalogueFile(fhasCatalogFile, matchfamMap, legSect, fCatalogFilePath, fUsedfam, dupFamSymbol, out boolp);
                     if (dupFamSymbol == null)
                     {
                         dupFamSymbol = DuplicateSectSetParams(legSect, matchfs, matchfamMap);
@@ -393,7 +393,7 @@ namespace MelriLix
             return section;
         }
 
-        FamilySymbol loadSymbolFromCatologueFile(bool hasCatalogueFile,
+        FamilySymbol loadSymbolFromCatalogueFile(bool hasCatalogueFile,
                                                  MSFamilyMappingInfo familyMap, Section section,
                                                  string catalogueFilePath, string revitFamilyFilePath,
                                                  FamilySymbol dupFamSym, out bool parametersMatch)
@@ -897,13 +897,13 @@ namespace MelriLix
                 return;
             }
             string fUsedfam = Path.Combine(famMap.FamilyPath, famMap.FamilyName) + ".rfa";
-            string catLogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
-            bool hasCatalogFile = File.Exists(catLogFilePath);
+            string catalogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
+            bool hasCatalogFile = File.Exists(catalogFilePath);
             newSect = checkUnequalAngle(famMap, newSect);
             bool parametersMatch;
 
-            dupFamSymbol = loadSymbolFromCatologueFile(hasCatalogFile, famMap, newSect,
-                catLogFilePath, fUsedfam, dupFamSymbol, out parametersMatch);
+            dupFamSymbol = loadSymbolFromCatalogueFile(hasCatalogFile, famMap, newSect,
+                catalogFilePath, fUsedfam, dupFamSymbol, out parametersMatch);
 
             // A new type is loaded only when the catalogue did not rule the family out. When the
             // catalogue header lacks the needed columns, parametersMatch is false and no symbol is
@@ -1018,14 +1018,14 @@ namespace MelriLix
                                               ref FamilySymbol duplicateSymbol)
         {
             string fUsedfam = Path.Combine(fmi.FamilyPath, fmi.FamilyName + ".rfa");
-            string catLogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
-            bool hasCatalogFile = File.Exists(catLogFilePath);
+            string catalogFilePath = Path.ChangeExtension(fUsedfam, ".txt");
+            bool hasCatalogFile = File.Exists(catalogFilePath);
             newSection = checkUnequalAngle(fmi, newSection);
             bool parametersMatch;
 
 
-            duplicateSymbol = loadSymbolFromCatologueFile(hasCatalogFile, fmi, newSection,
-                catLogFilePath, fUsedfam, null, out parametersMatch);
+            duplicateSymbol = loadSymbolFromCatalogueFile(hasCatalogFile, fmi, newSection,
+                catalogFilePath, fUsedfam, null, out parametersMatch);
 
             // When no catalogue type was found, this still loads a base symbol, but it returns
             // false. The caller keeps this symbol as a candidate to duplicate, not as an exact
