@@ -40,9 +40,9 @@ namespace MelriLix
         ///  1) Duplicate the existing symbol from its catalogue
         ///  2) Check users database for existing matching shapes
         ///  3) Check users database for default Autodesk sections
-        ///  4) Check Renledor database for existing matching shapes
-        ///  5) Check Renledor database for default sections
-        ///  6) Check Renledor database for parametric shapes
+        ///  4) Check RenleDor database for existing matching shapes
+        ///  5) Check RenleDor database for default sections
+        ///  6) Check RenleDor database for parametric shapes
         ///  7) Get a new symbol from the catalogue
         /// </summary>
         public FamilySymbol GetSymbolFromSection(ref Dictionary<ElementId, FamilySymbol> existingSections,
@@ -88,7 +88,7 @@ namespace MelriLix
             }
 
 
-            // 4) Check renledor database for matching families
+            // 4) Check RenleDor database for matching families
             var defaultMatches = _matches.Where(x => !x.IsUsersDatabase).ToList();
             if (TryGetSymbolFromSections(defaultMatches, existingSections, out symbol))
             {
@@ -100,7 +100,7 @@ namespace MelriLix
                 return symbol;
             }
 
-            // 5) Check renledor database defaults
+            // 5) Check RenleDor database defaults
             var renledorDefaultMatches = defaultMatches.Where(x => x.IsDefaultSection).ToList();
             if (TryGetSymbolFromDefaultSections(renledorDefaultMatches, out symbol))
             {
@@ -112,7 +112,7 @@ namespace MelriLix
                 return symbol;
             }
 
-            // 6) Check renledor database for Renledor families
+            // 6) Check RenleDor database for RenleDor families
             if (TryGetSymbolFromRenleDorSections(defaultMatches, existingSections, out symbol))
             {
                 if (!existingSections.ContainsKey(symbol.Id))

@@ -253,7 +253,7 @@ namespace MelriLix
         #endregion
         
         #region initializeRevitString
-        // this must be the first metho to be called in the startup
+        // this must be the first method to be called in the startup
         public static void initializeRevitString()
         {
             // Only the languages listed here pick their own resource library; any other culture

@@ -39,7 +39,7 @@ namespace MelriLix
             {
                 HasSwappedLegs = worker.HasSwappedLegs;
                 ParameterMap = worker.Parameters;
-                Shape = worker.Shape;//THis should be the last statement
+                Shape = worker.Shape;//This should be the last statement
                 return true;
             }
 
@@ -63,7 +63,7 @@ namespace MelriLix
                 string countryInDefaultPath = getCountryFromPath(defaultLibraryPath);
                 if (countryInPackagePath != countryInDefaultPath && !string.IsNullOrEmpty(countryInDefaultPath) && !string.IsNullOrEmpty(countryInPackagePath))
                 {
-                    //replace the defalut library path with path from package. this is required because we are not using the same DSD file in all packages(AUS...)
+                    //replace the default library path with path from package. this is required because we are not using the same DSD file in all packages(AUS...)
                     defaultLibraryPath = defaultLibraryPath.ToLower().Replace(countryInDefaultPath, countryInPackagePath);
                 }
 
@@ -310,7 +310,7 @@ namespace MelriLix
                 }
                 else
                 {
-                    sectionMatch = false;// If no leg option is given or the section has legs of same lenght, set match to false to search for rest of the defintions
+                    sectionMatch = false;// If no leg option is given or the section has legs of same length, set match to false to search for rest of the definitions
                     return;
                 }
             }

@@ -137,7 +137,7 @@ namespace MelriLix
         /// </summary>
         public static bool IsMatch(Family family, FamilySymbol symbol, Section section)
         {
-            //define a list to colate the input values
+            //define a list to collate the input values
             Property _hasRhsProjection = new Property("Plate Right Projection", true);
             Property _hasLhsProjection = new Property("Plate Left Projection", true);
             Property _hasBtmPlate = new Property("Bottom Plate", false);
