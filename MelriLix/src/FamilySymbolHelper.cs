@@ -40,9 +40,9 @@ namespace MelriLix
         ///  1) Duplicate the existing symbol from its catalogue
         ///  2) Check users database for existing matching shapes
         ///  3) Check users database for default Autodesk sections
-        ///  4) Check Renledor database for existing matching shapes
-        ///  5) Check Renledor database for default sections
-        ///  6) Check Renledor database for parametric shapes
+        ///  4) Check RenleDor database for existing matching shapes
+        ///  5) Check RenleDor database for default sections
+        ///  6) Check RenleDor database for parametric shapes
         ///  7) Get a new symbol from the catalogue
         /// </summary>
         public FamilySymbol GetSymbolFromSection(ref Dictionary<ElementId, FamilySymbol> existingSections,
@@ -88,7 +88,7 @@ namespace MelriLix
             }
 
 
-            // 4) Check renledor database for matching families
+            // 4) Check RenleDor database for matching families
             var defaultMatches = _matches.Where(x => !x.IsUsersDatabase).ToList();
             if (TryGetSymbolFromSections(defaultMatches, existingSections, out symbol))
             {
@@ -100,7 +100,7 @@ namespace MelriLix
                 return symbol;
             }
 
-            // 5) Check renledor database defaults
+            // 5) Check RenleDor database defaults
             var renledorDefaultMatches = defaultMatches.Where(x => x.IsDefaultSection).ToList();
             if (TryGetSymbolFromDefaultSections(renledorDefaultMatches, out symbol))
             {
@@ -112,7 +112,7 @@ namespace MelriLix
                 return symbol;
             }
 
-            // 6) Check renledor database for Renledor families
+            // 6) Check RenleDor database for RenleDor families
             if (TryGetSymbolFromRenleDorSections(defaultMatches, existingSections, out symbol))
             {
                 if (!existingSections.ContainsKey(symbol.Id))
@@ -187,15 +187,15 @@ namespace MelriLix
                 {
                     var element = _updater.Document.GetElement(id);
 
-                    var temp = element as FamilySymbol;
-                    if (temp != null && temp.Category != null)
+                    var candidate = element as FamilySymbol;
+                    if (candidate != null && candidate.Category != null)
                     {
                         // Only structural column or framing types are accepted, so annotation or
                         // other types in the loaded family are skipped.
-                        if (temp.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns ||
-                            temp.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming)
+                        if (candidate.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns ||
+                            candidate.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming)
                         {
-                            symbol = temp;
+                            symbol = candidate;
                             break;
                         }
                     }
@@ -480,7 +480,7 @@ namespace MelriLix
 
         private FamilySymbol DuplicateSymbol(string symbolName, FamilySymbol symbol)
         {
-            FamilySymbol family = null;
+            FamilySymbol duplicate = null;
             var success = false;
             var attempts = 0;
             // Each failed attempt appends " #n" to the name built so far, so names grow as "A #1",
@@ -489,7 +489,7 @@ namespace MelriLix
             {
                 try
                 {
-                    family = symbol.Duplicate(symbolName) as FamilySymbol;
+                    duplicate = symbol.Duplicate(symbolName) as FamilySymbol;
                     success = true;
                 }
                 catch
@@ -501,7 +501,7 @@ namespace MelriLix
             }
             while (!success && attempts < 20);
 
-            return family;
+            return duplicate;
         }
 
         private double GetSymbolParameterValue(string name, double value, Section section)
@@ -657,9 +657,9 @@ namespace MelriLix
                     parameterValue *= MSDataUnitSystem.Unit.LengthRatio;
                     // Tolerance is 0.1% of the value, held between 0.00015 and 0.0005; e.g. 0.3
                     // gives 0.0003, 0.05 gives 0.00015, 1.0 gives 0.0005.
-                    var tempError = Math.Min(Math.Max(0.001 * item.Value, 0.00015), 0.0005);
+                    var tolerance = Math.Min(Math.Max(0.001 * item.Value, 0.00015), 0.0005);
                     var diff = parameterValue - item.Value;
-                    if (Math.Abs(diff) > tempError)
+                    if (Math.Abs(diff) > tolerance)
                     {
                         return false;
                     }

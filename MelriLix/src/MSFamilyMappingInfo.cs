@@ -39,7 +39,7 @@ namespace MelriLix
             {
                 HasSwappedLegs = worker.HasSwappedLegs;
                 ParameterMap = worker.Parameters;
-                Shape = worker.Shape;//THis should be the last statement
+                Shape = worker.Shape;//This should be the last statement
                 return true;
             }
 
@@ -59,11 +59,11 @@ namespace MelriLix
                 // The path is upper-cased here, so the later "[UDP]" and "renledor" checks do not
                 // depend on case.
                 path = path.ToUpper().Replace("[RVTYR]", rvtYear);
-                string countryInPackagePath = getCrountryFromPath(path);
-                string countryInDefaultPath = getCrountryFromPath(defaultLibraryPath);
+                string countryInPackagePath = getCountryFromPath(path);
+                string countryInDefaultPath = getCountryFromPath(defaultLibraryPath);
                 if (countryInPackagePath != countryInDefaultPath && !string.IsNullOrEmpty(countryInDefaultPath) && !string.IsNullOrEmpty(countryInPackagePath))
                 {
-                    //replace the defalut library path with path from package. this is required because we are not using the same DSD file in all packages(AUS...)
+                    //replace the default library path with path from package. this is required because we are not using the same DSD file in all packages(AUS...)
                     defaultLibraryPath = defaultLibraryPath.ToLower().Replace(countryInDefaultPath, countryInPackagePath);
                 }
 
@@ -75,9 +75,9 @@ namespace MelriLix
 
                     if (path.ToLower().Contains("renledor"))
                     {
-                        string programDataLibracyPath = @"C:\ProgramData\RenleDor\RevitAddin\";
+                        string programDataLibraryPath = @"C:\ProgramData\RenleDor\RevitAddin\";
                         string framingColumn = framing ? @"\Structural Framing" : @"\Structural Columns";
-                        newFamilyPath = programDataLibracyPath + rvtYear + framingColumn + @"\Steel";
+                        newFamilyPath = programDataLibraryPath + rvtYear + framingColumn + @"\Steel";
                     }
                     else
                     {
@@ -116,7 +116,7 @@ namespace MelriLix
         /// Returns the first known country folder found in the path, in lower case, or an empty
         /// string if none is found.
         /// </summary>
-        private string getCrountryFromPath(string path)
+        private string getCountryFromPath(string path)
         {
             foreach (var item in GlobalData.KnownCountryPaths)
             {
@@ -173,7 +173,7 @@ namespace MelriLix
                 {
                     foreach (Parameter para in fs.Parameters)
                     {
-                        Definition d = (Definition)para.Definition;
+                        Definition d = para.Definition;
                         if (d.Name == sData[i])
                         {
                             if (para.StorageType == StorageType.Double)
@@ -225,7 +225,7 @@ namespace MelriLix
                     {
                         foreach (Parameter para in fs.Parameters)
                         {
-                            Definition d = (Definition)para.Definition;
+                            Definition d = para.Definition;
                             if (d.Name == sData[i])
                             {
                                 if (para.StorageType == StorageType.Double)
@@ -310,7 +310,7 @@ namespace MelriLix
                 }
                 else
                 {
-                    sectionMatch = false;// If no leg option is given or the section has legs of same lenght, set match to false to search for rest of the defintions
+                    sectionMatch = false;// If no leg option is given or the section has legs of same length, set match to false to search for rest of the definitions
                     return;
                 }
             }
@@ -327,7 +327,7 @@ namespace MelriLix
         {
             foreach (Parameter para in fs.Parameters)
             {
-                Definition d = (Definition)para.Definition;
+                Definition d = para.Definition;
                 if (para.StorageType == StorageType.Double)
                 {
                     if (d.Name == sLegA)
