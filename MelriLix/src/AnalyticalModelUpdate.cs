@@ -199,7 +199,7 @@ namespace MelriLix
                 fm.elementDiff = _differentElements;
                 fm.storyDiff = _differentStories;
                 fm.doc = m_MSToRevitModelDoc;
-                fm.biuldTreeView();
+                fm.BuildTreeView();
                 if (fm.ShowDialog() != DialogResult.OK)
                 {
                     Functions.CloseDatabase();
@@ -258,7 +258,7 @@ namespace MelriLix
                 if (_importNewlevels)
                 {
                     //Update Story information
-                    UpdateModelWithRevisedMSStorys();
+                    UpdateModelWithRevisedMSStories();
                 }
 
                 // Regenerate the document before adding members
@@ -964,7 +964,7 @@ namespace MelriLix
         /// Unlike members, new stories are created only when the create-new option is on, and only
         /// when level import is on at the caller.
         /// </summary>
-        private bool UpdateModelWithRevisedMSStorys()
+        private bool UpdateModelWithRevisedMSStories()
         {
             bool flag = true;
             // Check if there is any changes

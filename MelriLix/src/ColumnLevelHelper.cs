@@ -40,7 +40,7 @@ namespace MelriLix
             // that shifts.
             if (btmElev == topElev)
             {
-                // The points sit on the levels themselves, so FinializeLevelData writes zero
+                // The points sit on the levels themselves, so FinalizeLevelData writes zero
                 // offsets.
                 _noOffset = true;
                 double btmOffset = btmElev - _pointBtm.Z * 1000;
@@ -63,7 +63,7 @@ namespace MelriLix
             _level.Btm = btm;
         }
 
-        protected override void FinializeLevelData()
+        protected override void FinalizeLevelData()
         {
             // The swap has to run before the offsets are computed, because each offset is measured
             // from the level assigned to that end.

@@ -41,7 +41,7 @@ namespace MelriLix
             else
                 CreateRevitLevelsAtPoints();
 
-            FinializeLevelData();
+            FinalizeLevelData();
         }
 
         protected void SetMinLevelBtm(Level current, ref double minZ)
@@ -132,7 +132,7 @@ namespace MelriLix
         /// Levels must be resolved before offsets, since each offset is the point height minus its
         /// level's elevation, e.g. 10.5 over a level at 10 gives 0.5.
         /// </summary>
-        protected virtual void FinializeLevelData()
+        protected virtual void FinalizeLevelData()
         {
             _level.Btm = GetBaseLevel();
             _level.Top = GetTopLevel();

@@ -57,7 +57,7 @@ namespace MelriLix
         /// index&gt;!&lt;suffix&gt;", and later handlers parse the number before "!" back into an
         /// index into m_elementDiff or m_storyDiff. Keep that format when adding nodes.
         /// </summary>
-        public void biuldTreeView()
+        public void BuildTreeView()
         {
             TreeNode mn = new TreeNode("Update Elements");
             updateDifftrv.Nodes.Add(mn);
@@ -896,7 +896,7 @@ namespace MelriLix
             }
             else
             {
-                biuldTreeView();
+                BuildTreeView();
             }
             updateDifftrv.EndUpdate();
         }

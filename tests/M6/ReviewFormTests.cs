@@ -41,7 +41,7 @@ namespace Tests.M6
             var selection = new UIDocument(doc).Selection;
             using (var form = new ReviewUpdateDiffForm { elementDiff = elements, storyDiff = stories, doc = new UIDocument(doc) })
             {
-                form.biuldTreeView();
+                form.BuildTreeView();
                 form.Show();
                 Button Button(string text) => Modal.All(form).OfType<Button>().Single(b => b.Text == text);
                 TreeView tree = Modal.All(form).OfType<TreeView>().Single();
