@@ -837,49 +837,49 @@ namespace MelriLix
 
             SetDefaultSections();
 
-            foreach (MsElement etemp in _differentElements)
+            foreach (MsElement element in _differentElements)
             {
                 m_MSToRevitModelLink.ImportProgressForm.ProgressBarLableAction = "";
                 m_MSToRevitModelLink.ImportProgressForm.ProgressBarLableID = "";
 
                 // Deletion runs only when propagation is on. Edits run regardless of the
                 // create-new and delete options.
-                if (etemp.Flag == MemberStatus.Delete && _propagateDeletion)
+                if (element.Flag == MemberStatus.Delete && _propagateDeletion)
                 {
-                    DeleteRevitModelElement(etemp);
+                    DeleteRevitModelElement(element);
                 }
 
-                if (etemp.Flag == MemberStatus.Edit)
+                if (element.Flag == MemberStatus.Edit)
                 {
-                    ModifyRevitModelElement(etemp);
+                    ModifyRevitModelElement(element);
                 }
 
-                if (etemp.Flag == MemberStatus.New && _createNew)
+                if (element.Flag == MemberStatus.New && _createNew)
                 {
                     // Create new element in the document.
-                    if (etemp.Type == ElementType.FLOOR)
+                    if (element.Type == ElementType.FLOOR)
                     {
-                        AddNewFloor(etemp);
+                        AddNewFloor(element);
                     }
 
-                    else if (etemp.Type == ElementType.WALL)
+                    else if (element.Type == ElementType.WALL)
                     {
-                        AddNewWall(etemp);
+                        AddNewWall(element);
                     }
 
-                    else if (etemp.Type == ElementType.BRACE)
+                    else if (element.Type == ElementType.BRACE)
                     {
-                        AddNewBrace(etemp);
+                        AddNewBrace(element);
                     }
 
-                    else if (etemp.Type == ElementType.CURVEDBEAM)
+                    else if (element.Type == ElementType.CURVEDBEAM)
                     {
-                        AddNewCurvedBeam(etemp);
+                        AddNewCurvedBeam(element);
                     }
 
                     else
                     {
-                        AddNewBeam(etemp);
+                        AddNewBeam(element);
                     }
 
                     //Track the summary information
@@ -971,31 +971,31 @@ namespace MelriLix
             if (_differentStories.Count == 0)
                 return flag;
 
-            foreach (Story etemp in _differentStories)
+            foreach (Story story in _differentStories)
             {
-                if (etemp.Flag == MemberStatus.Delete && _propagateDeletion)
+                if (story.Flag == MemberStatus.Delete && _propagateDeletion)
                 {
-                    DeleteRevitModelStory(etemp);
+                    DeleteRevitModelStory(story);
                 }
 
-                if (etemp.Flag == MemberStatus.Edit)
+                if (story.Flag == MemberStatus.Edit)
                 {
-                    ModifyRevitModelStory(etemp);
+                    ModifyRevitModelStory(story);
                 }
 
-                if (etemp.Flag == MemberStatus.New && _createNew)
+                if (story.Flag == MemberStatus.New && _createNew)
                 {
                     // Create new level in the document
                     int revitID = 0;
-                    AddNewRevitStory(etemp, ref revitID);
+                    AddNewRevitStory(story, ref revitID);
 
                     // Only recorded when both Ids are non-zero. A repeated story revitID makes Add
                     // throw, and the first mapping is kept.
-                    if (revitID != 0 && etemp.revitID != 0)         //trace
+                    if (revitID != 0 && story.revitID != 0)         //trace
                     {
                         try
                         {
-                            ElementIdRevitIdMap.Add(etemp.revitID, revitID);
+                            ElementIdRevitIdMap.Add(story.revitID, revitID);
                         }
                         catch
                         {

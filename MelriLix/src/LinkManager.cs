@@ -647,10 +647,10 @@ namespace MelriLix
             FilteredElementCollector collector = new FilteredElementCollector(m_doc.Document);
             collector.WherePasses(beamFilter);
 
-            IList<Element> packII = collector.OfClass(typeof(FamilyInstance)).ToElements();
-            foreach (Element pck in packII)
+            IList<Element> instances = collector.OfClass(typeof(FamilyInstance)).ToElements();
+            foreach (Element element in instances)
             {
-                FamilyInstance inst = pck as FamilyInstance;
+                FamilyInstance inst = element as FamilyInstance;
                 if (inst != null && inst.StructuralType != StructuralType.NonStructural)
                     return false;
             }

@@ -96,10 +96,10 @@ namespace MelriLix
         {
             double tolerance = 0.001;
             // Vertical means both X and Y differ by less than 0.001 between the ends.
-            bool XCandepending = (System.Math.Abs(TopPoint.X - BtmPoint.X) < tolerance);
-            bool YCandepeding = (System.Math.Abs(TopPoint.Y - BtmPoint.Y) < tolerance);
+            bool sameX = (System.Math.Abs(TopPoint.X - BtmPoint.X) < tolerance);
+            bool sameY = (System.Math.Abs(TopPoint.Y - BtmPoint.Y) < tolerance);
 
-            return XCandepending && YCandepeding;
+            return sameX && sameY;
         }
 
         private bool CheckIfSlantedColumn()
