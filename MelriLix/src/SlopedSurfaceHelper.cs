@@ -270,13 +270,10 @@ namespace MelriLix
             // ny = v0.z * v1.x - v0.x * v1.z
             // nx = v0.y * v1.z - v0.z * v1.y
             // nz = v0.x * v1.y - v0.y * v1.x
-            double ny = (a.Y * b.Z) - (a.Z * b.Y);
-            // The second component is computed from a.Z*b.X - a.X*b.Z and the first from a.Y*b.Z -
-            // a.Z*b.Y, and they are passed in that order; the variable names do not match the
-            // axes.
-            double nx = (a.Z * b.X) - (a.X * b.Z);
+            double nx = (a.Y * b.Z) - (a.Z * b.Y);
+            double ny = (a.Z * b.X) - (a.X * b.Z);
             double nz = (a.X * b.Y) - (a.Y * b.X);
-            return new MsPoint(ny, nx, nz);
+            return new MsPoint(nx, ny, nz);
         }
 
         private MsPoint GetPointFromDifferences(MsPoint a, MsPoint b)
