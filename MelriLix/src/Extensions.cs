@@ -164,11 +164,11 @@ namespace MelriLix
         /// </summary>
         public static bool TrySetValue(this ParameterSet parameterSet, string name, ElementId value)
         {
-            var Parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.ElementId)
+            var parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.ElementId)
                 .FirstOrDefault();
-            if (Parameter == null) return false;
-            if (Parameter.IsReadOnly) return false;
-            return Parameter.Set(value);
+            if (parameter == null) return false;
+            if (parameter.IsReadOnly) return false;
+            return parameter.Set(value);
         }
 
         /// <summary>
@@ -176,38 +176,38 @@ namespace MelriLix
         /// </summary>
         public static bool TrySetValue(this ParameterSet parameterSet, string name, bool value)
         {
-            var Parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.Integer)
+            var parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.Integer)
                 .FirstOrDefault();
-            if (Parameter == null) return false;
-            if (Parameter.IsReadOnly) return false;
-            return Parameter.Set(Convert.ToInt32(value));
+            if (parameter == null) return false;
+            if (parameter.IsReadOnly) return false;
+            return parameter.Set(Convert.ToInt32(value));
         }
 
         public static bool TrySetValue(this ParameterSet parameterSet, string name, double value)
         {
-            var Parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.Double)
+            var parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.Double)
                 .FirstOrDefault();
-            if (Parameter == null) return false;
-            if (Parameter.IsReadOnly) return false;
-            return Parameter.Set(value);
+            if (parameter == null) return false;
+            if (parameter.IsReadOnly) return false;
+            return parameter.Set(value);
         }
 
         public static bool TrySetValue(this ParameterSet parameterSet, string name, int value)
         {
-            var Parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.Integer)
+            var parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.Integer)
                 .FirstOrDefault();
-            if (Parameter == null) return false;
-            if (Parameter.IsReadOnly) return false;
-            return Parameter.Set(value);
+            if (parameter == null) return false;
+            if (parameter.IsReadOnly) return false;
+            return parameter.Set(value);
         }
 
         public static bool TrySetValue(this ParameterSet parameterSet, string name, string value)
         {
-            var Parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.String)
+            var parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.String)
                 .FirstOrDefault();
-            if (Parameter == null) return false;
-            if (Parameter.IsReadOnly) return false;
-            return Parameter.Set(value);
+            if (parameter == null) return false;
+            if (parameter.IsReadOnly) return false;
+            return parameter.Set(value);
         }
 
         /// <summary>
@@ -218,11 +218,11 @@ namespace MelriLix
         {
             value = 0;
             bool success = false;
-            var Parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.Double)
+            var parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.Double)
               .FirstOrDefault();
-            if (Parameter != null)
+            if (parameter != null)
             {
-                value = Parameter.AsDouble();
+                value = parameter.AsDouble();
                 success = true;
             }
             return success;
@@ -235,11 +235,11 @@ namespace MelriLix
         {
             value = false;
             bool success = false;
-            var Parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.Integer)
+            var parameter = parameterSet.ToList().Where(x => x.Definition.Name.EqualsIgnoreCase(name) && x.StorageType == StorageType.Integer)
               .FirstOrDefault();
-            if (Parameter != null)
+            if (parameter != null)
             {
-                value = Convert.ToBoolean(Parameter.AsInteger());
+                value = Convert.ToBoolean(parameter.AsInteger());
                 success = true;
             }
             return success;
