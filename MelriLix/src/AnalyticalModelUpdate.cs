@@ -488,9 +488,8 @@ namespace MelriLix
             {
                 LevelMap.Add((int)Math.Round(newLevel.ProjectElevation * 1000), newLevel);
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string sMsg = exp.Message;
             }
 
             return newLevel;
@@ -758,8 +757,7 @@ namespace MelriLix
             LocationPoint locPoint = instance.Location as LocationPoint;
             bool lcPoint = locPoint != null;
 
-            var isVerticalSlantedColumn = lcCurve && !lcPoint;
-            return isVerticalSlantedColumn;
+            return lcCurve && !lcPoint;
         }
 
 
@@ -817,7 +815,7 @@ namespace MelriLix
             instance.SetParameter(ele.TorqMax2 * MomUnitConvert, "MS_TorqMaxEnd2");
             // These three composite values are written without a unit factor.
             instance.SetParameter(ele.CompTransvReinf, "MS_TransverseReinf.");
-            instance.SetParameter((double)ele.CompNoOfStuds, "MS_ShearStudsNo.");
+            instance.SetParameter(ele.CompNoOfStuds, "MS_ShearStudsNo.");
             instance.SetParameter(ele.CompStudType, "MS_ShearStudType");
 
             return true;
@@ -1528,9 +1526,7 @@ namespace MelriLix
             var myEffectiveRulesBeamColumn = new LogicalOrFilter(myRulesBeamBrace, myRulesColumn);
             var myEffectiveRules = new LogicalOrFilter(myEffectiveRulesBeamColumn, myRulesBrace);
 
-            FilteredElementCollector viewCollector = null;
-
-            viewCollector = new FilteredElementCollector(m_MSToRevitModelDoc.Document);
+            FilteredElementCollector viewCollector = new FilteredElementCollector(m_MSToRevitModelDoc.Document);
             viewCollector.WherePasses(myEffectiveRules);
 
             var adElementCollector = viewCollector.ToElements();

@@ -30,8 +30,7 @@ namespace MelriLix
             {
                 section.familyName = info.FamilyName;
             }
-            var symbol = _updater.GetRevitSymbolFromRenleDorSection(ref section, "beambrace", instance.Symbol, instance.StructuralMaterialType);
-            return symbol;
+            return _updater.GetRevitSymbolFromRenleDorSection(ref section, "beambrace", instance.Symbol, instance.StructuralMaterialType);
         }
 
         protected override FamilySymbol GetDefaultSymbol() => _updater.DefaultBeam;

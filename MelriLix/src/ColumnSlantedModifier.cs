@@ -34,8 +34,7 @@ namespace MelriLix
             }
 
             // get new symbol
-            var symbol = _updater.GetRevitSymbolFromRenleDorSection(ref section, "", instance.Symbol, instance.StructuralMaterialType);
-            return symbol;
+            return _updater.GetRevitSymbolFromRenleDorSection(ref section, "", instance.Symbol, instance.StructuralMaterialType);
         }
 
         protected override FamilySymbol GetDefaultSymbol()

@@ -37,8 +37,7 @@ namespace MelriLix
             }
             // An empty family filter is passed for columns, where beams and braces pass
             // "beambrace".
-            var symbol = _updater.GetRevitSymbolFromRenleDorSection(ref section, "", instance.Symbol, instance.StructuralMaterialType);
-            return symbol;
+            return _updater.GetRevitSymbolFromRenleDorSection(ref section, "", instance.Symbol, instance.StructuralMaterialType);
         }
 
         protected override FamilySymbol GetDefaultSymbol() => 

@@ -42,9 +42,7 @@ namespace MelriLix
                 section.familyName = oldFamilyInfo.FamilyName;
             }
 
-            FamilySymbol symbol = _updater.GetRevitSymbolFromRenleDorSection(ref section, "beambrace", instance.Symbol, instance.StructuralMaterialType);
-
-            return symbol;
+            return _updater.GetRevitSymbolFromRenleDorSection(ref section, "beambrace", instance.Symbol, instance.StructuralMaterialType);
         }
 
         protected override FamilySymbol GetDefaultSymbol()

@@ -183,9 +183,8 @@ namespace MelriLix
                 // symbol itself is used and the section is still counted as a default.
                 symbol = defaultSymbol.Duplicate(typeName) as FamilySymbol;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string test = ex.Message;
                 symbol = defaultSymbol;
             }
 

@@ -51,7 +51,7 @@ namespace MelriLix
             {
                 MessageBox.Show("Please save the Revit Project before continuing to the RenleDor Revit Link Manager");
                 SaveFileDialog dlg = new SaveFileDialog();
-                dlg.Filter = "Revit files(*.rvt)|*.rvt"; ;
+                dlg.Filter = "Revit files(*.rvt)|*.rvt";
                 dlg.DefaultExt = "rvt";
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
@@ -629,8 +629,7 @@ namespace MelriLix
             }
             if (itemIds.Count > 0)
             {
-                int[] returnIDs = itemIds.ToArray(typeof(int)) as int[];
-                return returnIDs;
+                return itemIds.ToArray(typeof(int)) as int[];
             }
             return null;
         }

@@ -134,7 +134,7 @@ namespace MelriLix
         private double GetAngleDegrees(double horzLength, double vertLength)
         {
             double angle = System.Math.Atan(vertLength / horzLength);
-            return angle = angle * (180 / System.Math.PI);
+            return angle * (180 / System.Math.PI);
         }
 
 
