@@ -664,7 +664,8 @@ namespace MelriLix
     /// </summary>
     class StructuralSelectionFilter : ISelectionFilter
     {
-        static int[] _categories = { -2001330, -2001300, -2001320 };
+        // structural columns, structural foundations (-2001300) and structural framing
+        static int[] _categories = { (int)BuiltInCategory.OST_StructuralColumns, -2001300, (int)BuiltInCategory.OST_StructuralFraming };
         static List<int> _list = new List<int>(_categories);
         public bool AllowElement(Element e)
         {
