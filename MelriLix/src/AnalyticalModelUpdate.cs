@@ -598,7 +598,7 @@ namespace MelriLix
         /// </summary>
         private bool AddNewGridLine(GridLine gl)
         {
-            try //check the added line is a good line - not inifinate
+            try //check the added line is a good line - not infinite
             {
                 XYZ startPoint = new XYZ(gl.X1 / MSDataUnitSystem.Unit.LengthRatio, gl.Y1 / MSDataUnitSystem.Unit.LengthRatio, 0);
                 XYZ endPoint = new XYZ(gl.X2 / MSDataUnitSystem.Unit.LengthRatio, gl.Y2 / MSDataUnitSystem.Unit.LengthRatio, 0);
@@ -889,7 +889,7 @@ namespace MelriLix
                 //Stepper
                 m_MSToRevitModelLink.ImportProgressForm.performStep();
 
-                //Check if the form's UPdate is affected - if mulitple copies of the View Log are present
+                //Check if the form's Update is affected - if multiple copies of the View Log are present
                 m_MSToRevitModelLink.ImportProgressForm.Update();
 
                 //Refresh form

@@ -71,7 +71,7 @@ namespace MelriLix
                 return symbol;
             }
 
-            // get from databse
+            // get from database
             Section section = _updater.MsData.DataSectionList.RevisedMSListFromISEC(id);
             // No existing symbol is passed and the material is Generic, because this is a new
             // placement.

@@ -28,7 +28,7 @@ namespace MelriLix
                 return null;
             }
 
-            // get from databse
+            // get from database
             Section section = _updater.MsData.DataSectionList.RevisedMSListFromISEC(id);
 
             // Reads the family mapping of the symbol already placed, so the current family can be

@@ -54,7 +54,7 @@ namespace MelriLix
                     return true;
                 }
 
-                // If it doesnt try to Duplicate a type from the generic one
+                // If it doesn't, try to Duplicate a type from the generic one
                 if (TryGetDefaultFloorType(surface, out floorType))
                 {
                     _updater.RvData.FloorTypeMap.Add(id, floorType);

@@ -57,7 +57,7 @@ namespace MelriLix
         /// Place the element in the active Revit document.
         /// </summary>
         /// <param name="data">Object containing data necessary to place the element.</param>
-        /// <returns>ElementId of the family instance if placement was successfull.</returns>
+        /// <returns>ElementId of the family instance if placement was successful.</returns>
         protected ElementId PlaceElement(FrameInstanceData data)
         {
             // The success flag is ignored, so the returned id reflects whatever the helper left in
@@ -83,7 +83,7 @@ namespace MelriLix
         /// Get the material of the element.
         /// </summary>
         /// <param name="element">RenleDor element to get the appropriate Revit material from.</param>
-        /// <returns>Revit material if sucessfull.</returns>
+        /// <returns>Revit material if successful.</returns>
         protected Material GetMaterial(MsElement element)
         {
             _mh.TryGetMaterial(element, out Material material);
@@ -123,7 +123,7 @@ namespace MelriLix
         /// Get the family symbol for the element.
         /// </summary>
         /// <param name="element">RenleDor element to get Revit family symbol from.</param>
-        /// <returns>Revit family symbol if sucessfull.</returns>
+        /// <returns>Revit family symbol if successful.</returns>
         protected FamilySymbol GetFamilySymbol(MsElement element)
         {
             _isDefault = false;
@@ -164,7 +164,7 @@ namespace MelriLix
         /// <summary>
         /// Duplicate a default symbol and name it according to the missing sectionid from RenleDor.
         /// </summary>
-        /// <param name="symbol">Default symbol to be duplciated</param>
+        /// <param name="symbol">Default symbol to be duplicated</param>
         /// <param name="id">Sectionid of the missing symbol.</param>
         private void SetDefaultSymbol(ref FamilySymbol symbol, int id)
         {

@@ -194,7 +194,7 @@ namespace MelriLix
                     // selection. On cancel it returns that array as it was.
                     int[] oldSelIds = linkWindow.Link.SelectedIds == null ? null : (int[])linkWindow.Link.SelectedIds.Clone();
                     linkWindow.Link.SelectedIds = GetCurSelIDs(oldSelIds);
-                    //Save changed slection
+                    //Save changed selection
                     linkWindow.SaveLinkFromApp();
                     // A selection change re-opens the link window instead of ending the command.
                     // Every other action ends the loop after one pass.

@@ -404,7 +404,7 @@ namespace MelriLix
         /// </summary>
         private void SetUpdatesForGroupByEdit()
         {
-            // editted type node
+            // edited type node
             TreeNode mainElementNode = updateDifftrv.Nodes[0];
             if (mainElementNode.Checked == false)
             {

@@ -45,7 +45,7 @@ namespace MelriLix
         /// </summary>
         private bool HasSlope(out MsPoint minimumPoint, out MsPoint maximumPoint)
         {
-            // check if there's a slope in the coordinnates
+            // check if there's a slope in the coordinates
             minimumPoint = GetMinimumPoint();
             maximumPoint = GetMaximumPoint();
             // If the list holds fewer than two triples, both points stay default and compare

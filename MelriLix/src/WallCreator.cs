@@ -75,7 +75,7 @@ namespace MelriLix
         // Get Wall from Surface
         private Wall GetWall(List<double> c, WallType wallType)
         {
-            // Defines Compount Profile and Points
+            // Defines Compound Profile and Points
             var profile = new List<Curve>();
             var points = new List<XYZ>();
 

@@ -54,7 +54,7 @@ namespace MelriLix
                 if (TryGetWallTypeFromWallName(surface, out wallType))
                     return true;
 
-                // if material wall does not exit, get a default wall type and change properties
+                // if material wall does not exist, get a default wall type and change properties
                 if (TryGetDefaultWallType(surface, out wallType))
                 {
                     // Only types built from the default are cached. A type found by name is looked
