@@ -85,8 +85,9 @@ namespace MelriLix
         private String m_metricLibPath = "";
 
         /// <summary>
-        /// Maps a story's revitID, as recorded in the exchange file, to the Id of the level created
-        /// for it in this run. WriteNewMSRComparefile and changedIDsArr read it back.
+        /// Maps the revitID of a story or member, as recorded in the exchange file, to the Id of the
+        /// level or element created for it in this run. WriteNewMSRComparefile and changedIDsArr
+        /// read it back.
         /// </summary>
         public Dictionary<int, int> ElementIdRevitIdMap = new Dictionary<int, int>();
 

@@ -39,8 +39,8 @@ namespace MelriLix
 
         protected override void SetElementAlignment(FamilyInstance instance, LevelData levelData, double angle)
         {
-            // The angle is used directly, in radians, with no quarter-turn offset, unlike the
-            // vertical column update.
+            // The angle is turned from degrees into radians with no quarter-turn offset, unlike
+            // the vertical column's.
             var angleRad = (angle) * Math.PI / 180.0;
             Line axis = Line.CreateBound(levelData.StartPoint, levelData.EndPoint);
             ElementTransformUtils.RotateElement(_updater.Document, instance.Id, axis, angleRad);
