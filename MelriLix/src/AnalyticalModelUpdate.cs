@@ -94,16 +94,16 @@ namespace MelriLix
         public List<int> FramingSectionsNotAvailable = new List<int>();
         public List<int> ColumnSectionsNotAvailable = new List<int>();
 
-        public AnalyticalModelUpdate(MSToRevitModelLink objLink, UIDocument m_doc, MSToDataModel objData, bool UpdateG, bool UpdateS, bool CreateNew, bool PropDel, bool ImportLvl, bool newModel, string revitYear)
+        public AnalyticalModelUpdate(MSToRevitModelLink objLink, UIDocument uiDocument, MSToDataModel objData, bool updateGeometry, bool updateSections, bool createNew, bool propagateDeletion, bool importLevels, bool newModel, string revitYear)
         {
             m_MSToRevitModelLink = objLink;
-            m_MSToRevitModelDoc = m_doc;
+            m_MSToRevitModelDoc = uiDocument;
             MsData = objData;
-            UpdateGeometry = UpdateG;
-            UpdateSections = UpdateS;
-            _createNew = CreateNew;
-            _propagateDeletion = PropDel;
-            _importNewlevels = ImportLvl;
+            UpdateGeometry = updateGeometry;
+            UpdateSections = updateSections;
+            _createNew = createNew;
+            _propagateDeletion = propagateDeletion;
+            _importNewlevels = importLevels;
             _isNewModel = newModel;
             _revitYear = revitYear;
             InitializeElementModifiers();
@@ -1283,14 +1283,14 @@ namespace MelriLix
         /// Symbols must be active before they can be placed, so a newly loaded one is activated
         /// here.
         /// </summary>
-        private bool TryLoadFamilySymbol(String rfaPath1, String NewSect_name, out FamilySymbol Newsymbol)
+        private bool TryLoadFamilySymbol(String rfaPath, String symbolName, out FamilySymbol symbol)
         {
             FamilyOption opts = new FamilyOption();
-            if (m_MSToRevitModelDoc.Document.LoadFamilySymbol(rfaPath1, NewSect_name, opts, out Newsymbol))
+            if (m_MSToRevitModelDoc.Document.LoadFamilySymbol(rfaPath, symbolName, opts, out symbol))
             {
-                if (!Newsymbol.IsActive)
+                if (!symbol.IsActive)
                 {
-                    Newsymbol.Activate();
+                    symbol.Activate();
                 }
                 return true;
             }
@@ -1303,24 +1303,24 @@ namespace MelriLix
         /// it returns 0 if the first entry has a path, otherwise -1. For example, with paths on
         /// entries 0 and 2 and only entry 2 marked default, the result is 2.
         /// </summary>
-        private int getNewFamMapInfoIndex(List<MSFamilyMappingInfo> NewSectFname)
+        private int getNewFamMapInfoIndex(List<MSFamilyMappingInfo> matches)
         {
-            if (NewSectFname == null)
+            if (matches == null)
             {
                 return -1;
             }
 
             int iNewFamMap = -1;
 
-            if (NewSectFname.Count > 0)
+            if (matches.Count > 0)
             {
                 try
                 {
-                    for (int i = 0; i < NewSectFname.Count; i++)
+                    for (int i = 0; i < matches.Count; i++)
                     {
-                        if (!string.IsNullOrEmpty(NewSectFname[i].FamilyPath))
+                        if (!string.IsNullOrEmpty(matches[i].FamilyPath))
                         {
-                            if (NewSectFname[i].IsDefaultSection)
+                            if (matches[i].IsDefaultSection)
                             {
                                 iNewFamMap = i;
                                 break;
