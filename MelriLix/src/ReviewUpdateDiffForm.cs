@@ -232,17 +232,10 @@ namespace MelriLix
             ElementId selEleId = new ElementId(curEleId);
             m_doc.ShowElements(selEleId);
 
-            Autodesk.Revit.ApplicationServices.Application rvtApp = m_doc.Application.Application;
-            var selElements = new List<ElementId>(1)
-            {
-                selEleId
-            };
-
             Autodesk.Revit.DB.Transaction trans = new Autodesk.Revit.DB.Transaction(m_doc.Document);
             trans.Start("Select");
 
             ICollection<ElementId> collection = m_doc.Selection.GetElementIds();
-            Element e1 = m_doc.Document.GetElement(selEleId);
 
             // Adds to the existing selection rather than replacing it, so stepping through
             // conflicts accumulates selected elements.
