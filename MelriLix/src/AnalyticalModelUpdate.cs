@@ -85,24 +85,25 @@ namespace MelriLix
         private String m_metricLibPath = "";
 
         /// <summary>
-        /// Maps a story's revitID, as recorded in the exchange file, to the Id of the level created
-        /// for it in this run. WriteNewMSRComparefile and changedIDsArr read it back.
+        /// Maps the revitID of a story or member, as recorded in the exchange file, to the Id of the
+        /// level or element created for it in this run. WriteNewMSRComparefile and changedIDsArr
+        /// read it back.
         /// </summary>
         public Dictionary<int, int> ElementIdRevitIdMap = new Dictionary<int, int>();
 
         public List<int> FramingSectionsNotAvailable = new List<int>();
         public List<int> ColumnSectionsNotAvailable = new List<int>();
 
-        public AnalyticalModelUpdate(MSToRevitModelLink objLink, UIDocument m_doc, MSToDataModel objData, bool UpdateG, bool UpdateS, bool CreateNew, bool PropDel, bool ImportLvl, bool newModel, string revitYear)
+        public AnalyticalModelUpdate(MSToRevitModelLink objLink, UIDocument uiDocument, MSToDataModel objData, bool updateGeometry, bool updateSections, bool createNew, bool propagateDeletion, bool importLevels, bool newModel, string revitYear)
         {
             m_MSToRevitModelLink = objLink;
-            m_MSToRevitModelDoc = m_doc;
+            m_MSToRevitModelDoc = uiDocument;
             MsData = objData;
-            UpdateGeometry = UpdateG;
-            UpdateSections = UpdateS;
-            _createNew = CreateNew;
-            _propagateDeletion = PropDel;
-            _importNewlevels = ImportLvl;
+            UpdateGeometry = updateGeometry;
+            UpdateSections = updateSections;
+            _createNew = createNew;
+            _propagateDeletion = propagateDeletion;
+            _importNewlevels = importLevels;
             _isNewModel = newModel;
             _revitYear = revitYear;
             InitializeElementModifiers();
@@ -199,7 +200,7 @@ namespace MelriLix
                 fm.elementDiff = _differentElements;
                 fm.storyDiff = _differentStories;
                 fm.doc = m_MSToRevitModelDoc;
-                fm.biuldTreeView();
+                fm.BuildTreeView();
                 if (fm.ShowDialog() != DialogResult.OK)
                 {
                     Functions.CloseDatabase();
@@ -258,7 +259,7 @@ namespace MelriLix
                 if (_importNewlevels)
                 {
                     //Update Story information
-                    UpdateModelWithRevisedMSStorys();
+                    UpdateModelWithRevisedMSStories();
                 }
 
                 // Regenerate the document before adding members
@@ -488,9 +489,8 @@ namespace MelriLix
             {
                 LevelMap.Add((int)Math.Round(newLevel.ProjectElevation * 1000), newLevel);
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string sMsg = exp.Message;
             }
 
             return newLevel;
@@ -599,7 +599,7 @@ namespace MelriLix
         /// </summary>
         private bool AddNewGridLine(GridLine gl)
         {
-            try //check the added line is a good line - not inifinate
+            try //check the added line is a good line - not infinite
             {
                 XYZ startPoint = new XYZ(gl.X1 / MSDataUnitSystem.Unit.LengthRatio, gl.Y1 / MSDataUnitSystem.Unit.LengthRatio, 0);
                 XYZ endPoint = new XYZ(gl.X2 / MSDataUnitSystem.Unit.LengthRatio, gl.Y2 / MSDataUnitSystem.Unit.LengthRatio, 0);
@@ -758,8 +758,7 @@ namespace MelriLix
             LocationPoint locPoint = instance.Location as LocationPoint;
             bool lcPoint = locPoint != null;
 
-            var isVerticalSlantedColumn = lcCurve && !lcPoint;
-            return isVerticalSlantedColumn;
+            return lcCurve && !lcPoint;
         }
 
 
@@ -817,7 +816,7 @@ namespace MelriLix
             instance.SetParameter(ele.TorqMax2 * MomUnitConvert, "MS_TorqMaxEnd2");
             // These three composite values are written without a unit factor.
             instance.SetParameter(ele.CompTransvReinf, "MS_TransverseReinf.");
-            instance.SetParameter((double)ele.CompNoOfStuds, "MS_ShearStudsNo.");
+            instance.SetParameter(ele.CompNoOfStuds, "MS_ShearStudsNo.");
             instance.SetParameter(ele.CompStudType, "MS_ShearStudType");
 
             return true;
@@ -837,49 +836,49 @@ namespace MelriLix
 
             SetDefaultSections();
 
-            foreach (MsElement etemp in _differentElements)
+            foreach (MsElement element in _differentElements)
             {
                 m_MSToRevitModelLink.ImportProgressForm.ProgressBarLableAction = "";
                 m_MSToRevitModelLink.ImportProgressForm.ProgressBarLableID = "";
 
                 // Deletion runs only when propagation is on. Edits run regardless of the
                 // create-new and delete options.
-                if (etemp.Flag == MemberStatus.Delete && _propagateDeletion)
+                if (element.Flag == MemberStatus.Delete && _propagateDeletion)
                 {
-                    DeleteRevitModelElement(etemp);
+                    DeleteRevitModelElement(element);
                 }
 
-                if (etemp.Flag == MemberStatus.Edit)
+                if (element.Flag == MemberStatus.Edit)
                 {
-                    ModifyRevitModelElement(etemp);
+                    ModifyRevitModelElement(element);
                 }
 
-                if (etemp.Flag == MemberStatus.New && _createNew)
+                if (element.Flag == MemberStatus.New && _createNew)
                 {
                     // Create new element in the document.
-                    if (etemp.Type == ElementType.FLOOR)
+                    if (element.Type == ElementType.FLOOR)
                     {
-                        AddNewFloor(etemp);
+                        AddNewFloor(element);
                     }
 
-                    else if (etemp.Type == ElementType.WALL)
+                    else if (element.Type == ElementType.WALL)
                     {
-                        AddNewWall(etemp);
+                        AddNewWall(element);
                     }
 
-                    else if (etemp.Type == ElementType.BRACE)
+                    else if (element.Type == ElementType.BRACE)
                     {
-                        AddNewBrace(etemp);
+                        AddNewBrace(element);
                     }
 
-                    else if (etemp.Type == ElementType.CURVEDBEAM)
+                    else if (element.Type == ElementType.CURVEDBEAM)
                     {
-                        AddNewCurvedBeam(etemp);
+                        AddNewCurvedBeam(element);
                     }
 
                     else
                     {
-                        AddNewBeam(etemp);
+                        AddNewBeam(element);
                     }
 
                     //Track the summary information
@@ -891,7 +890,7 @@ namespace MelriLix
                 //Stepper
                 m_MSToRevitModelLink.ImportProgressForm.performStep();
 
-                //Check if the form's UPdate is affected - if mulitple copies of the View Log are present
+                //Check if the form's Update is affected - if multiple copies of the View Log are present
                 m_MSToRevitModelLink.ImportProgressForm.Update();
 
                 //Refresh form
@@ -964,38 +963,38 @@ namespace MelriLix
         /// Unlike members, new stories are created only when the create-new option is on, and only
         /// when level import is on at the caller.
         /// </summary>
-        private bool UpdateModelWithRevisedMSStorys()
+        private bool UpdateModelWithRevisedMSStories()
         {
             bool flag = true;
             // Check if there is any changes
             if (_differentStories.Count == 0)
                 return flag;
 
-            foreach (Story etemp in _differentStories)
+            foreach (Story story in _differentStories)
             {
-                if (etemp.Flag == MemberStatus.Delete && _propagateDeletion)
+                if (story.Flag == MemberStatus.Delete && _propagateDeletion)
                 {
-                    DeleteRevitModelStory(etemp);
+                    DeleteRevitModelStory(story);
                 }
 
-                if (etemp.Flag == MemberStatus.Edit)
+                if (story.Flag == MemberStatus.Edit)
                 {
-                    ModifyRevitModelStory(etemp);
+                    ModifyRevitModelStory(story);
                 }
 
-                if (etemp.Flag == MemberStatus.New && _createNew)
+                if (story.Flag == MemberStatus.New && _createNew)
                 {
                     // Create new level in the document
                     int revitID = 0;
-                    AddNewRevitStory(etemp, ref revitID);
+                    AddNewRevitStory(story, ref revitID);
 
                     // Only recorded when both Ids are non-zero. A repeated story revitID makes Add
                     // throw, and the first mapping is kept.
-                    if (revitID != 0 && etemp.revitID != 0)         //trace
+                    if (revitID != 0 && story.revitID != 0)         //trace
                     {
                         try
                         {
-                            ElementIdRevitIdMap.Add(etemp.revitID, revitID);
+                            ElementIdRevitIdMap.Add(story.revitID, revitID);
                         }
                         catch
                         {
@@ -1284,14 +1283,14 @@ namespace MelriLix
         /// Symbols must be active before they can be placed, so a newly loaded one is activated
         /// here.
         /// </summary>
-        private bool TryLoadFamilySymbol(String rfaPath1, String NewSect_name, out FamilySymbol Newsymbol)
+        private bool TryLoadFamilySymbol(String rfaPath, String symbolName, out FamilySymbol symbol)
         {
             FamilyOption opts = new FamilyOption();
-            if (m_MSToRevitModelDoc.Document.LoadFamilySymbol(rfaPath1, NewSect_name, opts, out Newsymbol))
+            if (m_MSToRevitModelDoc.Document.LoadFamilySymbol(rfaPath, symbolName, opts, out symbol))
             {
-                if (!Newsymbol.IsActive)
+                if (!symbol.IsActive)
                 {
-                    Newsymbol.Activate();
+                    symbol.Activate();
                 }
                 return true;
             }
@@ -1304,24 +1303,24 @@ namespace MelriLix
         /// it returns 0 if the first entry has a path, otherwise -1. For example, with paths on
         /// entries 0 and 2 and only entry 2 marked default, the result is 2.
         /// </summary>
-        private int getNewFamMapInfoIndex(List<MSFamilyMappingInfo> NewSectFname)
+        private int getNewFamMapInfoIndex(List<MSFamilyMappingInfo> matches)
         {
-            if (NewSectFname == null)
+            if (matches == null)
             {
                 return -1;
             }
 
             int iNewFamMap = -1;
 
-            if (NewSectFname.Count > 0)
+            if (matches.Count > 0)
             {
                 try
                 {
-                    for (int i = 0; i < NewSectFname.Count; i++)
+                    for (int i = 0; i < matches.Count; i++)
                     {
-                        if (!string.IsNullOrEmpty(NewSectFname[i].FamilyPath))
+                        if (!string.IsNullOrEmpty(matches[i].FamilyPath))
                         {
-                            if (NewSectFname[i].IsDefaultSection)
+                            if (matches[i].IsDefaultSection)
                             {
                                 iNewFamMap = i;
                                 break;
@@ -1528,9 +1527,7 @@ namespace MelriLix
             var myEffectiveRulesBeamColumn = new LogicalOrFilter(myRulesBeamBrace, myRulesColumn);
             var myEffectiveRules = new LogicalOrFilter(myEffectiveRulesBeamColumn, myRulesBrace);
 
-            FilteredElementCollector viewCollector = null;
-
-            viewCollector = new FilteredElementCollector(m_MSToRevitModelDoc.Document);
+            FilteredElementCollector viewCollector = new FilteredElementCollector(m_MSToRevitModelDoc.Document);
             viewCollector.WherePasses(myEffectiveRules);
 
             var adElementCollector = viewCollector.ToElements();

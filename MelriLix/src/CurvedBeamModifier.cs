@@ -28,7 +28,7 @@ namespace MelriLix
                 return null;
             }
 
-            // get from databse
+            // get from database
             Section section = _updater.MsData.DataSectionList.RevisedMSListFromISEC(id);
 
             // Reads the family mapping of the symbol already placed, so the current family can be
@@ -42,9 +42,7 @@ namespace MelriLix
                 section.familyName = oldFamilyInfo.FamilyName;
             }
 
-            FamilySymbol symbol = _updater.GetRevitSymbolFromRenleDorSection(ref section, "beambrace", instance.Symbol, instance.StructuralMaterialType);
-
-            return symbol;
+            return _updater.GetRevitSymbolFromRenleDorSection(ref section, "beambrace", instance.Symbol, instance.StructuralMaterialType);
         }
 
         protected override FamilySymbol GetDefaultSymbol()

@@ -51,7 +51,7 @@ namespace MelriLix
             {
                 MessageBox.Show("Please save the Revit Project before continuing to the RenleDor Revit Link Manager");
                 SaveFileDialog dlg = new SaveFileDialog();
-                dlg.Filter = "Revit files(*.rvt)|*.rvt"; ;
+                dlg.Filter = "Revit files(*.rvt)|*.rvt";
                 dlg.DefaultExt = "rvt";
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
@@ -194,7 +194,7 @@ namespace MelriLix
                     // selection. On cancel it returns that array as it was.
                     int[] oldSelIds = linkWindow.Link.SelectedIds == null ? null : (int[])linkWindow.Link.SelectedIds.Clone();
                     linkWindow.Link.SelectedIds = GetCurSelIDs(oldSelIds);
-                    //Save changed slection
+                    //Save changed selection
                     linkWindow.SaveLinkFromApp();
                     // A selection change re-opens the link window instead of ending the command.
                     // Every other action ends the loop after one pass.
@@ -270,7 +270,7 @@ namespace MelriLix
                 CategorySet cats = commandData.Application.Application.Create.NewCategorySet();
                 Category projectInfo = commandData.Application.ActiveUIDocument.Document.Settings.Categories.get_Item(BuiltInCategory.OST_ProjectInformation);
                 Category floor = commandData.Application.ActiveUIDocument.Document.Settings.Categories.get_Item(BuiltInCategory.OST_Floors);
-                Category col = commandData.Application.ActiveUIDocument.Document.Settings.Categories.get_Item(BuiltInCategory.OST_Walls);
+                Category wall = commandData.Application.ActiveUIDocument.Document.Settings.Categories.get_Item(BuiltInCategory.OST_Walls);
                 Category beam = commandData.Application.ActiveUIDocument.Document.Settings.Categories.get_Item(BuiltInCategory.OST_StructuralFraming);
                 Category column = commandData.Application.ActiveUIDocument.Document.Settings.Categories.get_Item(BuiltInCategory.OST_StructuralColumns);
                 // the project information parameter MSRLnkFile (for file link) will go in
@@ -629,8 +629,7 @@ namespace MelriLix
             }
             if (itemIds.Count > 0)
             {
-                int[] returnIDs = itemIds.ToArray(typeof(int)) as int[];
-                return returnIDs;
+                return itemIds.ToArray(typeof(int)) as int[];
             }
             return null;
         }
@@ -647,10 +646,10 @@ namespace MelriLix
             FilteredElementCollector collector = new FilteredElementCollector(m_doc.Document);
             collector.WherePasses(beamFilter);
 
-            IList<Element> packII = collector.OfClass(typeof(FamilyInstance)).ToElements();
-            foreach (Element pck in packII)
+            IList<Element> instances = collector.OfClass(typeof(FamilyInstance)).ToElements();
+            foreach (Element element in instances)
             {
-                FamilyInstance inst = pck as FamilyInstance;
+                FamilyInstance inst = element as FamilyInstance;
                 if (inst != null && inst.StructuralType != StructuralType.NonStructural)
                     return false;
             }
@@ -665,7 +664,8 @@ namespace MelriLix
     /// </summary>
     class StructuralSelectionFilter : ISelectionFilter
     {
-        static int[] _categories = { -2001330, -2001300, -2001320 };
+        // structural columns, structural foundations (-2001300) and structural framing
+        static int[] _categories = { (int)BuiltInCategory.OST_StructuralColumns, -2001300, (int)BuiltInCategory.OST_StructuralFraming };
         static List<int> _list = new List<int>(_categories);
         public bool AllowElement(Element e)
         {

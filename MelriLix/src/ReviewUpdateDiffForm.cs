@@ -57,7 +57,7 @@ namespace MelriLix
         /// index&gt;!&lt;suffix&gt;", and later handlers parse the number before "!" back into an
         /// index into m_elementDiff or m_storyDiff. Keep that format when adding nodes.
         /// </summary>
-        public void biuldTreeView()
+        public void BuildTreeView()
         {
             TreeNode mn = new TreeNode("Update Elements");
             updateDifftrv.Nodes.Add(mn);
@@ -232,17 +232,10 @@ namespace MelriLix
             ElementId selEleId = new ElementId(curEleId);
             m_doc.ShowElements(selEleId);
 
-            Autodesk.Revit.ApplicationServices.Application rvtApp = m_doc.Application.Application;
-            var selElements = new List<ElementId>(1)
-            {
-                selEleId
-            };
-
             Autodesk.Revit.DB.Transaction trans = new Autodesk.Revit.DB.Transaction(m_doc.Document);
             trans.Start("Select");
 
             ICollection<ElementId> collection = m_doc.Selection.GetElementIds();
-            Element e1 = m_doc.Document.GetElement(selEleId);
 
             // Adds to the existing selection rather than replacing it, so stepping through
             // conflicts accumulates selected elements.
@@ -404,7 +397,7 @@ namespace MelriLix
         /// </summary>
         private void SetUpdatesForGroupByEdit()
         {
-            // editted type node
+            // edited type node
             TreeNode mainElementNode = updateDifftrv.Nodes[0];
             if (mainElementNode.Checked == false)
             {
@@ -896,7 +889,7 @@ namespace MelriLix
             }
             else
             {
-                biuldTreeView();
+                BuildTreeView();
             }
             updateDifftrv.EndUpdate();
         }
