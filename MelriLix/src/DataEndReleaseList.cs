@@ -18,8 +18,8 @@ namespace MelriLix
             FrameRls item = new FrameRls();
 
             item.iEl = int.Parse(columns[0]);
-            item.flag_i = columns[1].ToString().Trim();
-            item.flag_j = columns[2].ToString().Trim();
+            item.flag_i = columns[1].Trim();
+            item.flag_j = columns[2].Trim();
 
             return Tuple.Create(item.iEl, item);
         }

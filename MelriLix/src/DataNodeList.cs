@@ -82,10 +82,10 @@ namespace MelriLix
         {
             string[] columns = row.Split(',');
             Node node = new Node();
-            node.iNo = int.Parse(columns[0].ToString().Trim());
-            node.cx = double.Parse(columns[1].ToString().Trim(), CultureInfo.InvariantCulture);
-            node.cy = double.Parse(columns[2].ToString().Trim(), CultureInfo.InvariantCulture);
-            node.cz = double.Parse(columns[3].ToString().Trim(), CultureInfo.InvariantCulture);
+            node.iNo = int.Parse(columns[0].Trim());
+            node.cx = double.Parse(columns[1].Trim(), CultureInfo.InvariantCulture);
+            node.cy = double.Parse(columns[2].Trim(), CultureInfo.InvariantCulture);
+            node.cz = double.Parse(columns[3].Trim(), CultureInfo.InvariantCulture);
 
             return Tuple.Create(node.iNo, node);
         }

@@ -71,10 +71,10 @@ namespace MelriLix
 
                 MsSurface section = new MsSurface();
                 section.Id = int.Parse(array[0]);
-                section.Type = array[1].ToString().Trim();
+                section.Type = array[1].Trim();
                 // Only the exact text "YES" after trimming counts as true; "yes" or "Y" read as
                 // false.
-                section.SameInOutPlane = array[2].ToString().Trim() == "YES";
+                section.SameInOutPlane = array[2].Trim() == "YES";
                 section.ThicknessIn = Double.Parse(array[3], CultureInfo.InvariantCulture);
                 section.ThicknessOut = Double.Parse(array[4], CultureInfo.InvariantCulture);
                 // Material and span direction are read only when both trailing fields are present;

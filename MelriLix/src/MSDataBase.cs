@@ -251,19 +251,19 @@ namespace MelriLix
 
 
             Thickness data;
-            data.iTHK = int.Parse(mpArr[0].ToString().Trim());
-            data.sType = mpArr[1].ToString().Trim();
-            data.bSAME = (mpArr[2].ToString().Trim() == "YES" ? true : false);
+            data.iTHK = int.Parse(mpArr[0].Trim());
+            data.sType = mpArr[1].Trim();
+            data.bSAME = (mpArr[2].Trim() == "YES" ? true : false);
 
-            data.dTHIK_IN = Double.Parse(mpArr[3].ToString().Trim(), CultureInfo.InvariantCulture);
-            data.dTHIK_OUT = Double.Parse(mpArr[4].ToString().Trim(), CultureInfo.InvariantCulture);
+            data.dTHIK_IN = Double.Parse(mpArr[3].Trim(), CultureInfo.InvariantCulture);
+            data.dTHIK_OUT = Double.Parse(mpArr[4].Trim(), CultureInfo.InvariantCulture);
 
             // Layer info and span direction are read only when both are present. A row with 6
             // fields drops the sixth.
             if (mpArr.Length >= 7)
             {
                 data.LayerInfo = mpArr[5].Trim();
-                data.SpanDir = Double.Parse(mpArr[6].ToString().Trim(), CultureInfo.InvariantCulture);
+                data.SpanDir = Double.Parse(mpArr[6].Trim(), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -287,17 +287,17 @@ namespace MelriLix
             string[] mpArr = row.Split(sSeparator.ToCharArray());
 
             Thickness data;
-            data.iTHK = int.Parse(mpArr[0].ToString().Trim());
-            data.sType = mpArr[1].ToString().Trim();
-            data.bSAME = (mpArr[2].ToString().Trim() == "YES" ? true : false);
+            data.iTHK = int.Parse(mpArr[0].Trim());
+            data.sType = mpArr[1].Trim();
+            data.bSAME = (mpArr[2].Trim() == "YES" ? true : false);
 
-            data.dTHIK_IN = Double.Parse(mpArr[3].ToString().Trim(), CultureInfo.InvariantCulture);
-            data.dTHIK_OUT = Double.Parse(mpArr[4].ToString().Trim(), CultureInfo.InvariantCulture);
+            data.dTHIK_IN = Double.Parse(mpArr[3].Trim(), CultureInfo.InvariantCulture);
+            data.dTHIK_OUT = Double.Parse(mpArr[4].Trim(), CultureInfo.InvariantCulture);
 
             if (mpArr.Length >= 7)
             {
                 data.LayerInfo = mpArr[5].Trim();
-                data.SpanDir = Double.Parse(mpArr[6].ToString().Trim(), CultureInfo.InvariantCulture);
+                data.SpanDir = Double.Parse(mpArr[6].Trim(), CultureInfo.InvariantCulture);
             }
             else
             {

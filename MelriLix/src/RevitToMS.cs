@@ -66,8 +66,8 @@ namespace MelriLix
                     string MSFileName = LinkFile.Substring(0, LinkFile.Length - 6); //Get rid of .rmslink on the end of LinkFile          
                     // Both names are built from the same stem plus the revision, e.g. stem +
                     // "5.RMS" and stem + "5Revit Export.log".
-                    MSFile = MSFileName.ToString() + RevitrevNo.ToString() + ".RMS";
-                    Logfilepath = MSFileName.ToString() + RevitrevNo.ToString() + "Revit Export.log";
+                    MSFile = MSFileName + RevitrevNo.ToString() + ".RMS";
+                    Logfilepath = MSFileName + RevitrevNo.ToString() + "Revit Export.log";
             }
             else
             {
