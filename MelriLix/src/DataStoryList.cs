@@ -91,7 +91,7 @@ namespace MelriLix
             item.sName = columns[0].Trim();
             item.level = double.Parse(columns[1], CultureInfo.InvariantCulture);            
             // Only "YES" in any case counts as true.
-            item.bFLDIAP = (columns[2].ToUpper().Trim() == "YES") ? true : false;
+            item.bFLDIAP = columns[2].ToUpper().Trim() == "YES";
             // default, old Plain MS files will not have this item, we populate them after reading.
             item.revitID = 0;
             if (columns.Length > 3)

@@ -253,7 +253,7 @@ namespace MelriLix
             Thickness data;
             data.iTHK = int.Parse(mpArr[0].Trim());
             data.sType = mpArr[1].Trim();
-            data.bSAME = (mpArr[2].Trim() == "YES" ? true : false);
+            data.bSAME = mpArr[2].Trim() == "YES";
 
             data.dTHIK_IN = Double.Parse(mpArr[3].Trim(), CultureInfo.InvariantCulture);
             data.dTHIK_OUT = Double.Parse(mpArr[4].Trim(), CultureInfo.InvariantCulture);
@@ -289,7 +289,7 @@ namespace MelriLix
             Thickness data;
             data.iTHK = int.Parse(mpArr[0].Trim());
             data.sType = mpArr[1].Trim();
-            data.bSAME = (mpArr[2].Trim() == "YES" ? true : false);
+            data.bSAME = mpArr[2].Trim() == "YES";
 
             data.dTHIK_IN = Double.Parse(mpArr[3].Trim(), CultureInfo.InvariantCulture);
             data.dTHIK_OUT = Double.Parse(mpArr[4].Trim(), CultureInfo.InvariantCulture);
