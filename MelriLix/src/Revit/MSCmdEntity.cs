@@ -255,7 +255,7 @@ namespace Revit
 
             public int CompareTo(MsElement obj)
             {
-                MsElement e = (MsElement)obj;
+                MsElement e = obj;
                 if(Coordinates.Length!=e.Coordinates.Length)
                 {
                     return 1;
