@@ -52,9 +52,8 @@ namespace MelriLix
                 return default(MsSurface);
             }
 
-            catch (Exception ex)
+            catch (Exception)
             {
-                string x = ex.Message;
                 return default(MsSurface);
             }
         }
@@ -86,9 +85,8 @@ namespace MelriLix
                 return Tuple.Create(section.Id, section);
             }
 
-            catch (Exception ex)
+            catch (Exception)
             {
-                var x = ex.Message;
                 return Tuple.Create(-1, new MsSurface());
             }
         }

@@ -84,7 +84,6 @@ namespace MelriLix
             }
             catch (Exception e)
             {
-                string s = e.ToString();
                 Console.WriteLine(e);
                 throw;
             }
@@ -135,7 +134,6 @@ namespace MelriLix
             }
             catch (Exception e)
             {
-                string s = e.ToString();
                 Console.WriteLine(e);
                 throw;
             }
@@ -246,8 +244,7 @@ namespace MelriLix
         /// </summary>
         protected override bool AddToOriginalList(string row, ref System.Collections.Hashtable origiHashtable, ref int i, string[] strArr)
         {
-            string sSeparator = ",";
-            string[] mpArr = row.Split(sSeparator.ToCharArray());
+            string[] mpArr = row.Split(',');
 
 
             Thickness data;
@@ -283,8 +280,7 @@ namespace MelriLix
         /// </summary>
         protected override bool AddToRevisedArrayList(string row, ref System.Collections.ArrayList origiArraylist, ref int i, string[] strArr)
         {
-            string sSeparator = ",";
-            string[] mpArr = row.Split(sSeparator.ToCharArray());
+            string[] mpArr = row.Split(',');
 
             Thickness data;
             data.iTHK = int.Parse(mpArr[0].Trim());

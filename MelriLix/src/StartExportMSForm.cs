@@ -101,8 +101,7 @@ namespace MelriLix
         {
             // With nothing selected SelectedItem is null and ToString throws; setDefaultSectionDB
             // should run first.
-            object selObj = sectionTextComb.SelectedItem;
-            return selObj.ToString();
+            return sectionTextComb.SelectedItem.ToString();
         }
 
         public bool getExpSelElm()
@@ -141,8 +140,7 @@ namespace MelriLix
 
         public String getSectionDB()
         {
-            object selObj = sectionTextComb.SelectedItem;
-            return selObj.ToString();
+            return sectionTextComb.SelectedItem.ToString();
         }
 
         private void okBtn_Click(object sender, EventArgs e)
