@@ -86,10 +86,8 @@ namespace MelriLix
 
             // The file's *VERSION must equal this number exactly. It is the dotted name with the
             // dots removed, e.g. "15.02.01" becomes 150201.
-            int mscap;
-            string mscname;
-            mscap = 150201;
-            mscname = "15.02.01";
+            int mscap = 150201;
+            string mscname = "15.02.01";
             if (!CheckMSRFileVerNo(msrFile, mscap))
             {
                 MessageBox.Show("The file " + msrFile + "\n version is not compatible with version " +

@@ -23,9 +23,7 @@ namespace MelriLix
             // Throws if obj is not a MelriLixElementMap.
             MelriLixElementMap rhs = (MelriLixElementMap)obj;
 
-            int iCompare;
-
-            iCompare = m_sMSType.CompareTo(rhs.m_sMSType);
+            int iCompare = m_sMSType.CompareTo(rhs.m_sMSType);
             if (0 == iCompare)
             {
                 // Subtracting the numbers can overflow for values with very different signs.

@@ -43,8 +43,7 @@ namespace MelriLix
         /// </summary>
         public bool ExportToRMS(ExternalCommandData revit, String lenghtUnit, String forceUnit, bool SelElems, List<ElementId> selIdList, int revitRevNoImportedtoMS, int RevitrevNo, bool MSRLink)
         {
-		    Transaction trans = null;
-	        trans = new Transaction(m_doc.Document);
+	        Transaction trans = new Transaction(m_doc.Document);
 	        trans.Start("Export to RenleDor");
 			RevitToMS.unitConversion = new UnitConversionFactors(lenghtUnit, forceUnit);
 
