@@ -109,7 +109,7 @@ namespace MelriLix
             }
             catch (Exception ex)
             {
-                Trace.WriteLine(String.Format("{0:G} {1}: {2}", DateTime.Now.ToString(), path, ex.Message));
+                Trace.WriteLine(String.Format("{0:G} {1}: {2}", DateTime.Now, path, ex.Message));
                 return false;
             }
         }

@@ -100,7 +100,7 @@ namespace MelriLix
             Trace.Listeners.Clear();
             TextWriterTraceListener logFileListener = new TextWriterTraceListener(RevitToMS.Logfilepath);
             Trace.Listeners.Add(logFileListener);
-            Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), MelriLixText.StartUpdateRevit));
+            Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, MelriLixText.StartUpdateRevit));
 
             m_progressBarForm.Text = MelriLixText.ImportMSAndUpdateRevit;
             m_progressBarForm.ProgressBarLableTitle = MelriLixText.UpdateRevitModel;
@@ -159,8 +159,8 @@ namespace MelriLix
             Trace.WriteLine(String.Format("\r\n{0}", MelriLixText.UpdateSummary + ":"));
             foreach (string parm in info)
                 Trace.WriteLine(String.Format("    {0}", parm));
-            Trace.WriteLineIf(converted, String.Format("{0:G} {1}\n", DateTime.Now.ToString(), MelriLixText.FinishUpdateRevit));
-            Trace.WriteLineIf(!converted, String.Format("{0:G} {1}\n", DateTime.Now.ToString(), MelriLixText.FailUpdateRevit));
+            Trace.WriteLineIf(converted, String.Format("{0:G} {1}\n", DateTime.Now, MelriLixText.FinishUpdateRevit));
+            Trace.WriteLineIf(!converted, String.Format("{0:G} {1}\n", DateTime.Now, MelriLixText.FailUpdateRevit));
             // Flush and Close must run before the modal dialog so the log is complete while the
             // summary is open.
             Trace.Flush();
