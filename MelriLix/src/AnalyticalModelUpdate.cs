@@ -839,8 +839,8 @@ namespace MelriLix
 
             foreach (MsElement etemp in _differentElements)
             {
-                m_MSToRevitModelLink.ImportProgressForm.ProgressBarLableAction = "";
-                m_MSToRevitModelLink.ImportProgressForm.ProgressBarLableID = "";
+                m_MSToRevitModelLink.ImportProgressForm.ProgressBarLabelAction = "";
+                m_MSToRevitModelLink.ImportProgressForm.ProgressBarLabelID = "";
 
                 // Deletion runs only when propagation is on. Edits run regardless of the
                 // create-new and delete options.

@@ -26,9 +26,9 @@ namespace MelriLix
             Controls.AddRange(new Control[] { titleLabel, actionLabel, idLabel, progressBar });
         }
 
-        public string ProgressBarLableTitle { get { return titleLabel.Text; } set { titleLabel.Text = value; } }
-        public string ProgressBarLableAction { get { return actionLabel.Text; } set { actionLabel.Text = value; } }
-        public string ProgressBarLableID { get { return idLabel.Text; } set { idLabel.Text = value; } }
+        public string ProgressBarLabelTitle { get { return titleLabel.Text; } set { titleLabel.Text = value; } }
+        public string ProgressBarLabelAction { get { return actionLabel.Text; } set { actionLabel.Text = value; } }
+        public string ProgressBarLabelID { get { return idLabel.Text; } set { idLabel.Text = value; } }
         public int ProgressMaximum { get { return progressBar.Maximum; } set { progressBar.Maximum = value; } }
         public int progressStep { get { return progressBar.Step; } set { progressBar.Step = value; } }
 

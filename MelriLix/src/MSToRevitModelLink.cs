@@ -103,7 +103,7 @@ namespace MelriLix
             Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, MelriLixText.StartUpdateRevit));
 
             m_progressBarForm.Text = MelriLixText.ImportMSAndUpdateRevit;
-            m_progressBarForm.ProgressBarLableTitle = MelriLixText.UpdateRevitModel;
+            m_progressBarForm.ProgressBarLabelTitle = MelriLixText.UpdateRevitModel;
 
             MSToDataModel converter = new MSToDataModel();
             converter.SelEms = selElems;
