@@ -38,7 +38,7 @@ namespace MelriLix
 			    double MxMaxInt,double MxMin1,double MxMin2,
 			    double MyMax1,double MyMax2,double MyMaxInt,
 			    double MyMin1, double MyMin2, double AxialComp, 
-			    double AxailTen, double TorqMax1,double TorqMax2,
+			    double AxialTen, double TorqMax1,double TorqMax2,
 				double CompTransvReinf, int CompNoOfStuds, string CompStudType)
 		{
 			this.IMem = IMem;
@@ -57,8 +57,7 @@ namespace MelriLix
 			this.MyMin1 = MyMin1;
 			this.MyMin2 = MyMin2;
 			this.AxialComp = AxialComp;
-			// Parameter AxailTen is spelled this way, so named arguments must use that spelling.
-			AxialTen = AxailTen;
+			this.AxialTen = AxialTen;
 			this.TorqMax1 = TorqMax1;
 			this.TorqMax2 = TorqMax2;
 			this.CompTransvReinf = CompTransvReinf;

@@ -41,11 +41,11 @@ namespace MelriLix
         /// m_doc must be set before calling. Returns false if the user declines to overwrite or if
         /// gathering or writing data fails, and true only after the summary dialog closes.
         /// </summary>
-        public bool ExportToRMS(ExternalCommandData revit, String lenghtUnit, String forceUnit, bool SelElems, List<ElementId> selIdList, int revitRevNoImportedtoMS, int RevitrevNo, bool MSRLink)
+        public bool ExportToRMS(ExternalCommandData revit, String lengthUnit, String forceUnit, bool SelElems, List<ElementId> selIdList, int revitRevNoImportedtoMS, int RevitrevNo, bool MSRLink)
         {
 	        Transaction trans = new Transaction(m_doc.Document);
 	        trans.Start("Export to RenleDor");
-			RevitToMS.unitConversion = new UnitConversionFactors(lenghtUnit, forceUnit);
+			RevitToMS.unitConversion = new UnitConversionFactors(lengthUnit, forceUnit);
 
 	        string sFilename = "";
 
@@ -148,7 +148,7 @@ namespace MelriLix
 			Trace.WriteLine(MelriLixText.StartExportToMS);
 		
 			// Create ExportToMS and call the Export routine (UIDocument, FilePATH, Export Version, RevitFileName)
-			ExportToMS etms = new ExportToMS(revit.Application.ActiveUIDocument, sFilename, "15.02.01", "", forceUnit, lenghtUnit, SelElems, selIdList, 0, 0, structLocation, sRevVersion);
+			ExportToMS etms = new ExportToMS(revit.Application.ActiveUIDocument, sFilename, "15.02.01", "", forceUnit, lengthUnit, SelElems, selIdList, 0, 0, structLocation, sRevVersion);
 
             // Get information about the revit elements (in OMU)
             bool bGetElementDataSuccess = etms.getElementData();
