@@ -17,7 +17,7 @@ namespace MelriLix
         /// Matches load cases by lcName. Every original entry with the same name is compared and
         /// then removed.
         /// </summary>
-        public ArrayList DiffOfOrigAndRevisedLevelMS()
+        public ArrayList DiffOfOrigAndRevisedLoadCaseMS()
         {
             ArrayList changes = new ArrayList();
             // This is the same dictionary as _original, so the removals below empty _original.
@@ -25,19 +25,19 @@ namespace MelriLix
 
             for (int i = 0; i < _revised.Count; i++)
             {
-                STLDCase lvl = _revised.ElementAt(i).Value;
+                STLDCase loadCase = _revised.ElementAt(i).Value;
 
-                List<KeyValuePair<string, STLDCase>> tempLev = tempL.Where(x => x.Value.lcName == lvl.lcName).ToList();
+                List<KeyValuePair<string, STLDCase>> sameName = tempL.Where(x => x.Value.lcName == loadCase.lcName).ToList();
 
-                if (tempLev.Count > 0)
+                if (sameName.Count > 0)
                 {
-                    foreach (var item in tempLev)
+                    foreach (var item in sameName)
                     {
                         // Compares against the name string rather than the STLDCase object.
-                        if (lvl.CompareTo(item.Value.lcName ) != 0)
+                        if (loadCase.CompareTo(item.Value.lcName ) != 0)
                         {
-                            lvl.Flag = MemberStatus.Edit;
-                            changes.Add(lvl);
+                            loadCase.Flag = MemberStatus.Edit;
+                            changes.Add(loadCase);
                         }
 
                     tempL.Remove(item.Key);
@@ -47,8 +47,8 @@ namespace MelriLix
                
                 else
                 {
-                    lvl.Flag = MemberStatus.New;
-                    changes.Add(lvl);
+                    loadCase.Flag = MemberStatus.New;
+                    changes.Add(loadCase);
                 }
             }
 
@@ -56,9 +56,9 @@ namespace MelriLix
             {
                 foreach (KeyValuePair<string, STLDCase> item in tempL)
                 {
-                    STLDCase iLvl = new STLDCase(item.Value);
-                    iLvl.Flag = MemberStatus.Delete;
-                    changes.Add(iLvl);
+                    STLDCase deleted = new STLDCase(item.Value);
+                    deleted.Flag = MemberStatus.Delete;
+                    changes.Add(deleted);
                 }
             }
 
