@@ -27,7 +27,7 @@ namespace MelriLix
         }
 
         //Make public the protected DeepCopy
-        public bool DeepCopy1()
+        public bool RefreshOriginalCopy()
         {
             // Lets outside callers refresh _originalCopy and UsedSectionList.
             return DeepCopy();

@@ -73,7 +73,7 @@ namespace MelriLix
                 DataSectionList.PopulateOriginal(ref lines);
                 DataSurfaceList.PopulateOriginal(ref lines);
                 DataElementList.PopulateOriginal(ref lines);
-                DataElementList.DeepCopy1();
+                DataElementList.RefreshOriginalCopy();
                 DataResultsList.PopulateOriginal(ref lines);
             });
         }
