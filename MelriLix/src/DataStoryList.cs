@@ -107,8 +107,8 @@ namespace MelriLix
             {
                 // Rounds to thousandths of file units. For example, 12.0004 becomes key 12000. Two
                 // stories at the same elevation would collide on insertion.
-                int etched10ElevationInMSUnits = (int)Math.Round(item.level * 1000);
-                return Tuple.Create(etched10ElevationInMSUnits, item);
+                int etchedElevationInMSUnits = (int)Math.Round(item.level * 1000);
+                return Tuple.Create(etchedElevationInMSUnits, item);
             }
 
             // if revit ID is available, index by it to support multiple levels

@@ -21,11 +21,11 @@ namespace MelriLix
         {
             ArrayList idAndDiffPairs = new ArrayList();
 
-            var datasectionOrig = _original;
+            var originals = _original;
 
-            if (datasectionOrig.Count != 0)
+            if (originals.Count != 0)
             {
-                foreach (var baseData in datasectionOrig)
+                foreach (var baseData in originals)
                 {
 
                 }
@@ -38,13 +38,13 @@ namespace MelriLix
         /// Linear search of the revised records by id; returns null when no record matches or the
         /// lookup throws.
         /// </summary>
-        public MsSurface RevisedMSListFromIPROP(int sectionId)
+        public MsSurface RevisedMSListFromIPROP(int surfaceId)
         {
             try
             {
                 foreach (MsSurface t in _revised.Values)
                 {
-                    if (t.Id == sectionId)
+                    if (t.Id == surfaceId)
                     {
                         return t;
                     }
@@ -68,21 +68,21 @@ namespace MelriLix
             {
                 string[] array = row.Split(',');
 
-                MsSurface section = new MsSurface();
-                section.Id = int.Parse(array[0]);
-                section.Type = array[1].Trim();
+                MsSurface surface = new MsSurface();
+                surface.Id = int.Parse(array[0]);
+                surface.Type = array[1].Trim();
                 // Only the exact text "YES" after trimming counts as true; "yes" or "Y" read as
                 // false.
-                section.SameInOutPlane = array[2].Trim() == "YES";
-                section.ThicknessIn = Double.Parse(array[3], CultureInfo.InvariantCulture);
-                section.ThicknessOut = Double.Parse(array[4], CultureInfo.InvariantCulture);
+                surface.SameInOutPlane = array[2].Trim() == "YES";
+                surface.ThicknessIn = Double.Parse(array[3], CultureInfo.InvariantCulture);
+                surface.ThicknessOut = Double.Parse(array[4], CultureInfo.InvariantCulture);
                 // Material and span direction are read only when both trailing fields are present;
                 // a row with six fields drops the material too.
-                bool bnRFOption = array.Length >= 7;
-                section.MaterialName = bnRFOption ? array[5].Trim() : "";
-                section.SpanDirection = bnRFOption ? Double.Parse(array[6], CultureInfo.InvariantCulture) : 0.0;
+                bool hasMaterialAndSpan = array.Length >= 7;
+                surface.MaterialName = hasMaterialAndSpan ? array[5].Trim() : "";
+                surface.SpanDirection = hasMaterialAndSpan ? Double.Parse(array[6], CultureInfo.InvariantCulture) : 0.0;
 
-                return Tuple.Create(section.Id, section);
+                return Tuple.Create(surface.Id, surface);
             }
 
             catch (Exception)

@@ -166,10 +166,10 @@ namespace MelriLix
         /// Write one ArrayList item to RevisedMSList based on the input row
         /// </summary>
         /// <param name="row"> data for one item in command file </param>
-        /// <param name="origiArraylist"> list that receives the item </param>
+        /// <param name="revisedArraylist"> list that receives the item </param>
         /// <param name="i"> current line index </param>
         /// <param name="strArr"> command file lines </param>
-        protected virtual bool AddToRevisedArrayList(string row, ref System.Collections.ArrayList origiArraylist, ref int i, string[] strArr)
+        protected virtual bool AddToRevisedArrayList(string row, ref System.Collections.ArrayList revisedArraylist, ref int i, string[] strArr)
         {
             return true;
         }
@@ -278,7 +278,7 @@ namespace MelriLix
         /// Same row format as AddToOriginalList, but it appends to a list, so repeated numbers are
         /// allowed.
         /// </summary>
-        protected override bool AddToRevisedArrayList(string row, ref System.Collections.ArrayList origiArraylist, ref int i, string[] strArr)
+        protected override bool AddToRevisedArrayList(string row, ref System.Collections.ArrayList revisedArraylist, ref int i, string[] strArr)
         {
             string[] mpArr = row.Split(',');
 
@@ -301,7 +301,7 @@ namespace MelriLix
                 data.SpanDir = 0.0;
             }
 
-            origiArraylist.Add(data);
+            revisedArraylist.Add(data);
             return true;
         }
 
