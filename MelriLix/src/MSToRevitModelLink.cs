@@ -40,7 +40,7 @@ namespace MelriLix
         /// <param name="msrFile">The MSR file to import</param>
         ///  <param name="NewModel">Does a new Revit model need to be created</param>
         /// <returns>True is successful and false otherwise</returns>
-        public bool ImportFromMSR(UIDocument m_doc, bool MSRLink, string msrFile,
+        public bool ImportFromMSR(UIDocument uiDoc, bool MSRLink, string msrFile,
              bool NewModel, int revitRevNoImportedtoMS, int MSRevNo, bool selElems, int[] selIds, ref int[] changedIDs)
         {
             bool converted = false;
@@ -108,7 +108,7 @@ namespace MelriLix
             MSToDataModel converter = new MSToDataModel();
             converter.SelEms = selElems;
             converter.SelEmIDs = selIds;
-            converter.Doc = m_doc;
+            converter.Doc = uiDoc;
             // Each read overwrites converted, so only the last read's result decides the finish or
             // fail line in the log. On a new model compareToFile is empty.
             converted = converter.ReadOrigMelriLixMappingData(compareToFile);
@@ -118,7 +118,7 @@ namespace MelriLix
             // The first four characters of the version number, e.g. "2020".
             string revitVersion = m_revit.Application.VersionNumber.Substring(0, 4);
             AnalyticalModelUpdate updater = new AnalyticalModelUpdate(
-                this, m_doc, converter, true, true, true, true, true, NewModel, revitVersion);
+                this, uiDoc, converter, true, true, true, true, true, NewModel, revitVersion);
             
             if (!updater.UpdateModelWithRevisedMSMember())
             {
