@@ -11,7 +11,7 @@ namespace MelriLix
     public class DataElementList : MsData<int, MsElement> 
     {
         /// <summary>
-        /// Dictionary NodeID , iNO
+        /// Section ids the elements use, each as key and value
         /// </summary>
         public Dictionary<int, int> UsedSectionList 
         {

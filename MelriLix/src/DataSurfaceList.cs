@@ -35,8 +35,8 @@ namespace MelriLix
 
 
         /// <summary>
-        /// Linear search of the revised records by id; returns null when no record matches or the
-        /// lookup throws.
+        /// Linear search of the revised records by id; returns an empty surface when no record
+        /// matches or the lookup throws.
         /// </summary>
         public MsSurface RevisedMSListFromIPROP(int surfaceId)
         {

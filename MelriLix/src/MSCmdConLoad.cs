@@ -4,7 +4,7 @@ using System.IO;
 namespace MelriLix {
 
 	/// <summary>
-	/// Sorting orders by lcName with ordinal-insensitive culture comparison; a null lcName throws
+	/// Sorting orders by lcName with the culture-sensitive string comparison; a null lcName throws
 	/// when it is the compared instance.
 	/// </summary>
 	public struct ConLoad : System.IComparable{

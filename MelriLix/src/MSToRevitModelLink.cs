@@ -11,7 +11,7 @@ using Autodesk.Revit.DB.Analysis;
 namespace MelriLix
 {
     /// <summary>
-    /// Revit Model Link to an imported RenleDor deisgn model
+    /// Revit Model Link to an imported RenleDor design model
     /// </summary>
     public class MSToRevitModelLink
     {

@@ -11,7 +11,7 @@ namespace MelriLix
         /// <summary>
         /// Create a listener writing to the given log file
         /// </summary>
-        /// <param name="traceFileName">Log file nmae;</param>
+        /// <param name="traceFileName">Log file name</param>
         public MSTraceListener(string traceFileName):base(traceFileName) 
         { 
         }

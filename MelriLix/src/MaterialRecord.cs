@@ -45,7 +45,7 @@ namespace MelriLix
             this.DB = DB;
             this.name = name;
 
-            //these values are not stored in here, but in Imcomplete Macro File
+            //these values are not stored in here, but in Incomplete Macro File
             Plast = "";
             tUnit = 'C';
             dataOption = 1;
@@ -77,7 +77,7 @@ namespace MelriLix
             this.fy = fy;
             this.fc = fc;
 
-            //these values are not stored in here, but in Imcomplete Macro File
+            //these values are not stored in here, but in Incomplete Macro File
             Plast = "";
             tUnit = 'C';
             dataOption = 2;
@@ -107,7 +107,7 @@ namespace MelriLix
             fu = mat.fu;
             fy = mat.fy;
             fc = mat.fc;
-            //these values are not stored in here, but in Imcomplete Macro File
+            //these values are not stored in here, but in Incomplete Macro File
             Plast = "";
             tUnit = 'C';
             dataOption = 1;

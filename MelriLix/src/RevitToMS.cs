@@ -135,7 +135,7 @@ namespace MelriLix
 
             }
             // Fill version number
-            // First 4 characters of vsersion should be the model version (the result is a string)
+            // First 4 characters of version should be the model version (the result is a string)
             String sRevVersion = revit.Application.Application.VersionNumber.Substring(0, 4);
 
 			// Set up the logging

@@ -12,11 +12,11 @@ namespace MelriLix {
         S,         //      Snow Load
         R,         //      Rain Load
         IP,        //      Initial Internal Pressure
-        EP,        //      Equavalant Internal Pressure
+        EP,        //      Equivalent Internal Pressure
         WP,        //      Wind Pressure
         FP,        //      Fluid Pressure
         SF,        //      Shrinkage/Casting Friction
-        B,         //      Buoyance
+        B,         //      Buoyancy
         CR,        //      Creep
         SH,        //      Shrinkage
         T,         //      Temperature
