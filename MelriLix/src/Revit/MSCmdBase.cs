@@ -408,7 +408,7 @@ namespace Revit
                 sw.WriteLine( m_cmdDesc );
 
                 IEnumerator ienum = m_cmdData.GetEnumerator();
-                while( ienum.MoveNext() == true )
+                while( ienum.MoveNext() )
                 {
                     Constraint ld = (Constraint)ienum.Current;
                     // The coordinates are scaled by LengthRatio. The restraint string and the
@@ -482,7 +482,7 @@ namespace Revit
                 sw.WriteLine(m_cmdDesc);
 
                 IEnumerator ienum = m_cmdData.GetEnumerator();
-                while (ienum.MoveNext() == true)
+                while (ienum.MoveNext())
                 {
                     // Unboxing copies the struct, so the conversion below changes only this local
                     // copy. The stored values stay in internal units, and calling writeCmd again
@@ -618,7 +618,7 @@ namespace Revit
                 sw.WriteLine(m_cmdDesc);//header
 
                 IEnumerator ienum = m_cmdData.GetEnumerator();
-                while (ienum.MoveNext() == true)
+                while (ienum.MoveNext())
                 {
                     Story lvl = (Story)ienum.Current;
                     // Only the elevation is scaled by LengthRatio. The five trailing zeros are
@@ -708,7 +708,7 @@ namespace Revit
 
                 IEnumerator ienum = m_cmdData.GetEnumerator();
 
-                while (ienum.MoveNext() == true)
+                while (ienum.MoveNext())
                 {
                     RigidLink rg = (RigidLink)ienum.Current;
                     // Row layout: master, DOF string, a space-separated list of slaves, then the
@@ -769,7 +769,7 @@ namespace Revit
                 sw.WriteLine(m_cmdDesc);
 
                 IEnumerator ienum = m_cmdData.GetEnumerator();
-                while (ienum.MoveNext() == true)
+                while (ienum.MoveNext())
                 {
                     GridLine gl = (GridLine)ienum.Current;
                     sw.WriteLine("   {0},  {1},  {2},  {3},  {4}", gl.glName, gl.X1 * RevitToMS.unitConversion.LengthRatio
@@ -848,7 +848,7 @@ namespace Revit
                 sw.WriteLine(m_cmdDesc);
 
                 IEnumerator ienum = m_cmdData.GetEnumerator();
-                while (ienum.MoveNext() == true)
+                while (ienum.MoveNext())
                 {
                     FrameRls fr = (FrameRls)ienum.Current;
                     sw.WriteLine("   {0},  {1},  {2}", fr.iEl, fr.flag_i, fr.flag_j);
