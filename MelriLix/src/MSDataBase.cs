@@ -102,12 +102,9 @@ namespace MelriLix
             bool bDataSection = false;
             try
             {
-                int iSection = -1;
                 for (int i = 0; i < strArr.Length; i++)
                 {
                     string row = strArr[i];
-                    // iSection rises on every line, including blank ones, and is never read.
-                    iSection++;
                     if (row.Trim().Length == 0)
                     {
                         continue;
