@@ -252,25 +252,25 @@ namespace MelriLix
                 case "ko":
                     // These indexes refer to the 15 section database entries in resource order;
                     // reordering the resources changes the default.
-                    sectionTextComb.SelectedIndex = 10;
+                    sectionTextComb.SelectedIndex = (int)SectionDB.KS;
                     break;
                 case "ja":
-                    sectionTextComb.SelectedIndex = 8;
+                    sectionTextComb.SelectedIndex = (int)SectionDB.JIS2K;
                     break;
                 case "it":
-                    sectionTextComb.SelectedIndex = 7;
+                    sectionTextComb.SelectedIndex = (int)SectionDB.UNI;
                     break;
                 case "zh-CN":
-                    sectionTextComb.SelectedIndex = 11;
+                    sectionTextComb.SelectedIndex = (int)SectionDB.GB_YB;
                     break;
                 default:
                     if (unitSystem == "METRIC")
                     {
-                        sectionTextComb.SelectedIndex = 1;
+                        sectionTextComb.SelectedIndex = (int)SectionDB.AISC2K_SI;
                     }
                     else
                     {
-                        sectionTextComb.SelectedIndex = 0;
+                        sectionTextComb.SelectedIndex = (int)SectionDB.AISC2K_US;
                     }
                     break;
             }           
