@@ -11,7 +11,7 @@ namespace MelriLix
     public class DataElementList : MsData<int, MsElement> 
     {
         /// <summary>
-        /// Dictionary NodeID , iNO
+        /// Section ids the elements use, each as key and value
         /// </summary>
         public Dictionary<int, int> UsedSectionList 
         {
@@ -27,7 +27,7 @@ namespace MelriLix
         }
 
         //Make public the protected DeepCopy
-        public bool DeepCopy1()
+        public bool RefreshOriginalCopy()
         {
             // Lets outside callers refresh _originalCopy and UsedSectionList.
             return DeepCopy();

@@ -91,7 +91,7 @@ namespace MelriLix
             item.sName = columns[0].Trim();
             item.level = double.Parse(columns[1], CultureInfo.InvariantCulture);            
             // Only "YES" in any case counts as true.
-            item.bFLDIAP = (columns[2].ToUpper().Trim() == "YES") ? true : false;
+            item.bFLDIAP = columns[2].ToUpper().Trim() == "YES";
             // default, old Plain MS files will not have this item, we populate them after reading.
             item.revitID = 0;
             if (columns.Length > 3)
@@ -107,8 +107,8 @@ namespace MelriLix
             {
                 // Rounds to thousandths of file units. For example, 12.0004 becomes key 12000. Two
                 // stories at the same elevation would collide on insertion.
-                int etched10ElevationInMSUnits = (int)Math.Round(item.level * 1000);
-                return Tuple.Create(etched10ElevationInMSUnits, item);
+                int etchedElevationInMSUnits = (int)Math.Round(item.level * 1000);
+                return Tuple.Create(etchedElevationInMSUnits, item);
             }
 
             // if revit ID is available, index by it to support multiple levels

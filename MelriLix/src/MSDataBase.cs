@@ -84,7 +84,6 @@ namespace MelriLix
             }
             catch (Exception e)
             {
-                string s = e.ToString();
                 Console.WriteLine(e);
                 throw;
             }
@@ -103,12 +102,9 @@ namespace MelriLix
             bool bDataSection = false;
             try
             {
-                int iSection = -1;
                 for (int i = 0; i < strArr.Length; i++)
                 {
                     string row = strArr[i];
-                    // iSection rises on every line, including blank ones, and is never read.
-                    iSection++;
                     if (row.Trim().Length == 0)
                     {
                         continue;
@@ -135,7 +131,6 @@ namespace MelriLix
             }
             catch (Exception e)
             {
-                string s = e.ToString();
                 Console.WriteLine(e);
                 throw;
             }
@@ -168,10 +163,10 @@ namespace MelriLix
         /// Write one ArrayList item to RevisedMSList based on the input row
         /// </summary>
         /// <param name="row"> data for one item in command file </param>
-        /// <param name="origiArraylist"> list that receives the item </param>
+        /// <param name="revisedArraylist"> list that receives the item </param>
         /// <param name="i"> current line index </param>
         /// <param name="strArr"> command file lines </param>
-        protected virtual bool AddToRevisedArrayList(string row, ref System.Collections.ArrayList origiArraylist, ref int i, string[] strArr)
+        protected virtual bool AddToRevisedArrayList(string row, ref System.Collections.ArrayList revisedArraylist, ref int i, string[] strArr)
         {
             return true;
         }
@@ -246,24 +241,23 @@ namespace MelriLix
         /// </summary>
         protected override bool AddToOriginalList(string row, ref System.Collections.Hashtable origiHashtable, ref int i, string[] strArr)
         {
-            string sSeparator = ",";
-            string[] mpArr = row.Split(sSeparator.ToCharArray());
+            string[] mpArr = row.Split(',');
 
 
             Thickness data;
-            data.iTHK = int.Parse(mpArr[0].ToString().Trim());
-            data.sType = mpArr[1].ToString().Trim();
-            data.bSAME = (mpArr[2].ToString().Trim() == "YES" ? true : false);
+            data.iTHK = int.Parse(mpArr[0].Trim());
+            data.sType = mpArr[1].Trim();
+            data.bSAME = mpArr[2].Trim() == "YES";
 
-            data.dTHIK_IN = Double.Parse(mpArr[3].ToString().Trim(), CultureInfo.InvariantCulture);
-            data.dTHIK_OUT = Double.Parse(mpArr[4].ToString().Trim(), CultureInfo.InvariantCulture);
+            data.dTHIK_IN = Double.Parse(mpArr[3].Trim(), CultureInfo.InvariantCulture);
+            data.dTHIK_OUT = Double.Parse(mpArr[4].Trim(), CultureInfo.InvariantCulture);
 
             // Layer info and span direction are read only when both are present. A row with 6
             // fields drops the sixth.
             if (mpArr.Length >= 7)
             {
                 data.LayerInfo = mpArr[5].Trim();
-                data.SpanDir = Double.Parse(mpArr[6].ToString().Trim(), CultureInfo.InvariantCulture);
+                data.SpanDir = Double.Parse(mpArr[6].Trim(), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -281,23 +275,22 @@ namespace MelriLix
         /// Same row format as AddToOriginalList, but it appends to a list, so repeated numbers are
         /// allowed.
         /// </summary>
-        protected override bool AddToRevisedArrayList(string row, ref System.Collections.ArrayList origiArraylist, ref int i, string[] strArr)
+        protected override bool AddToRevisedArrayList(string row, ref System.Collections.ArrayList revisedArraylist, ref int i, string[] strArr)
         {
-            string sSeparator = ",";
-            string[] mpArr = row.Split(sSeparator.ToCharArray());
+            string[] mpArr = row.Split(',');
 
             Thickness data;
-            data.iTHK = int.Parse(mpArr[0].ToString().Trim());
-            data.sType = mpArr[1].ToString().Trim();
-            data.bSAME = (mpArr[2].ToString().Trim() == "YES" ? true : false);
+            data.iTHK = int.Parse(mpArr[0].Trim());
+            data.sType = mpArr[1].Trim();
+            data.bSAME = mpArr[2].Trim() == "YES";
 
-            data.dTHIK_IN = Double.Parse(mpArr[3].ToString().Trim(), CultureInfo.InvariantCulture);
-            data.dTHIK_OUT = Double.Parse(mpArr[4].ToString().Trim(), CultureInfo.InvariantCulture);
+            data.dTHIK_IN = Double.Parse(mpArr[3].Trim(), CultureInfo.InvariantCulture);
+            data.dTHIK_OUT = Double.Parse(mpArr[4].Trim(), CultureInfo.InvariantCulture);
 
             if (mpArr.Length >= 7)
             {
                 data.LayerInfo = mpArr[5].Trim();
-                data.SpanDir = Double.Parse(mpArr[6].ToString().Trim(), CultureInfo.InvariantCulture);
+                data.SpanDir = Double.Parse(mpArr[6].Trim(), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -305,7 +298,7 @@ namespace MelriLix
                 data.SpanDir = 0.0;
             }
 
-            origiArraylist.Add(data);
+            revisedArraylist.Add(data);
             return true;
         }
 

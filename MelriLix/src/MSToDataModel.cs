@@ -73,7 +73,7 @@ namespace MelriLix
                 DataSectionList.PopulateOriginal(ref lines);
                 DataSurfaceList.PopulateOriginal(ref lines);
                 DataElementList.PopulateOriginal(ref lines);
-                DataElementList.DeepCopy1();
+                DataElementList.RefreshOriginalCopy();
                 DataResultsList.PopulateOriginal(ref lines);
             });
         }
@@ -109,7 +109,7 @@ namespace MelriLix
             }
             catch (Exception ex)
             {
-                Trace.WriteLine(String.Format("{0:G} {1}: {2}", DateTime.Now.ToString(), path, ex.Message));
+                Trace.WriteLine(String.Format("{0:G} {1}: {2}", DateTime.Now, path, ex.Message));
                 return false;
             }
         }

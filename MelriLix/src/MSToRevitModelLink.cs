@@ -11,7 +11,7 @@ using Autodesk.Revit.DB.Analysis;
 namespace MelriLix
 {
     /// <summary>
-    /// Revit Model Link to an imported RenleDor deisgn model
+    /// Revit Model Link to an imported RenleDor design model
     /// </summary>
     public class MSToRevitModelLink
     {
@@ -40,7 +40,7 @@ namespace MelriLix
         /// <param name="msrFile">The MSR file to import</param>
         ///  <param name="NewModel">Does a new Revit model need to be created</param>
         /// <returns>True is successful and false otherwise</returns>
-        public bool ImportFromMSR(UIDocument m_doc, bool MSRLink, string msrFile,
+        public bool ImportFromMSR(UIDocument uiDoc, bool MSRLink, string msrFile,
              bool NewModel, int revitRevNoImportedtoMS, int MSRevNo, bool selElems, int[] selIds, ref int[] changedIDs)
         {
             bool converted = false;
@@ -86,10 +86,8 @@ namespace MelriLix
 
             // The file's *VERSION must equal this number exactly. It is the dotted name with the
             // dots removed, e.g. "15.02.01" becomes 150201.
-            int mscap;
-            string mscname;
-            mscap = 150201;
-            mscname = "15.02.01";
+            int mscap = 150201;
+            string mscname = "15.02.01";
             if (!CheckMSRFileVerNo(msrFile, mscap))
             {
                 MessageBox.Show("The file " + msrFile + "\n version is not compatible with version " +
@@ -102,15 +100,15 @@ namespace MelriLix
             Trace.Listeners.Clear();
             TextWriterTraceListener logFileListener = new TextWriterTraceListener(RevitToMS.Logfilepath);
             Trace.Listeners.Add(logFileListener);
-            Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), MelriLixText.StartUpdateRevit));
+            Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, MelriLixText.StartUpdateRevit));
 
             m_progressBarForm.Text = MelriLixText.ImportMSAndUpdateRevit;
-            m_progressBarForm.ProgressBarLableTitle = MelriLixText.UpdateRevitModel;
+            m_progressBarForm.ProgressBarLabelTitle = MelriLixText.UpdateRevitModel;
 
             MSToDataModel converter = new MSToDataModel();
             converter.SelEms = selElems;
             converter.SelEmIDs = selIds;
-            converter.Doc = m_doc;
+            converter.Doc = uiDoc;
             // Each read overwrites converted, so only the last read's result decides the finish or
             // fail line in the log. On a new model compareToFile is empty.
             converted = converter.ReadOrigMelriLixMappingData(compareToFile);
@@ -120,7 +118,7 @@ namespace MelriLix
             // The first four characters of the version number, e.g. "2020".
             string revitVersion = m_revit.Application.VersionNumber.Substring(0, 4);
             AnalyticalModelUpdate updater = new AnalyticalModelUpdate(
-                this, m_doc, converter, true, true, true, true, true, NewModel, revitVersion);
+                this, uiDoc, converter, true, true, true, true, true, NewModel, revitVersion);
             
             if (!updater.UpdateModelWithRevisedMSMember())
             {
@@ -161,8 +159,8 @@ namespace MelriLix
             Trace.WriteLine(String.Format("\r\n{0}", MelriLixText.UpdateSummary + ":"));
             foreach (string parm in info)
                 Trace.WriteLine(String.Format("    {0}", parm));
-            Trace.WriteLineIf(converted, String.Format("{0:G} {1}\n", DateTime.Now.ToString(), MelriLixText.FinishUpdateRevit));
-            Trace.WriteLineIf(!converted, String.Format("{0:G} {1}\n", DateTime.Now.ToString(), MelriLixText.FailUpdateRevit));
+            Trace.WriteLineIf(converted, String.Format("{0:G} {1}\n", DateTime.Now, MelriLixText.FinishUpdateRevit));
+            Trace.WriteLineIf(!converted, String.Format("{0:G} {1}\n", DateTime.Now, MelriLixText.FailUpdateRevit));
             // Flush and Close must run before the modal dialog so the log is complete while the
             // summary is open.
             Trace.Flush();

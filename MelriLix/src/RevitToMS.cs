@@ -41,12 +41,11 @@ namespace MelriLix
         /// m_doc must be set before calling. Returns false if the user declines to overwrite or if
         /// gathering or writing data fails, and true only after the summary dialog closes.
         /// </summary>
-        public bool ExportToRMS(ExternalCommandData revit, String lenghtUnit, String forceUnit, bool SelElems, List<ElementId> selIdList, int revitRevNoImportedtoMS, int RevitrevNo, bool MSRLink)
+        public bool ExportToRMS(ExternalCommandData revit, String lengthUnit, String forceUnit, bool SelElems, List<ElementId> selIdList, int revitRevNoImportedtoMS, int RevitrevNo, bool MSRLink)
         {
-		    Transaction trans = null;
-	        trans = new Transaction(m_doc.Document);
+	        Transaction trans = new Transaction(m_doc.Document);
 	        trans.Start("Export to RenleDor");
-			RevitToMS.unitConversion = new UnitConversionFactors(lenghtUnit, forceUnit);
+			RevitToMS.unitConversion = new UnitConversionFactors(lengthUnit, forceUnit);
 
 	        string sFilename = "";
 
@@ -66,8 +65,8 @@ namespace MelriLix
                     string MSFileName = LinkFile.Substring(0, LinkFile.Length - 6); //Get rid of .rmslink on the end of LinkFile          
                     // Both names are built from the same stem plus the revision, e.g. stem +
                     // "5.RMS" and stem + "5Revit Export.log".
-                    MSFile = MSFileName.ToString() + RevitrevNo.ToString() + ".RMS";
-                    Logfilepath = MSFileName.ToString() + RevitrevNo.ToString() + "Revit Export.log";
+                    MSFile = MSFileName + RevitrevNo.ToString() + ".RMS";
+                    Logfilepath = MSFileName + RevitrevNo.ToString() + "Revit Export.log";
             }
             else
             {
@@ -136,7 +135,7 @@ namespace MelriLix
 
             }
             // Fill version number
-            // First 4 characters of vsersion should be the model version (the result is a string)
+            // First 4 characters of version should be the model version (the result is a string)
             String sRevVersion = revit.Application.Application.VersionNumber.Substring(0, 4);
 
 			// Set up the logging
@@ -149,7 +148,7 @@ namespace MelriLix
 			Trace.WriteLine(MelriLixText.StartExportToMS);
 		
 			// Create ExportToMS and call the Export routine (UIDocument, FilePATH, Export Version, RevitFileName)
-			ExportToMS etms = new ExportToMS(revit.Application.ActiveUIDocument, sFilename, "15.02.01", "", forceUnit, lenghtUnit, SelElems, selIdList, 0, 0, structLocation, sRevVersion);
+			ExportToMS etms = new ExportToMS(revit.Application.ActiveUIDocument, sFilename, "15.02.01", "", forceUnit, lengthUnit, SelElems, selIdList, 0, 0, structLocation, sRevVersion);
 
             // Get information about the revit elements (in OMU)
             bool bGetElementDataSuccess = etms.getElementData();

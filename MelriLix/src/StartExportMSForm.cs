@@ -101,8 +101,7 @@ namespace MelriLix
         {
             // With nothing selected SelectedItem is null and ToString throws; setDefaultSectionDB
             // should run first.
-            object selObj = sectionTextComb.SelectedItem;
-            return selObj.ToString();
+            return sectionTextComb.SelectedItem.ToString();
         }
 
         public bool getExpSelElm()
@@ -141,8 +140,7 @@ namespace MelriLix
 
         public String getSectionDB()
         {
-            object selObj = sectionTextComb.SelectedItem;
-            return selObj.ToString();
+            return sectionTextComb.SelectedItem.ToString();
         }
 
         private void okBtn_Click(object sender, EventArgs e)
@@ -254,25 +252,25 @@ namespace MelriLix
                 case "ko":
                     // These indexes refer to the 15 section database entries in resource order;
                     // reordering the resources changes the default.
-                    sectionTextComb.SelectedIndex = 10;
+                    sectionTextComb.SelectedIndex = (int)SectionDB.KS;
                     break;
                 case "ja":
-                    sectionTextComb.SelectedIndex = 8;
+                    sectionTextComb.SelectedIndex = (int)SectionDB.JIS2K;
                     break;
                 case "it":
-                    sectionTextComb.SelectedIndex = 7;
+                    sectionTextComb.SelectedIndex = (int)SectionDB.UNI;
                     break;
                 case "zh-CN":
-                    sectionTextComb.SelectedIndex = 11;
+                    sectionTextComb.SelectedIndex = (int)SectionDB.GB_YB;
                     break;
                 default:
                     if (unitSystem == "METRIC")
                     {
-                        sectionTextComb.SelectedIndex = 1;
+                        sectionTextComb.SelectedIndex = (int)SectionDB.AISC2K_SI;
                     }
                     else
                     {
-                        sectionTextComb.SelectedIndex = 0;
+                        sectionTextComb.SelectedIndex = (int)SectionDB.AISC2K_US;
                     }
                     break;
             }           
