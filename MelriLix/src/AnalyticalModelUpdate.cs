@@ -372,7 +372,7 @@ namespace MelriLix
         private bool DeleteRevitModelElement(MsElement msElement)
         {
             string name = MelriLixText.StartDeleteElement + msElement.Id.ToString();
-            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), name));
+            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, name));
 
             ElementId elementId;
             if (!TryGetOriginalRevitIdFromRenleDorId(msElement.Id, out elementId))
@@ -391,7 +391,7 @@ namespace MelriLix
             //Track the summary information       
             SummaryInfo.NumMembersDeleted += 1;
             name = MelriLixText.FinishDeleteElement + msElement.Id.ToString();
-            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), name));
+            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, name));
             return true;
         }
 
@@ -534,12 +534,12 @@ namespace MelriLix
                 var message = err.ToString();
                 // Catching, prevents crash when level is deleted along with story.
                 Console.WriteLine(message);
-                System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), message));
+                System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, message));
 
                 flag = false;
             }
             var finishedMessage = "Finished deleting Level " + level.sName + " " + level.level.ToString();
-            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), finishedMessage));
+            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, finishedMessage));
 
             return flag;  //For trace
         }
@@ -583,12 +583,12 @@ namespace MelriLix
                 var message = err.ToString();
                 // Catching, prevents crash when level is deleted along with story.
                 Console.WriteLine(message);
-                System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), message));
+                System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, message));
 
                 return flag = false;
             }
             var finishedMessage = "Finished Modifiying Revit Level " + lvl.sName + " " + lvl.level.ToString();
-            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), finishedMessage));
+            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, finishedMessage));
 
             return flag;  //For trace
         }
@@ -675,7 +675,7 @@ namespace MelriLix
             var flag = true; //for trace
 
             string infoMessage = MelriLixText.StartModifyElement + MelriLixText.OneSpace + ele.Id.ToString();
-            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), infoMessage));
+            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, infoMessage));
 
             ElementId elementId;
             if (!TryGetRevisedRevitIdFromRenleDorId(ele.Id, out elementId))
@@ -705,7 +705,7 @@ namespace MelriLix
                 ModifyColumn(instance, ele);
             }
             infoMessage = MelriLixText.FinishModifyElement + ele.Id.ToString();
-            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), infoMessage));
+            System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, infoMessage));
             return flag;
         }
 
@@ -1501,7 +1501,7 @@ namespace MelriLix
             catch (Exception myException)
             {
                 var message = myException.ToString();
-                System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now.ToString(), message));
+                System.Diagnostics.Trace.WriteLine(String.Format("{0:G} {1}", DateTime.Now, message));
 
                 return false;
             }
