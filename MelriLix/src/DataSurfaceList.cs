@@ -21,11 +21,9 @@ namespace MelriLix
         {
             ArrayList idAndDiffPairs = new ArrayList();
 
-            var originals = _original;
-
-            if (originals.Count != 0)
+            if (_original.Count != 0)
             {
-                foreach (var baseData in originals)
+                foreach (var baseData in _original)
                 {
 
                 }
